@@ -1,0 +1,271 @@
+using TorneTec.Hbc.Data;
+using torneTec.Bus.Common.BusDataAccessSupporter;
+using torneTec.Bus.Common.BusDataAccessSupporter.Interfaces.FlexRayDataModel;
+using torneTec.Bus.Common.BusDataAccessSupporter.Interfaces.FlexRayDataModel.Extensions;
+using torneTec.FlexRayMM.FlexRayConfigurationManager.Interfaces;
+using torneTec.FlexRayMM.FlexRayDataModel.Interfaces;
+using torneTec.FlexRayMM.FlexRayDataModel.Interfaces.Extensions;
+using torneTec.FlexRayMM.KMatrixImporter.Interfaces;
+using torneTec.FlexRayMM.MessageManager.Interfaces;
+using torneTec.FlexRayMM.ProjectManager.Interfaces;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using torneTec.Bus.Common.BusDataAccessSupporterBase.Interfaces.Common;
+using System.Collections;
+
+namespace torneTec.FlexRayMM.FlexRayConfigurationManager
+{
+    internal partial class torneTecNodeConfigurationSupporter : IdSPACENodeConfigurationSupporterExtended, IdSPACENodeConfigurationSupporter
+    {
+        #region Internal methods
+        /// <summary>
+        /// Function to create LPDUDef for the old project after loading, since the project folder contains the old project, will check LPDUDef, for each 
+        /// outport, inport and Nm,Diag Frame. will check if we have any LPDU for the frame. if no it will create new LPDU with new LPDU Ids.
+        /// </summary>
+        internal void CreateLPDUsAfterOldProjecLoad(bool silentMode)
+        {
+            IList<IObjectBase> newEntityList = new List<IObjectBase>();
+            IBusCfgFrameRelations busCfgFrameRelations = (IBusCfgFrameRelations)busCfgData.Entities.Frame.Relations;
+            IKMatrixFrameRelations kMatrixFrameRelations = (IKMatrixFrameRelations)kMatrixData.Entities.Frame.Relations;
+            IBusCfgECURelations busCfgECURelations = (IBusCfgECURelations)busCfgData.Entities.ECU.Relations;
+            IBusCfgAbstractPortRelations busCfgAbstractPortRelations = (IBusCfgAbstractPortRelations)busCfgData.Entities.AbstractPort.Relations;
+            IBusCfgOutPortRelations busCfgOutPortRelations = (IBusCfgOutPortRelations)busCfgData.Entities.OutPort.Relations;
+            IBusCfgFrameData busCfgFrameData = (IBusCfgFrameData)busCfgData.Entities.Frame.Data;
+            IKMatrixFrameData kMatrixFrameData = (IKMatrixFrameData)kMatrixData.Entities.Frame.Data;
+            IBusCfgLPDUData busCfgLPDUData = (IBusCfgLPDUData)busCfgData.Entities.LPDU.Data;
+            IBusCfgLPDURelations busCfgLPDURelations = (IBusCfgLPDURelations)busCfgData.Entities.LPDU.Relations;
+            IBusCfgCommunicationTaskRelations busCfgCommunicationTaskRelations = (IBusCfgCommunicationTaskRelations)busCfgData.Entities.CommunicationTask.Relations;
+
+            foreach (IObjectBase abstractPort in busCfgData.Entities.Frame.TopNodes)
+            {
+                IObjectBase ecuFrameRef = busCfgFrameRelations.ECUFrameRef.Children(abstractPort).First();
+
+                foreach (IObjectBase KMatrixLPDU in kMatrixFrameRelations.IsChildOfKMatrixLPDU.Children(ecuFrameRef))
+                {
+                    EFlexRayKeySlotType keyType = EFlexRayKeySlotType.Startup;
+                    bool idFound = false;
+
+                    IObjectBase ECUObject = busCfgData.Entities.ECU.TopNodes.First();
+                    foreach (IObjectBase pdu in busCfgECURelations.IsParentOfBusCfgOutPort.Children(ECUObject))
+                    {
+                        foreach (IObjectBase portFrame in ((IBusCfgAbstractPortRelations)busCfgOutPortRelations).IsParentOfBusCfgFrame.Children(pdu))
+                        {
+                            IObjectBase refDataForPortFrame = busCfgFrameRelations.ECUFrameRef.Children(portFrame).First();
+                            int? kmSlotId = (kMatrixFrameData.SlotId.GetValue(ecuFrameRef));
+                            if (kmSlotId.ToString().CompareTo(kMatrixFrameData.SlotId.GetValue(refDataForPortFrame).ToString()) == 0)
+                            {
+                                idFound = true;
+                                keyType = busCfgFrameData.FlexRayKeyFrameType.GetValue(portFrame).Value;
+                                break;
+                            }
+                        }
+                    }
+
+                    if (!busCfgData.Entities.LPDU.ContainsEntity(IdAccessor.GetValue(KMatrixLPDU)))
+                    {
+                        IObjectBase ecuLpdu = busCfgData.Entities.LPDU.Generate(IdAccessor.GetValue(KMatrixLPDU));
+                        busCfgLPDUData.ShortName.SetValue(ecuLpdu, busCfgLPDUData.ShortName.GetValue(KMatrixLPDU));
+                        busCfgLPDUData.ECULPDUId.SetValue(ecuLpdu, IdAccessor.GetValue(KMatrixLPDU));
+                        busCfgLPDURelations.ECULPDURef.Add(KMatrixLPDU, ecuLpdu);
+
+                        if (idFound)
+                        {
+                            busCfgLPDUData.FlexRayKeyFrameType.SetValue(ecuLpdu, keyType);
+                        }
+                        else
+                        {
+                            ConfigureFlexRayPDUType(ecuFrameRef, ecuLpdu);
+                        }
+                        newEntityList.Add(busCfgData.Entities.LPDU.GetEntity(IdAccessor.GetValue(ecuLpdu)));
+                    }
+                    else
+                    {
+                        newEntityList.Add(busCfgData.Entities.LPDU.GetEntity(IdAccessor.GetValue(KMatrixLPDU)));
+                    }
+
+                }
+
+                foreach (IObjectBase LPDU in newEntityList)
+                {
+                    busCfgLPDURelations.IsParentOfBusCfgFrame.Add(abstractPort, LPDU);
+                }
+
+                foreach (IObjectBase busIn in busCfgFrameRelations.IsChildOfBusCfgInPort.Children(abstractPort))
+                {
+                    foreach (IObjectBase KMatrixLPDU in kMatrixFrameRelations.IsChildOfKMatrixLPDU.Children(ecuFrameRef))
+                    {
+                        IObjectBase ecuLpdu = busCfgData.Entities.LPDU.GetEntity(IdAccessor.GetValue(KMatrixLPDU));
+                        busCfgAbstractPortRelations.IsParentOfBusCfgLPDU.Add(ecuLpdu, busIn);
+                    }
+                }
+
+                foreach (IObjectBase busOut in busCfgFrameRelations.IsChildOfBusCfgOutPort.Children(abstractPort))
+                {
+                    foreach (IObjectBase KMatrixLPDU in kMatrixFrameRelations.IsChildOfKMatrixLPDU.Children(ecuFrameRef))
+                    {
+                        IObjectBase ecuLpdu = busCfgData.Entities.LPDU.GetEntity(IdAccessor.GetValue(KMatrixLPDU));
+                        busCfgAbstractPortRelations.IsParentOfBusCfgLPDU.Add(ecuLpdu, busOut);
+                    }
+                }
+
+                foreach (IObjectBase comTask in busCfgFrameRelations.IsChildOfBusCfgCommunicationTask.Children(abstractPort))
+                {
+                    foreach (IObjectBase KMatrixLPDU in kMatrixFrameRelations.IsChildOfKMatrixLPDU.Children(ecuFrameRef))
+                    {
+
+                        busCfgCommunicationTaskRelations.IsParentOfBusCfgLPDU.Add(KMatrixLPDU, comTask);
+                    }
+                }
+                newEntityList.Clear();
+            }
+                      
+        }
+        /// <summary>
+        /// Function to update old project paramters
+        /// </summary>
+        internal void UpdatePortParametersAfterOldProjecLoad(bool silentMode)
+        {
+            IBusCfgAbstractPortData busCfgAbstractPortData = busCfgData.Entities.AbstractPort.Data;
+            foreach (IObjectBase abstractPort in busCfgData.Entities.AbstractPort.TopNodes)
+            {
+                busCfgAbstractPortData.SLBlockGeneration.SetSettable(abstractPort, true);
+            }
+        }
+
+        /// <summary>
+        /// Function to restore the references between data structures after loading the project. This is using the id added while porject save operation.
+        /// </summary>
+        /// <param name="silentMode">Whether the operation runs without user interaction.</param>
+        internal void RestoreReferencesBetweenDataStructures(bool silentMode)
+        {
+            RestoreReferencesBetweenDataStructures(silentMode, false, false);
+        }
+
+        internal void UpdateFramePayloadLengthManipulationProperty(bool silentMode)
+        {
+            IObjectBase inPort1 = null;
+            IObjectBase outPort1 = null;
+            IBusCfgFrameRelations busCfgFrameRelations = (IBusCfgFrameRelations)busCfgData.Entities.Frame.Relations;
+
+            foreach (IObjectBase frame in busCfgData.Entities.Frame.TopNodes)
+            {
+                if (busCfgFrameRelations.IsChildOfBusCfgInPort.Children(frame).Any())
+                {
+                    inPort1 = busCfgFrameRelations.IsChildOfBusCfgInPort.Children(frame).First();
+                }
+                if (busCfgFrameRelations.IsChildOfBusCfgOutPort.Children(frame).Any())
+                {
+                    outPort1 = busCfgFrameRelations.IsChildOfBusCfgOutPort.Children(frame).First();
+                }
+
+                if (inPort1 != null)
+                {
+                    SetPayloadLengthManipulationProperty(IdAccessor.GetValue(frame), IdAccessor.GetValue(inPort1), true);
+                }
+
+                if (outPort1 != null)
+                {
+                    SetPayloadLengthManipulationProperty(IdAccessor.GetValue(frame), IdAccessor.GetValue(outPort1), true);
+                }
+
+            }
+
+        }
+
+        internal void SetDefaultSwitchCodes()
+        {
+            IBusCfgFrameRelations busCfgFrameRelations = (IBusCfgFrameRelations)busCfgData.Entities.Frame.Relations;
+            IKMatrixFrameRelations kMatrixFrameRelations = (IKMatrixFrameRelations)kMatrixData.Entities.Frame.Relations;
+            foreach (IObjectBase busFrame in busCfgData.Entities.Frame.TopNodes)
+            {
+                IObjectBase ecuFrame = busCfgFrameRelations.ECUFrameRef.Children(busFrame).First();
+                if (kMatrixFrameRelations.IsParentOfKMatrixFrameMultiplexer.Children(ecuFrame).Any())
+                {
+                    SetDefaultSwitchCode(busFrame, ecuFrame, kMatrixData);
+                }
+            }
+        }
+
+        internal void UpdateXCPFramePayloadLengthManipulationProperty()
+        {
+
+            IBusCfgFrameRelations busCfgFrameRelations = (IBusCfgFrameRelations)busCfgData.Entities.Frame.Relations;
+            IBusCfgFrameData busCfgFrameData = (IBusCfgFrameData)busCfgData.Entities.Frame.Data;
+            IBusCfgLPDUData busCfgLPDUData = (IBusCfgLPDUData)busCfgData.Entities.LPDU.Data;
+            IKMatrixFrameRelations kMatrixFrameRelations = (IKMatrixFrameRelations)kMatrixData.Entities.Frame.Relations;
+            IKMatrixECURelations kMatrixECURelations = (IKMatrixECURelations)kMatrixData.Entities.ECU.Relations;
+            IKMatrixLPDUData kMatrixLPDUData = (IKMatrixLPDUData)kMatrixData.Entities.LPDU.Data;
+            IKMatrixLPDURelations kMatrixLPDURelations = (IKMatrixLPDURelations)kMatrixData.Entities.LPDU.Relations;
+
+            foreach (IObjectBase busFrame in busCfgData.Entities.Frame.TopNodes)
+            {
+                IObjectBase ecuFrame = busCfgFrameRelations.ECUFrameRef.Children(busFrame).First();
+                IObjectBase kMatrixLPDUObject = kMatrixFrameRelations.IsChildOfKMatrixLPDU.Children(ecuFrame).First();
+                bool isDynamicFlexRayFrame = Convert.ToBoolean(kMatrixLPDUData.IsDynamicFlexRayFrame.GetValue(kMatrixLPDUObject), formatProvider);
+
+
+                //Check whether the dynamic frame is used for XCP, is not referred in multiple LPDUs and does not share its LPDU with other frames.
+                if (isDynamicFlexRayFrame && IsFrameUsedForXCP(ecuFrame) && m_PDUMode == true)
+                {
+                    bool areConditionsFulfilled = true;
+                    if (kMatrixFrameRelations.IsChildOfKMatrixLPDU.Children(ecuFrame).Count() > 1)
+                        areConditionsFulfilled = false;
+                    else if (kMatrixLPDURelations.IsParentOfKMatrixFrame.Children(kMatrixLPDUObject).Count() > 1)
+                        areConditionsFulfilled = false;
+
+                    if(areConditionsFulfilled)
+                    {
+                        if(busCfgFrameRelations.IsChildOfBusCfgOutPort.Children(busFrame).Any())
+                        {
+                            busCfgFrameData.IsTXPayloadLengthManipulable.SetSettable(busFrame, true);
+                            foreach (IObjectBase busCfgLPDU in busCfgFrameRelations.IsChildOfBusCfgLPDU.Children(busFrame))
+                            {
+                                busCfgLPDUData.IsTXPayloadLengthManipulable.SetSettable(busCfgLPDU, true);
+                            }
+                        }
+
+                        if(busCfgFrameRelations.IsChildOfBusCfgInPort.Children(busFrame).Any())
+                        {
+                            busCfgFrameData.IsRXPayloadLengthManipulable.SetSettable(busFrame, true);
+                            foreach (IObjectBase busCfgLPDU in busCfgFrameRelations.IsChildOfBusCfgLPDU.Children(busFrame))
+                            {
+                                busCfgLPDUData.IsRXPayloadLengthManipulable.SetSettable(busCfgLPDU, true);
+                            }
+                        }
+                    }
+                }
+
+            }
+        }
+
+        internal void UpdateIgnoreUpdateBitProperty()
+        {
+            foreach (IObjectBase busFrame in busCfgData.Entities.Frame.TopNodes)
+            {
+                SetIgnoreUpdateBitParameter(busFrame, false);
+            }
+        }
+
+        internal void UpdateAliveCounterProperty()
+        {
+            foreach (IObjectBase autosarPort in busCfgData.Entities.OutPort.TopNodes)
+            {
+                ConfigureAliveCounterProperty(IdAccessor.GetValue(autosarPort));
+            }
+        }
+        internal void UpdateTRCVariableProperty()
+        {
+            foreach (IObjectBase autosarPort in busCfgData.Entities.OutPort.TopNodes)
+            {
+                ConfigureTRCVariableProperty(IdAccessor.GetValue(autosarPort), 3u);
+            }
+
+            foreach (IObjectBase autosarPort in busCfgData.Entities.InPort.TopNodes)
+            {
+                ConfigureTRCVariableProperty(IdAccessor.GetValue(autosarPort), 3u);
+            }
+        }
+        #endregion
+    }
+}
