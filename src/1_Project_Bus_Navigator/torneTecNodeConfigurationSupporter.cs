@@ -4,7 +4,6 @@ using System.Linq;
 using torneTec.Bus.Common.BusDataAccessSupporter.Interfaces.FlexRayDataModel;
 using torneTec.Bus.Common.BusDataAccessSupporterBase.Interfaces.Exceptions;
 using torneTec.Bus.Common.BusDataAccessSupporterBase.Interfaces.Common;
-using torneTec.DataAccessInterface;
 using torneTec.FlexRayMM.FlexRayConfigurationManager.Interfaces;
 using torneTec.FlexRayMM.FlexRayDataModel.Interfaces;
 using torneTec.FlexRayMM.KMatrixImporter.Interfaces;

@@ -9,7 +9,6 @@ using torneTec.FlexRayMM.MessageManager.Interfaces;
 using torneTec.FlexRayMM.ProjectManager.Interfaces;
 using torneTec.Bus.Common.BusDataAccessSupporterBase.Interfaces.Common;
 using torneTec.Bus.Common.BusDataAccessSupporterBase.Interfaces.Exceptions;
-using torneTec.FlexRayMM.KMatrixImporter.Interfaces.KMatrixImport;
 using torneTec.FlexRayMM.KMatrixImporter.Interfaces;
 
 namespace torneTec.FlexRayMM.FlexRayConfigurationManager

@@ -258,6 +258,20 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
         }
 
         /// <summary>
+        /// Gets the transmission mode timings of the given KMatrix cluster whose cyclic timing repeats every
+        /// <paramref name="cycleRepetition"/> communication cycles (repeating time in seconds, gdCycle in microseconds).
+        /// </summary>
+        private IEnumerable<IObjectBase> GetTransmissionModeTimingsOfCycleRepetition(int cycleRepetition, IObjectBase kmCluster)
+        {
+            double repetitionTime = cycleRepetition * Convert.ToDouble(kMatrixData.Entities.Cluster.Data.GdCycle.GetValue(kmCluster)) / 1e6;
+            var cyclicTimingData = kMatrixData.Entities.CyclicControlledTiming.Data;
+            return kMatrixData.Entities.TransmissionModeTiming.TopNodes.Where(timing =>
+                kMatrixData.Entities.Frame.Relations.IsParentOfKMatrixCluster.Ancestors(timing).Contains(kmCluster) &&
+                kMatrixData.Entities.TransmissionModeTiming.Relations.IsParentOfKMatrixCyclicControlledTiming.Children(timing).Any(cyclic =>
+                    Math.Abs(cyclicTimingData.RepeatingTimeRangeMaxValue.GetValue(cyclic).GetValueOrDefault() - repetitionTime) < 1e-9)).ToList();
+        }
+
+        /// <summary>
         /// Gets the frame direction stored in the cache (for optimization reasons).
         /// </summary>
         /// <returns><c>EFrameDirection.FrameError</c> if the frame is not cached; otherwise TX/RX.</returns>

@@ -8,7 +8,6 @@ using torneTec.FlexRayMM.ProjectManager.Interfaces;
 using torneTec.FlexRayMM.KMatrixImporter.Interfaces;
 using torneTec.FlexRayMM.FlexRayConfigurationManager.Interfaces;
 using torneTec.FlexRayMM.MessageManager.Interfaces;
-using torneTec.Bus.Common.BusDataAccessSupporter.Interfaces.Exceptions;
 using torneTec.Bus.Common.BusDataAccessSupporter.Interfaces.FlexRayDataModel;
 using torneTec.Bus.Common.BusDataAccessSupporterBase.Interfaces.Exceptions;
 using torneTec.Common.Foundation.BasicDataStructureInterfaces;

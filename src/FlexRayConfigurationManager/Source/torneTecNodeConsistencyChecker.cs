@@ -7,11 +7,9 @@ using torneTec.FlexRayMM.FlexRayDataModel.Interfaces;
 using torneTec.Bus.Common.BusDataAccessSupporterBase.Interfaces.Common;
 using torneTec.Bus.Common.BusDataAccessSupporter.Interfaces.FlexRayDataModel;
 using TorneTec.Hbc.Data;
-using TorneTec.DataAccessInterface.Data;
 using torneTec.Common.Foundation.BasicDataStructureInterfaces;
 using torneTec.FlexRayMM.KMatrixImporter.Interfaces;
 using torneTec.FlexRayMM.FlexRayDataModel;
-using torneTec.Bus.Common.BusDataAccessSupporter.Interfaces.Common;
 
 namespace torneTec.FlexRayMM.FlexRayConfigurationManager
 {

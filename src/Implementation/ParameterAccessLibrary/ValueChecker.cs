@@ -3,7 +3,6 @@ using System.Linq;
 using TorneTec.Hbc.Data;
 using torneTec.FlexRayMM.FlexRayDataModel.Interfaces;
 using torneTec.FlexRayMM.FlexRayConfigurationManager.Interfaces;
-using torneTec.Bus.Common.BusDataAccessSupporter.Interfaces.Common;
 using System.Globalization;
 
 namespace torneTec.FlexRayMM.FlexRayConfigurationManager.ParameterAccessLib

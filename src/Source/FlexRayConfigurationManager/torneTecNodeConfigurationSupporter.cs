@@ -6,7 +6,6 @@ using torneTec.Bus.Common.BusDataAccessSupporter.Interfaces.FlexRayDataModel;
 using torneTec.Bus.Common.BusDataAccessSupporterBase.Interfaces.Common;
 using torneTec.Bus.Common.BusDataAccessSupporterBase.Interfaces.Exceptions;
 using torneTec.FlexRayMM.FlexRayConfigurationManager.Interfaces;
-using Extensions = torneTec.Bus.Common.BusDataAccessSupporterBase.Interfaces.Common.Extensions;
 
 namespace torneTec.FlexRayMM.FlexRayConfigurationManager
 {

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using torneTec.FlexRayMM.FlexRayConfigurationManager.Interfaces;
 using TorneTec.Hbc.Data;
-using torneTec.Bus.Common.BusDataAccessSupporterBase.Interfaces.FlexRayDataModel;
 using torneTec.Bus.Common.BusDataAccessSupporter.Interfaces.FlexRayDataModel;
 using torneTec.FlexRayMM.FlexRayDataModel.Interfaces;
 using torneTec.FlexRayMM.MessageManager.Interfaces;
@@ -10,7 +9,6 @@ using System;
 using System.Linq;
 using System.Resources;
 using torneTec.FlexRayMM.ProjectManager.Interfaces;
-using torneTec.FlexRayMM.FlexRayConfigurationManager.ResourceFiles;
 using System.Reflection;
 using torneTec.Bus.Common.BusDataAccessSupporterBase.Interfaces.Common;
 using System.ComponentModel;

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 using TorneTec.Hbc.Data;
-using torneTec.Bus.Common.BusDataAccessSupporterBase.Interfaces;
 using torneTec.Bus.Common.BusDataAccessSupporterBase.Interfaces.Exceptions;
 using torneTec.Bus.Common.BusDataAccessSupporter.Interfaces.FlexRayDataModel;
 using torneTec.FlexRayMM.FlexRayConfigurationManager.Interfaces;

@@ -10,18 +10,9 @@ using torneTec.FlexRayMM.FlexRayConfigurationManager.Interfaces;
 using TorneTec.Hbc.Data;
 using torneTec.FlexRayMM.MessageManager.Interfaces;
 using torneTec.FlexRayMM.KMatrixImporter.Interfaces;
-using torneTec.FlexRayMM.KMatrixImporter.Interfaces.Helper;
 using torneTec.FlexRayMM.FlexRayDataModel.Interfaces;
-using torneTec.FlexRayMM.FlexRayDataModel.Interfaces.Data;
-using torneTec.FlexRayMM.FlexRayDataModel.Interfaces.SchemaExtensions;
 using torneTec.Bus.Common.BusDataAccessSupporter.Interfaces;
-using torneTec.FlexRayMM.FlexRayConfigurationManager.Internal.Erika;
 using torneTec.FlexRayMM.FlexRayConfigurationManager.Internal.Handler;
-using torneTec.FlexRayMM.FlexRayConfigurationManager.Internal.HilApiElementsCreater;
-using torneTec.FlexRayMM.FlexRayConfigurationManager.Internal.Utility;
-using torneTec.FlexRayMM.FlexRayConfigurationManager.Internal;
-using torneTec.FlexRayMM.FlexRayConfigurationManager.Internal.MembershipAssignment;
-using torneTec.FlexRayMM.FlexRayConfigurationManager.Internal.FrameConfiguration;
 using torneTec.Bus.Common.BusDataAccessSupporterBase.Interfaces.Common;
 using torneTec.Bus.Common.BusDataAccessSupporter.Interfaces.FlexRayDataModel;
 

@@ -6,9 +6,7 @@ using torneTec.FlexRayMM.FlexRayConfigurationManager.Interfaces;
 
 using torneTec.FlexRayMM.FlexRayDataModel;
 using torneTec.FlexRayMM.FlexRayDataModel.Interfaces;
-using torneTec.Runtime.InteropServices.Hbc;
 
-using torneTec.FlexRayMM.FlexRayDataModel.ConfigurationSupporter;
 using torneTec.FlexRayMM.MessageManager.Interfaces;
 
 using torneTec.Bus.Common.BusDataAccessSupporter.Interfaces.FlexRayDataModel;
@@ -17,9 +15,7 @@ using torneTec.Bus.Common.BusDataAccessSupporterBase.Interfaces.Common;
 
 using TorneTec.Hbc.Data;
 
-using torneTec.Platform.Hbc.Foundation;
 
-using TorneTec.Interop.HBC;
 
 namespace torneTec.FlexRayMM.FlexRayConfigurationManager
 {

@@ -7,9 +7,6 @@ using torneTec.Bus.Common.BusDataAccessSupporter.Interfaces.FlexRayDataModel;
 using torneTec.FlexRayMM.FlexRayDataModel.Interfaces;
 using TorneTec.Hbc.Data;
 using torneTec.FlexRayMM.MessageManager.Interfaces;
-using torneTec.FlexRayMM.FlexRayDataModel.Base;
-using torneTec.Bus.Common;
-using DataContentAccess.Support;
 using System.Globalization;
 
 namespace torneTec.FlexRayMM.FlexRayConfigurationManager

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using torneTec.FlexRayMM.MessageManager.Interfaces;
 using torneTec.FlexRayMM.FlexRayConfigurationManager.Interfaces;
-using torneTec.DataAccessInterface;
 using torneTec.FlexRayMM.FlexRayDataModel.Interfaces;
 using torneTec.Bus.Common.BusDataAccessSupporter.Interfaces.FlexRayDataModel;
 using torneTec.Bus.Common.BusDataAccessSupporterBase.Interfaces.Exceptions;

@@ -1,10 +1,8 @@
 namespace torneTec.FlexRayMM.FlexRayConfigurationManager
 {
     using torneTec.Bus.Common.BusDataAccessSupporter.Interfaces.FlexRayDataModel;
-    using torneTec.DataAccessInterface;
     using torneTec.FlexRayMM.FlexRayConfigurationManager.Interfaces;
     using torneTec.FlexRayMM.FlexRayDataModel.Interfaces;
-    using torneTec.FlexRayMM.MessageManager.Interfaces.Events;
     using TorneTec.Hbc.Data;
     using System;
     using System.Globalization;

@@ -1,11 +1,8 @@
 using torneTec.Bus.Common.BusDataAccessSupporter.Interfaces.FlexRayDataModel;
 using torneTec.Bus.Common.BusDataAccessSupporterBase.Interfaces.Common;
 using torneTec.FlexRayMM.FlexRayConfigurationManager.Interfaces;
-using torneTec.FlexRayMM.FlexRayConfigurationManager.Internal.Commands;
 using torneTec.FlexRayMM.FlexRayConfigurationManager.Internal.Handler;
 using torneTec.FlexRayMM.FlexRayDataModel.Interfaces;
-using torneTec.FlexRayMM.FlexRayDataModel.Utils;
-using torneTec.FlexRayMM.ProjectManager.Base;
 using torneTec.FlexRayMM.ProjectManager.Interfaces;
 using TorneTec.Hbc.Data;
 using System;

@@ -543,7 +543,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.ParameterAccessLib
                     case "ReadStatusPort":
                     case "GenerateTRCSignalStatusVariables":
                         this.m_Propagations.Add(
-                            new PropagationHolder(parameter, port, value, PropagationType.Port));
+                            new PropagationHolder(parameter, port, value, PropagationType.Port, 0));
                         break;
                 }
             }
@@ -558,7 +558,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.ParameterAccessLib
                 case "GenerateTRCSignalAliveCounterVariables":
                 case "GenerateTRCSignalValueVariables":
                     this.m_Propagations.Add(
-                        new PropagationHolder(parameter, port, value, PropagationType.Port));
+                        new PropagationHolder(parameter, port, value, PropagationType.Port, 0));
                     break;
 
                 case "InitSLModelStartHWEnable":
@@ -590,14 +590,14 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.ParameterAccessLib
                 case "GenerateTRCPDUUpdateBitVariables":
                 case "GenerateTRCPDUReceiveStatusVariables":
                     this.m_Propagations.Add(
-                        new PropagationHolder(parameter, port, value, PropagationType.Frame));
+                        new PropagationHolder(parameter, port, value, PropagationType.Frame, 0));
                     break;
             }
 
             if (parameterName == "GenerateTRCSignalValidityVariables")
             {
                 this.m_Propagations.Add(
-                    new PropagationHolder(parameter, port, value, PropagationType.Other));
+                    new PropagationHolder(parameter, port, value, PropagationType.Other, 0));
             }
         }
 

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using TorneTec.DataAccess.Common;
 using TorneTec.Hbc.Data;
 using torneTec.FlexRayMM.FlexRayConfigurationManager.Interfaces;
 using torneTec.FlexRayMM.FlexRayDataModel.Interfaces;
@@ -9,10 +8,6 @@ using torneTec.FlexRayMM.MessageManager.Interfaces;
 using torneTec.FlexRayMM.ProjectManager.Interfaces;
 using torneTec.Bus.Common.BusDataAccessSupporterBase.Interfaces.Exceptions;
 using torneTec.Bus.Common.BusDataAccessSupporter.Interfaces.FlexRayDataModel;
-using TorneTec.DataAccess.FlexRayDataModel.KMatrix;
-using TorneTec.DataAccess.FlexRayDataModel.BusCfg;
-using torneTec.FlexRayMM.FlexRayConfigurationManager.FlexRayDataExchangeFormatDataCorrectness;
-using FlexRayDataExchangeFormat_v201.Communication;
 
 namespace torneTec.FlexRayMM.FlexRayConfigurationManager
 {

@@ -8,7 +8,6 @@ using TorneTec.Hbc.Data;
 using torneTec.FlexRayMM.FlexRayConfigurationManager.Interfaces;
 using torneTec.FlexRayMM.KMatrixImporter.Interfaces;
 using torneTec.Bus.Common.BusDataAccessSupporterBase.Interfaces.Common;
-using torneTec.FlexRayMM.KMatrixImporter;
 using torneTec.FlexRayMM.FlexRayDataModel;
 using torneTec.Bus.Common.BusDataAccessSupporterBase.Interfaces.Exceptions;
 using torneTec.FlexRayMM.MessageManager.Interfaces;

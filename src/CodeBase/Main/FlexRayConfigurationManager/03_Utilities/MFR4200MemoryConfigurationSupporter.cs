@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using torneTec.FlexRayMM.FlexRayDataModel.Common;
 using TorneTec.Hbc.Data;
 using System.Globalization;
 using torneTec.FlexRayMM.FlexRayConfigurationManager.Interfaces;

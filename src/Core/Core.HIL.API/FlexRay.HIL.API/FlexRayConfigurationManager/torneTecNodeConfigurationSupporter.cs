@@ -5,15 +5,11 @@ using TorneTec.Hbc.Data;
 
 
 using torneTec.FlexRayMM.FlexRayConfigurationManager.Interfaces;
-using torneTec.FlexRayMM.FlexRayConfigurationManager.Common;
-using torneTec.FlexRayMM.KMatrixImporter;
 using torneTec.FlexRayMM.KMatrixImporter.Interfaces;
 
 using torneTec.Bus.Common.BusDataAccessSupporter.Interfaces;
 using torneTec.Bus.Common.BusDataAccessSupporter.Interfaces.FlexRayDataModel;
-using torneTec.Bus.Common.BusDataAccessSupporterBase.Interfaces;
 using torneTec.Bus.Common.BusDataAccessSupporterBase.Interfaces.Common;
-using torneTec.Bus.Common.BusDataAccessSupporterBase.Interfaces.Common.Negotiator;
 using torneTec.Common.Foundation.BasicDataStructureInterfaces;
 
 

@@ -1,13 +1,7 @@
 using TorneTec.Hbc.Data;
-using TorneTec.Hbc.Data.Validation;
 using torneTec.Bus.Common.BusDataAccessSupporter.Interfaces.FlexRayDataModel;
-using torneTec.Bus.Common.BusDataAccessSupporterBase.Interfaces.FlexRayDataModel;
-using torneTec.Bus.Common.BusDataAccessSupporterBase.Interfaces.FlexRayDataModel.BusSignalMessageDefines;
 using torneTec.FlexRayMM.FlexRayConfigurationManager.Interfaces;
-using torneTec.FlexRayMM.FlexRayConfigurationManager.Interfaces.Custom;
-using torneTec.FlexRayMM.FlexRayConfigurationManager.Interfaces.Logging;
 using torneTec.FlexRayMM.FlexRayDataModel.Interfaces;
-using torneTec.FlexRayMM.KMatrixImporterCSV;
 using torneTec.FlexRayMM.MessageManager.Interfaces;
 using torneTec.FlexRayMM.ProjectManager.Interfaces;
 using System;

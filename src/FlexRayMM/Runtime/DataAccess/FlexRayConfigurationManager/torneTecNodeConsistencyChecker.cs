@@ -179,7 +179,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
         public bool IsTaskTimingValid(string taskId)
         {
             bool result;
-            result = IsTaskTimingValid(taskId, silentMode: false, allowIncorrectTaskTiming: false);
+            result = IsTaskTimingValid(taskId, silentMode: false, fullCheck: false);
             return result;
         }
 
@@ -353,7 +353,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
                     IObjectBase frame = kMatrixSignalInstanceRelations.IsChildOfKMatrixFrame.Children(signalInstanceEntity).First();
                     if (kMatrixFrameData.FrameContentType.GetValue(frame) == EFrameContentType.Signals || kMatrixFrameData.FrameContentType.GetValue(frame) == EFrameContentType.DualPort)
                     {
-                        if (CanFrameBeUsed(frame, kMatrixAbstractPortRelations1.IsChildOfKMatrixECU.Children(portEntity).First(), portEntity, silentMode: true) == false)
+                        if (CanFrameBeUsed(frame, kMatrixAbstractPortRelations1.IsChildOfKMatrixECU.Children(portEntity).First(), portEntity, ShallBeSimulated: true) == false)
                         {
                             canBeSimulated = false;
                         }
@@ -436,7 +436,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
                 {
                     if (kMatrixFrameData.FrameContentType.GetValue(frameEntity).Value == EFrameContentType.Signals || kMatrixFrameData.FrameContentType.GetValue(frameEntity).Value == EFrameContentType.DualPort)
                     {
-                        if (CanFrameBeUsed(frameEntity, kMatrixAbstractPortRelations.IsChildOfKMatrixECU.Children(portEntity).First(), portEntity, silentMode: true) == false)
+                        if (CanFrameBeUsed(frameEntity, kMatrixAbstractPortRelations.IsChildOfKMatrixECU.Children(portEntity).First(), portEntity, ShallBeSimulated: true) == false)
                         {
                             canBeSimulated = false;
                         }
@@ -517,7 +517,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
                     IObjectBase frame = kMatrixSignalInstanceRelations.IsChildOfKMatrixFrame.Children(signalInstanceEntity).First();
                     if (kMatrixFrameData.FrameContentType.GetValue(frame).Value == EFrameContentType.Signals || kMatrixFrameData.FrameContentType.GetValue(frame).Value == EFrameContentType.DualPort)
                     {
-                        if (CanFrameBeUsed(frame, kMatrixAbstractPortRelations.IsChildOfKMatrixECU.Children(portEntity).First(), portEntity, silentMode: false) == false)
+                        if (CanFrameBeUsed(frame, kMatrixAbstractPortRelations.IsChildOfKMatrixECU.Children(portEntity).First(), portEntity, ShallBeSimulated: false) == false)
                         {
                             canBeMonitored = false;
                         }

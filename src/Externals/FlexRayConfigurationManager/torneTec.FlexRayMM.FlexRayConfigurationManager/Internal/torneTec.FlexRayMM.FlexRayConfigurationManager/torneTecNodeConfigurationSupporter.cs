@@ -1,10 +1,7 @@
 using TorneTec.Hbc.Data;
-using torneTec.Bus.Common.BusDataAccessSupporter;
 using torneTec.Bus.Common.BusDataAccessSupporter.Interfaces.FlexRayDataModel;
-using torneTec.Bus.Common.BusDataAccessSupporter.Interfaces.FlexRayDataModel.Extensions;
 using torneTec.FlexRayMM.FlexRayConfigurationManager.Interfaces;
 using torneTec.FlexRayMM.FlexRayDataModel.Interfaces;
-using torneTec.FlexRayMM.FlexRayDataModel.Interfaces.Extensions;
 using torneTec.FlexRayMM.KMatrixImporter.Interfaces;
 using torneTec.FlexRayMM.MessageManager.Interfaces;
 using torneTec.FlexRayMM.ProjectManager.Interfaces;

@@ -5,7 +5,6 @@ using System.Linq;
 using torneTec.FlexRayMM.FlexRayDataModel.Interfaces;
 using torneTec.FlexRayMM.FlexRayConfigurationManager.Interfaces;
 using torneTec.FlexRayMM.KMatrixImporter.Interfaces;
-using torneTec.FlexRayMM.FlexRayConfigurationManager.Internal.DataModel;
 using torneTec.FlexRayMM.MessageManager.Interfaces;
 using torneTec.FlexRayMM.ProjectManager.Interfaces;
 using torneTec.Bus.Common.BusDataAccessSupporter.Interfaces;

@@ -256,7 +256,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.Internal.Handler
         /// </summary>
         /// <param name="ecuID"></param>
         /// <returns>The <see cref="ECUMembership"/> data object.</returns>
-        internal IObjectBase GetMembership(string ecuID)
+        public IObjectBase GetMembership(string ecuID)
         {
             IObjectBase projectSettings = FlexRayConfigManager.GetBusCfgData().Entities.ProjectSettings.TopNodes.First();
 

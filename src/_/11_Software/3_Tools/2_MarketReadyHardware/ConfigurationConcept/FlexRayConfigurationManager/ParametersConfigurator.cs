@@ -3,13 +3,8 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using torneTec.FlexRayMM.FlexRayDataModel.Interfaces;
-using torneTec.Bus.Common.BusDataAccessSupporter.Interfaces.Common;
-using torneTec.FlexRayMM.FlexRayDataModel.Data;
 using torneTec.FlexRayMM.KMatrixImporter.Interfaces;
-using torneTec.FlexRayMM.MessageManager.Entities;
-using torneTec.Bus.Common.BusDataAccessSupporterBase.Interfaces;
 using torneTec.Bus.Common.BusDataAccessSupporterBase.Interfaces.Common;
-using torneTec.FlexRayMM.KMatrixImporter.DataAccess;
 using torneTec.Bus.Common.BusDataAccessSupporter.Interfaces.FlexRayDataModel;
 using TorneTec.Hbc.Data;
 

@@ -5,14 +5,12 @@ using System.Linq;
 using System.Text;
 using torneTec.Bus.Common.BusDataAccessSupporter.Interfaces.FlexRayDataModel;
 using torneTec.Bus.Common.BusDataAccessSupporterBase.Interfaces.Common;
-using torneTec.DataAccessInterface.Internal;
 using torneTec.FlexRayMM.FlexRayConfigurationManager.Internal.Handler;
 using torneTec.FlexRayMM.FlexRayConfigurationManager.Interfaces;
 using torneTec.FlexRayMM.FlexRayDataModel.Interfaces;
 using torneTec.FlexRayMM.KMatrixImporter.Interfaces;
 using torneTec.FlexRayMM.MessageManager.Interfaces;
 using TorneTec.Hbc.Data;
-using TorneTec.Hbc.Services.DataAccess.Common;
 
 // ReSharper disable CheckNamespace
 namespace torneTec.FlexRayMM.FlexRayConfigurationManager
@@ -241,7 +239,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
                         busCfgLPDURelations.IsParentOfBusCfgFrame.Add(busCfgFrameObject, busCfgLPDUObject);
                     }
 
-                    SetInitialFrameParameters(busCfgFrameObject, busCfgPortObject, IsSimulated);
+                    SetInitialFrameParameters(busCfgFrameObject, busCfgPortObject, IsSimulated, 1u);
                     ConfigureGenerateCommitAPIFunctionParameter(busCfgFrameObject, busCfgLPDUObjects.First());
                 }
                 else

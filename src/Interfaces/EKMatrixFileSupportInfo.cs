@@ -1,0 +1,9 @@
+namespace torneTec.FlexRayMM.FlexRayConfigurationManager.Interfaces
+{
+	public enum EKMatrixFileSupportInfo
+	{
+		Newer,
+		Older,
+		Supported
+	}
+}
