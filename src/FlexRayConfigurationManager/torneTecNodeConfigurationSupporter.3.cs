@@ -241,7 +241,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
       if (removeTaskConfiguration)
       {
         //remove tasks
-        if (CheckConfigurationAgainstHardware(nodeId, boardType, IOBoardType, CCType) == EBoardTypeCompatibilityLevel.NotCompatible)
+        if (CheckConfigurationAgainstHardware(nodeId, boardType, IOBoardType, CCType) == EBoardTypeCompatibilityLevel.Infeasible)
         {
           throw new ArgumentException("Incorrect argument", "boardType");
         }
@@ -263,7 +263,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
       }
       else 
       {
-        if (CheckConfigurationAgainstHardware(nodeId, boardType, IOBoardType, CCType) != EBoardTypeCompatibilityLevel.FullyCompatible)
+        if (CheckConfigurationAgainstHardware(nodeId, boardType, IOBoardType, CCType) != EBoardTypeCompatibilityLevel.Equal)
         {
           throw new ArgumentException("Incorrect argument", "boardType");
         }

@@ -36,7 +36,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
 
             uint IFO_Offset = TimingAnalyzer.GSTTaskInitialOffsetCalculation(Convert.ToDouble(ClusterData.GdCycle.GetValue(cluster), formatProvider), Convert.ToDouble(ClusterData.GdMacrotick.GetValue(cluster), formatProvider), (torneTec.FlexRayMM.FlexRayDataModel.Interfaces.ESupportedBoardType)BoardType, IsProjectWithNMOptimization);
 
-            var newGST = CreateTask(IdAccessor.GetValue(node), torneTec.FlexRayMM.FlexRayDataModel.Interfaces.ETaskType.GroundStateTask, torneTec.FlexRayMM.FlexRayDataModel.Interfaces.ECommunciationTaskType.Normal, "Synchronization task", false, IFO_Offset, true, false);
+            var newGST = CreateTask(IdAccessor.GetValue(node), torneTec.FlexRayMM.FlexRayDataModel.Interfaces.ETaskType.GroundState, torneTec.FlexRayMM.FlexRayDataModel.Interfaces.ECommunciationTaskType.Normal, "Synchronization task", false, IFO_Offset, true, false);
             if (newGST != null)
             {
                 GSTData.ShortName.SetSettable(newGST, false);

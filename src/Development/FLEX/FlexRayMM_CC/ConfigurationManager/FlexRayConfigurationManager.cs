@@ -691,7 +691,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
 
 		private ParameterAccess pAccess = null;
 		private CRCHelper m_CRCHelper;
-		private static HardwareConfigurationHelper m_HardwareConfigurationHelper;
+		private HardwareConfigurationHelper m_HardwareConfigurationHelper;
 		private static PathHelper m_PathHelper;
 
 		private KMatrixHandler m_KMatrixHandler = null;

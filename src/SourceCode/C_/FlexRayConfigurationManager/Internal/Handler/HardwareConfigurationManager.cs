@@ -85,12 +85,12 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.Internal.Handler
         public EBoardTypeCompatibilityLevel CheckHardwareConfiguration(string processorBoardType)
         {
             ESupportedBoardType board = StringToEnum<ESupportedBoardType>(processorBoardType);
-            EBoardTypeCompatibilityLevel configurable = EBoardTypeCompatibilityLevel.Compatible;
+            EBoardTypeCompatibilityLevel configurable = EBoardTypeCompatibilityLevel.Equal;
 
             foreach (ESupportedIOBoardType io in Supporter.GetSupportedIOBoards(board))
             {
                 configurable = CheckHardwareConfiguration(processorBoardType, EnumToString(io));
-                if (configurable == EBoardTypeCompatibilityLevel.Compatible)
+                if (configurable == EBoardTypeCompatibilityLevel.Equal)
                 {
                     break;
                 }
@@ -110,12 +110,12 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.Internal.Handler
         {
             ESupportedBoardType board = StringToEnum<ESupportedBoardType>(processorBoardType);
             ESupportedIOBoardType io = StringToEnum<ESupportedIOBoardType>(IOBoardType);
-            EBoardTypeCompatibilityLevel configurable = EBoardTypeCompatibilityLevel.Compatible;
+            EBoardTypeCompatibilityLevel configurable = EBoardTypeCompatibilityLevel.Equal;
 
             foreach (ESupportedCCType cc in Supporter.GetSupportedCCs(board, io))
             {
                 configurable = CheckHardwareConfiguration(processorBoardType, IOBoardType, EnumToString(cc));
-                if (configurable == EBoardTypeCompatibilityLevel.Compatible)
+                if (configurable == EBoardTypeCompatibilityLevel.Equal)
                 {
                     break;
                 }
@@ -248,9 +248,9 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.Internal.Handler
                     processorBoardType,
                     ioBoardType,
                     controllerModule);
-                if (compatibility != EBoardTypeCompatibilityLevel.Incompatible)
+                if (compatibility != EBoardTypeCompatibilityLevel.Infeasible)
                 {
-                    bool forceLoDConfig = compatibility == EBoardTypeCompatibilityLevel.CompatibleAndOverrideable || IsLoggingAndReplayConfigurationCompatibleWithHardwareConfiguration(processorBoardType) == false;
+                    bool forceLoDConfig = compatibility != EBoardTypeCompatibilityLevel.Equal || IsLoggingAndReplayConfigurationCompatibleWithHardwareConfiguration(processorBoardType) == false;
                     
                     Supporter.SetHardwareType(torneTecNodeID, 
                         processorBoardType,
