@@ -79,7 +79,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.Internal.Handler
 			if(!string.IsNullOrEmpty(path) && !string.IsNullOrEmpty(absolutePath) && // valid paths
 				System.IO.Path.GetPathRoot(path).Equals(System.IO.Path.GetPathRoot(absolutePath), System.StringComparison.OrdinalIgnoreCase)) // same drive
 			{
-				int uncOffset = path.StartsWith(@"\\") ? -1 : 1;
+				int uncOffset = path.StartsWith(@"\\") ? -1 : path.StartsWith("/") ? 0 : 1;
 				string[] pathParts = NormalizePath(path).Split(new char[]{System.IO.Path.DirectorySeparatorChar}, StringSplitOptions.RemoveEmptyEntries);
 				string[] absolutePathParts = NormalizePath(absolutePath).Split(new char[]{System.IO.Path.DirectorySeparatorChar}, StringSplitOptions.RemoveEmptyEntries);
 
@@ -101,7 +101,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.Internal.Handler
 
 				couldConvert = true;
 
-				return @"." + CreateString(@"\..", newstart) + path.Substring(charlen-uncOffset);
+				return @"." + CreateString(System.IO.Path.DirectorySeparatorChar + "..", newstart) + path.Substring(charlen-uncOffset);
 			}
 			else
 			{
@@ -162,7 +162,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.Internal.Handler
 			if(normalizedPath.ToString().EndsWith(":")) // only drive => must be root
 				normalizedPath.Append(@"\");
 
-			return normalizedPath.ToString();
+			return (path.StartsWith("/") ? "/" : "") + normalizedPath.ToString();
 		}
 
 		/// <summary>
