@@ -300,7 +300,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
                                 if (TXMember.Value != 0)
                                 {
                                     m_SendMessage(MessageIDList.MsgCFGCheck3, MessagePriority.Important, this, busCfgFrameData.ShortName.GetValue(HILFrame));
-                                    RemoveFrameFromSimulation(nodeId, frameId, ECUPortId);
+                                    RemoveFrameFromSimulation(nodeId, Id, ECUPortId);
                                 }
                             }
                         }
