@@ -44,7 +44,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
 				string text = frameId;
 				if (this.kMatrixData.Entities.Channel.TopNodes.Count<IObjectBase>() > 1)
 				{
-					IObjectBase id = this.kMatrixData.Entities.Channel.TopNodes.First<IObjectBase>();
+					IObjectBase id = portRelations.IsChildOfKMatrixChannel.Children(port).First<IObjectBase>();
 					IObjectBase busChannel = this.busCfgData.Entities.Channel.GetEntity(this.IdAccessor.GetValue(id));
 					StringBuilder stringBuilder = new StringBuilder();
 					stringBuilder.Append(text);
