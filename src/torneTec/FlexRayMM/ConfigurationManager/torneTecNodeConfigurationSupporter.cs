@@ -110,8 +110,8 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
             {
                 if (((CCType == ESupportedCCType.AC1_S1V3) || (CCType == ESupportedCCType.AC1_S2V3) || (CCType == ESupportedCCType.AC2_S1V2) || (CCType == ESupportedCCType.AC2_S2V2)))
                 {
-                    IObjectBase root = kMatrixData.Entities.Root.TopNodes.First();
-                    IObjectBase cluster = rootRelations.IsParentOfKMatrixCluster.Children(root).First();
+                    IObjectBase root = busCfgData.Entities.Root.TopNodes.First();
+                    IObjectBase cluster = busCfgData.Entities.Root.Relations.IsParentOfBusCfgCluster.Children(root).First();
                     FlexRayProtocol2_1ParametersCheck.CheckGlobalProtocolParameters(busCfgData, m_SendMessage, silentMode, this, EnumToString(CCType), cluster);
                     foreach (IObjectBase cfgChannel in clusterRelations.IsParentOfBusCfgChannel.Children(cluster))
                     {
