@@ -366,7 +366,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.Internal.Handler
                     }
                 }
 
-                if (hilPortMembership != ccMembershipPropertyAccessorHilPort.GetValue(hilPort).Value)
+                if (hilPortMembership != ccMembershipPropertyAccessorHilPort.GetValue(hilPort))
                 {
                     ccMembershipPropertyAccessorHilPort.SetValue(hilPort, hilPortMembership);
                     wasAnyParameterChanged = true;
@@ -689,7 +689,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.Internal.Handler
 
             if (hilPortMembership != null)
             {
-                if (busCfgECUMembership.ContainsEntity(IdAccessor.GetValue(hilPortMembership)))
+                if (busCfgPortMembership.ContainsEntity(IdAccessor.GetValue(hilPortMembership)))
                 {
                     FlexRayConfigManager.GetBusCfgData().Entities.PortMembership.Delete(hilPortMembership);
                 }
@@ -763,6 +763,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.Internal.Handler
                 throw new ArgumentNullException("hilPort");
             }
 
+            IdAccessor = FlexRayConfigManager.GetBusCfgData().Entities.Element.Data.Id;
             var busCfgECUMemberhipRelations = FlexRayConfigManager.GetBusCfgData().Entities.ECUMembership.Relations;
 
             IList<IObjectBase> localHilPortMemberships = busCfgECUMemberhipRelations.IsParentOfBusCfgPortMembership.Children(hilEcuMembership).ToList();
@@ -779,7 +780,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.Internal.Handler
 
             if (!IsConfigurationConsistent)
             {
-                var ccMembershipPropertyAccessorHilPort = FlexRayConfigManager.GetBusCfgData().Entities.AbstractPort.Data.CCMembership;
+                var ccMembershipPropertyAccessorHilPort = FlexRayConfigManager.GetBusCfgData().Entities.PortMembership.Data.Membership;
                 int hilPortMembershipToRestore = (int)ParameterAccess.GetParameter(hilPortMembership, ccMembershipPropertyAccessorHilPort);
 
                 AddAndSetSeparateHilPortMembership(hilPort, hilPortMembershipToRestore);
@@ -915,6 +916,13 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.Internal.Handler
 
             var ecuIdProperty = FlexRayConfigManager.GetBusCfgData().Entities.ECUMembership.Data.EcuID;
             ecuIdProperty.SetValue(hilEcuMembership, ecuID);
+            var membershipData = FlexRayConfigManager.GetBusCfgData().Entities.ECUMembership.Data;
+            membershipData.TxCCMembership.SetValue(hilEcuMembership, 1);
+            membershipData.RxCCMembership.SetValue(hilEcuMembership, 1);
+            membershipData.MonitoringCCMembership.SetValue(hilEcuMembership, 1);
+            membershipData.IsInConfiguration.SetValue(hilEcuMembership, false);
+            membershipData.IsInMonitoring.SetValue(hilEcuMembership, false);
+            membershipData.ECUDisableMode.SetValue(hilEcuMembership, EECUDisableMode.SoftDisable);
 
             var projectSettingsRelation = FlexRayConfigManager.GetBusCfgData().Entities.ProjectSettings.Relations;
             projectSettingsRelation.IsParentOfBusCfgECUMembership.Add(hilEcuMembership, projectSettings);
