@@ -457,14 +457,14 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
                                 {
                                     if (kMatrixFrameData.IsSyncFrame.GetValue(kMatrixFrame).Value &&
                                         kMatrixFrameData.IsStartUpFrame.GetValue(kMatrixFrame).Value)
-                                        busCfgFrameData.FlexRayKeyFrameType.SetValue(busCfgFrame, EFlexRayKeySlotType.SyncAndStartUp);
+                                        busCfgFrameData.FlexRayKeyFrameType.SetValue(busCfgFrame, EFlexRayKeySlotType.e_Startup);
                                     else if (kMatrixFrameData.IsSyncFrame.GetValue(kMatrixFrame).Value)
-                                        busCfgFrameData.FlexRayKeyFrameType.SetValue(kMatrixFrame, EFlexRayKeySlotType.Sync);
+                                        busCfgFrameData.FlexRayKeyFrameType.SetValue(busCfgFrame, EFlexRayKeySlotType.e_Sync);
                                     else
-                                        busCfgFrameData.FlexRayKeyFrameType.SetValue(kMatrixFrame, EFlexRayKeySlotType.None);
+                                        busCfgFrameData.FlexRayKeyFrameType.SetValue(busCfgFrame, EFlexRayKeySlotType.e_Null);
                                 }
                                 else
-                                    busCfgFrameData.FlexRayKeyFrameType.SetValue(kMatrixFrame, EFlexRayKeySlotType.None);
+                                    busCfgFrameData.FlexRayKeyFrameType.SetValue(busCfgFrame, EFlexRayKeySlotType.e_Null);
                             }
                             else
                             {
@@ -472,7 +472,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
                                     kMatrixFrameData.IsStartUpFrame.GetValue(kMatrixFrame).Value) && !silentMode)
                                     m_SendMessage(MessageIDList.CheckWarningSyncOrStartUpFrameNotKeySlot, MessagePriority.Warning,
                                         this, kMatrixFrameData.ShortName.GetValue(kMatrixFrame));
-                                busCfgFrameData.FlexRayKeyFrameType.SetValue(kMatrixFrame, EFlexRayKeySlotType.None);
+                                busCfgFrameData.FlexRayKeyFrameType.SetValue(busCfgFrame, EFlexRayKeySlotType.e_Null);
                             }
                         }
 
@@ -487,7 +487,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
 
                         if (busCfgFrameData.KeySlotWasUsed.IsSettable(busCfgFrame) && !busCfgFrameData.FlexRayKeyFrameType.IsSettable(busCfgFrame))
                         {
-                            if (busCfgFrameData.FlexRayKeyFrameType.GetValue(busCfgFrame).Value != EFlexRayKeySlotType.None && !silentMode)
+                            if (busCfgFrameData.FlexRayKeyFrameType.GetValue(busCfgFrame).Value != EFlexRayKeySlotType.e_Null && !silentMode)
                                 m_SendMessage(MessageIDList.CheckWarningKeySlotFrameNotSyncOrStartUp, MessagePriority.Warning,
                                     this, kMatrixFrameData.ShortName.GetValue(kMatrixFrame));
                         }
