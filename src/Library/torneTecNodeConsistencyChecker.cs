@@ -390,7 +390,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
             object trueValue = null;
             switch (dataType)
             {
-                case EDataTypes.Float:
+                case EDataTypes.ETypeSingle:
                     float floatValue;
                     valueCorrect = float.TryParse(value, System.Globalization.NumberStyles.Float, this.formatProvider, out floatValue);
                     if (codedBitLength != 32)
@@ -404,7 +404,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
                     }
 
                     break;
-                case EDataTypes.Double:
+                case EDataTypes.ETypeDouble:
                     double doubleValue;
                     valueCorrect = double.TryParse(value, System.Globalization.NumberStyles.Float, this.formatProvider, out doubleValue);
                     if (codedBitLength != 64)
@@ -418,7 +418,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
                     }
 
                     break;
-                case EDataTypes.Short:
+                case EDataTypes.ETypeInt16:
                     short shortValue = 0;
                     valueCorrect = short.TryParse(value, System.Globalization.NumberStyles.Float, this.formatProvider, out shortValue);
                     if (codedBitLength > 16 || codedBitLength < 1)
@@ -451,7 +451,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
                     }
 
                     break;
-                case EDataTypes.Int:
+                case EDataTypes.ETypeInt32:
                     int intValue = 0;
                     valueCorrect = int.TryParse(value, System.Globalization.NumberStyles.Float, this.formatProvider, out intValue);
                     if (codedBitLength > 32 || codedBitLength < 1)
@@ -484,7 +484,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
                     }
 
                     break;
-                case EDataTypes.Long:
+                case EDataTypes.ETypeInt64:
                     long longValue = 0;
                     valueCorrect = long.TryParse(value, System.Globalization.NumberStyles.Float, this.formatProvider, out longValue);
                     if (codedBitLength > 64 || codedBitLength < 1)
@@ -522,7 +522,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
                     }
 
                     break;
-                case EDataTypes.SByte:
+                case EDataTypes.ETypeInt8:
                     sbyte sbyteValue = 0;
                     valueCorrect = sbyte.TryParse(value, System.Globalization.NumberStyles.Float, this.formatProvider, out sbyteValue);
                     if (codedBitLength > 8 || codedBitLength < 1)
@@ -555,7 +555,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
                     }
 
                     break;
-                case EDataTypes.UShort:
+                case EDataTypes.ETypeUInt16:
                     ushort ushortValue = 0;
                     valueCorrect = ushort.TryParse(value, System.Globalization.NumberStyles.Float, this.formatProvider, out ushortValue);
                     if (codedBitLength > 16 || codedBitLength < 1)
@@ -578,7 +578,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
                     }
 
                     break;
-                case EDataTypes.UInt:
+                case EDataTypes.ETypeUInt32:
                     uint uintValue = 0;
                     valueCorrect = uint.TryParse(value, System.Globalization.NumberStyles.Float, this.formatProvider, out uintValue);
                     if (codedBitLength > 32 || codedBitLength < 1)
@@ -601,7 +601,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
                     }
 
                     break;
-                case EDataTypes.ULong:
+                case EDataTypes.ETypeUInt64:
                     ulong ulongValue = 0;
                     valueCorrect = ulong.TryParse(value, System.Globalization.NumberStyles.Float, this.formatProvider, out ulongValue);
                     if (codedBitLength > 64 || codedBitLength < 1)
@@ -629,7 +629,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
                     }
 
                     break;
-                case EDataTypes.Byte:
+                case EDataTypes.ETypeUInt8:
                     byte byteValue = 0;
                     valueCorrect = byte.TryParse(value, System.Globalization.NumberStyles.Float, this.formatProvider, out byteValue);
                     if (codedBitLength > 8 || codedBitLength < 1)
