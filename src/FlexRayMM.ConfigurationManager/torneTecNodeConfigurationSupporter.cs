@@ -72,6 +72,8 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
         {
           case ETaskType.Application:
             awNewTask = this.busCfgData.Entities.ApplicationTask.Generate(newTaskId);
+            this.busCfgData.Entities.ApplicationTask.Data.FunctionWCET.SetValue(awNewTask, 0);
+            this.busCfgData.Entities.ApplicationTask.Data.OffsetsVector.SetValue(awNewTask, new List<uint>());
             break;
           case ETaskType.Communication:
             awNewTask = this.busCfgData.Entities.CommunicationTask.Generate(newTaskId);
