@@ -276,7 +276,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
                     RXSignalOffset = DS1005Timing.RXSignalOffset;
                     switch (frameTriggeringType)
                     {
-                        case EFrameTriggeringType.Static:
+                        case EFrameTriggeringType.STATIC:
                         case EFrameTriggeringType.StaticSync:
                         case EFrameTriggeringType.StaticStartupSync:
                         case EFrameTriggeringType.Static16bit:
@@ -298,7 +298,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
                     RXSignalOffset = DS1006Timing.RXSignalOffset;
                     switch (frameTriggeringType)
                     {
-                        case EFrameTriggeringType.Static:
+                        case EFrameTriggeringType.STATIC:
                         case EFrameTriggeringType.StaticSync:
                         case EFrameTriggeringType.StaticStartupSync:
                         case EFrameTriggeringType.Static16bit:
@@ -320,7 +320,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
                     RXSignalOffset = DS1401Timing.RXSignalOffset;
                     switch (frameTriggeringType)
                     {
-                        case EFrameTriggeringType.Static:
+                        case EFrameTriggeringType.STATIC:
                         case EFrameTriggeringType.StaticSync:
                         case EFrameTriggeringType.StaticStartupSync:
                         case EFrameTriggeringType.Static16bit:
@@ -342,7 +342,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
                     RXSignalOffset = SCALEXIOTiming.RXSignalOffset;
                     switch (frameTriggeringType)
                     {
-                        case EFrameTriggeringType.Static:
+                        case EFrameTriggeringType.STATIC:
                         case EFrameTriggeringType.StaticSync:
                         case EFrameTriggeringType.StaticStartupSync:
                         case EFrameTriggeringType.Static16bit:
@@ -364,7 +364,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
                     RXSignalOffset = DS1005Timing.RXSignalOffset;
                     switch (frameTriggeringType)
                     {
-                        case EFrameTriggeringType.Static:
+                        case EFrameTriggeringType.STATIC:
                         case EFrameTriggeringType.StaticSync:
                         case EFrameTriggeringType.StaticStartupSync:
                         case EFrameTriggeringType.Static16bit:
@@ -407,7 +407,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
                     TXSignalOffset = DS1005Timing.TXSignalOffset;
                     switch (frameTriggeringType)
                     {
-                        case EFrameTriggeringType.Static:
+                        case EFrameTriggeringType.STATIC:
                         case EFrameTriggeringType.StaticSync:
                         case EFrameTriggeringType.StaticStartupSync:
                         case EFrameTriggeringType.Static16bit:
@@ -429,7 +429,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
                     TXSignalOffset = DS1006Timing.TXSignalOffset;
                     switch (frameTriggeringType)
                     {
-                        case EFrameTriggeringType.Static:
+                        case EFrameTriggeringType.STATIC:
                         case EFrameTriggeringType.StaticSync:
                         case EFrameTriggeringType.StaticStartupSync:
                         case EFrameTriggeringType.Static16bit:
@@ -451,7 +451,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
                     TXSignalOffset = DS1401Timing.TXSignalOffset;
                     switch (frameTriggeringType)
                     {
-                        case EFrameTriggeringType.Static:
+                        case EFrameTriggeringType.STATIC:
                         case EFrameTriggeringType.StaticSync:
                         case EFrameTriggeringType.StaticStartupSync:
                         case EFrameTriggeringType.Static16bit:
@@ -473,7 +473,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
                     TXSignalOffset = SCALEXIOTiming.TXSignalOffset;
                     switch (frameTriggeringType)
                     {
-                        case EFrameTriggeringType.Static:
+                        case EFrameTriggeringType.STATIC:
                         case EFrameTriggeringType.StaticSync:
                         case EFrameTriggeringType.StaticStartupSync:
                         case EFrameTriggeringType.Static16bit:
@@ -495,7 +495,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
                     TXSignalOffset = DS1005Timing.TXSignalOffset;
                     switch (frameTriggeringType)
                     {
-                        case EFrameTriggeringType.Static:
+                        case EFrameTriggeringType.STATIC:
                         case EFrameTriggeringType.StaticSync:
                         case EFrameTriggeringType.StaticStartupSync:
                         case EFrameTriggeringType.Static16bit:
