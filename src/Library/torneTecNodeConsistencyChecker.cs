@@ -70,7 +70,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
 
                 switch (frameTriggeringType)
                 {
-                    case EFrameTriggeringType.Inhibited_In_EXF:
+                    case EFrameTriggeringType.STATIC:
                     case EFrameTriggeringType.Inhibited_In_SYNC_Frames:
                     case EFrameTriggeringType.Reserved_in_Wakeup_missing_NullFrame:
                     case EFrameTriggeringType.Transmit_Every_Cycle:
@@ -96,7 +96,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
                 }
                 else
                 {
-                    if (busCfgCommunicationTaskData.TaskType.GetValue(task).Value == ECommunciationTaskType.NullFrame_Transmission ||
+                    if (busCfgCommunicationTaskData.TaskType.GetValue(task).Value == ECommunciationTaskType.FT ||
                         busCfgCommunicationTaskData.TaskType.GetValue(task).Value == ECommunciationTaskType.AUTOSAR_StartupFrame_Transmission ||
                         busCfgCommunicationTaskData.TaskType.GetValue(task).Value == ECommunciationTaskType.AUTOSAR_Sync_Frame_Transmission)
                     {
@@ -203,7 +203,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
 
                 switch (frameTriggeringType)
                 {
-                    case EFrameTriggeringType.Inhibited_In_EXF:
+                    case EFrameTriggeringType.STATIC:
                     case EFrameTriggeringType.Inhibited_In_SYNC_Frames:
                     case EFrameTriggeringType.Reserved_in_Wakeup_missing_NullFrame:
                     case EFrameTriggeringType.Transmit_Every_Cycle:
@@ -229,7 +229,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
                 }
                 else
                 {
-                    if (busCfgCommunicationTaskData.TaskType.GetValue(task).Value == ECommunciationTaskType.NullFrame_Transmission ||
+                    if (busCfgCommunicationTaskData.TaskType.GetValue(task).Value == ECommunciationTaskType.FT ||
                         busCfgCommunicationTaskData.TaskType.GetValue(task).Value == ECommunciationTaskType.AUTOSAR_StartupFrame_Transmission ||
                         busCfgCommunicationTaskData.TaskType.GetValue(task).Value == ECommunciationTaskType.AUTOSAR_Sync_Frame_Transmission)
                     {
