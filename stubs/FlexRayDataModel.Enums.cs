@@ -382,11 +382,7 @@ namespace torneTec.FlexRayMM.FlexRayDataModel.Interfaces
 		Communication,
 		E2ECommunication,
 		GroundState,
-		GroundStateTask,
-		HW_TASK,
 		InterruptTriggered,
-		SW_TASK,
-		TimeTriggered,
-		freeCSM
+		TimeTriggered
 	}
 }

@@ -812,7 +812,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
             if (automaticComDeliverOffset > 10)
             {
               taskEnd = Convert.ToInt32(automaticComDeliverOffset);
-              m_FTComTaskStaticDeliver = m_torneTecNodeConfigurationSupporter.CreateTask(nodeId, ETaskType.SW_TASK,
+              m_FTComTaskStaticDeliver = m_torneTecNodeConfigurationSupporter.CreateTask(nodeId, ETaskType.Communication,
                                                                                        ECommunciationTaskType.StaticDeliverTask,
                                                                                        FindUniqueTaskShortName(nodeId, "ComTaskStaticDeliver"),
                                                                                        false, Convert.ToUInt32(taskEnd, formatProvider), true, false);
@@ -947,7 +947,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
                 taskStart = correctTime;
             }
 
-            m_FTComTaskStaticFetch = m_torneTecNodeConfigurationSupporter.CreateTask(nodeId, ETaskType.SW_TASK,
+            m_FTComTaskStaticFetch = m_torneTecNodeConfigurationSupporter.CreateTask(nodeId, ETaskType.Communication,
                                                                                    ECommunciationTaskType.StaticFetchTask,
                                                                                    FindUniqueTaskShortName(nodeId, "ComTaskStaticFetch"), false, Convert.ToUInt32(taskStart, formatProvider),
                                                                                    true, false);
@@ -1049,7 +1049,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
             if(automaticComDeliverOffset > 10)
             {
               taskEnd = Convert.ToInt32(automaticComDeliverOffset);
-              m_FTComTaskDynamicDeliver = m_torneTecNodeConfigurationSupporter.CreateTask(nodeId, ETaskType.HW_TASK,
+              m_FTComTaskDynamicDeliver = m_torneTecNodeConfigurationSupporter.CreateTask(nodeId, ETaskType.Communication,
                 ECommunciationTaskType.DynamicDeliverTask, FindUniqueTaskShortName(nodeId, "ComTaskDynamicDeliver"),
                 false, Convert.ToUInt32(taskEnd, formatProvider), true, false);
             }
@@ -1169,7 +1169,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
                 if (taskEnd > correctTime && correctTime > 0)
                   taskEnd = correctTime;
               }
-              m_FTComTaskDynamicFetch = m_torneTecNodeConfigurationSupporter.CreateTask(nodeId, ETaskType.HW_TASK,
+              m_FTComTaskDynamicFetch = m_torneTecNodeConfigurationSupporter.CreateTask(nodeId, ETaskType.Communication,
                 ECommunciationTaskType.DynamicFetchTask, FindUniqueTaskShortName(nodeId, "ComTaskDynamicFetch"),
                 false, Convert.ToUInt32(taskEnd, formatProvider), true, false);
               if (m_FTComTaskDynamicFetch == null)

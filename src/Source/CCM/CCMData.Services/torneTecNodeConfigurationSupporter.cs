@@ -169,7 +169,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
                 {
                     String ECUId = IdAccessor.GetValue(BusCfgApplicationTaskRelations.IsChildOfBusCfgECU.Children(task).First());
                     uint offset = Convert.ToUInt32((object)BusCfgApplicationTaskData.Offset.GetValue(task));
-                    correctTask = CreateTask(ECUId, ETaskType.freeCSM, ECommunciationTaskType.FT, taskName, false, offset, false, true);
+                    correctTask = CreateTask(ECUId, ETaskType.E2ECommunication, ECommunciationTaskType.FT, taskName, false, offset, false, true);
                     if (correctTask != null)
                         BusCfgApplicationTaskRelations.IsParentOfBusCfgCommunicationTask.Add(correctTask, task);
                 }
