@@ -221,18 +221,12 @@ namespace torneTec.FlexRayMM.FlexRayDataModel.Interfaces
 
 	public enum EFrameDirection
 	{
-		Config,
 		FrameError,
-		Input,
-		Outbound,
-		Output,
 		RX,
 		Rx,
 		TX,
-		Transmit,
 		Tx,
-		TxRx,
-		transmit
+		TxRx
 	}
 
 	public enum EFrameTriggeringType

@@ -186,7 +186,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
                         {
                             if (TaskFrameDirectionContainsFrame(communicationTask, frame))
                             {
-                                if (GetTaskFrameDirection(communicationTask, frame) != EFrameDirection.Transmit)
+                                if (GetTaskFrameDirection(communicationTask, frame) != EFrameDirection.Tx)
                                 {
                                     firstSimulatedTask = null;
                                     if (communicationTaskRelations.IsChildOfBusCfgApplicationTask.Children(communicationTask).Any())

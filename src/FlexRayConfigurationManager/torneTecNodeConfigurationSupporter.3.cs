@@ -113,7 +113,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
         {
           foreach (var topTask in busCfgData.Entities.CommunicationTask.TopNodes)
           {
-            if (TaskFrameDirectionContainsFrame(topTask, frame) && GetTaskFrameDirection(topTask, frame) != EFrameDirection.Outbound)
+            if (TaskFrameDirectionContainsFrame(topTask, frame) && GetTaskFrameDirection(topTask, frame) != EFrameDirection.Tx)
             {
               IObjectBase signalReceiver = null;
               if (communicationTaskRelations.IsChildOfBusCfgApplicationTask.Children(topTask).Any())

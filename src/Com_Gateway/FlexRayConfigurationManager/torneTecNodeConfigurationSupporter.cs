@@ -324,15 +324,15 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
                     var isOutput = IsFrameAnOutputAndConnectedWithTask(frame, task);
                     if (isInput && !isOutput)
                     {
-                        SetTaskFrameDirection(task, frame, EFrameDirection.Input);
+                        SetTaskFrameDirection(task, frame, EFrameDirection.Rx);
                     }
                     if (!isInput && isOutput)
                     {
-                        SetTaskFrameDirection(task, frame, EFrameDirection.Output);
+                        SetTaskFrameDirection(task, frame, EFrameDirection.Tx);
                     }
                     if (isInput && isOutput)
                     {
-                        SetTaskFrameDirection(task, frame, EFrameDirection.Config);
+                        SetTaskFrameDirection(task, frame, EFrameDirection.TxRx);
                     }
                 }
             }

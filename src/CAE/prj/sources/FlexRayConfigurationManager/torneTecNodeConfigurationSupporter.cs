@@ -112,7 +112,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
                 // Re-estimate WCETs of existing tasks
                 foreach (var t in busCfgData.Entities.CommunicationTask.TopNodes)
                 {
-                    if (TaskFrameDirectionContainsFrame(t, frame) && GetTaskFrameDirection(t, frame) != EFrameDirection.transmit)
+                    if (TaskFrameDirectionContainsFrame(t, frame) && GetTaskFrameDirection(t, frame) != EFrameDirection.Tx)
                     {
                         // Try to get appl task for Communication task
                         IObjectBase applTask = null;
