@@ -129,8 +129,8 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
               }
               else
               {
-                offset = applicationTaskData.Offset.GetValue(topTask).Value;
-                wcet = applicationTaskData.WCET.GetValue(topTask).Value;
+                offset = communicationTaskData.Offset.GetValue(topTask).Value;
+                wcet = communicationTaskData.WCET.GetValue(topTask).Value;
                 RecalculateWCET(IdAccessor.GetValue(topTask));
               }
 
@@ -145,8 +145,8 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
                   }
                   else
                   {
-                    applicationTaskData.WCET.SetValue(topTask, wcet);
-                    applicationTaskData.Offset.SetValue(topTask, offset);
+                    communicationTaskData.WCET.SetValue(topTask, wcet);
+                    communicationTaskData.Offset.SetValue(topTask, offset);
                   }
                   AssignFrameToTask(taskId, frameId, portId, false, true, false);
                   if (!silentMode)

@@ -102,7 +102,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
                 ECommunciationTaskType? commTaskType = busCfgCommunicationTaskData1.TaskType.GetValue(task);
                 if (commTaskType.Value == ECommunciationTaskType.TransmitFrames || busCfgCommunicationTaskData1.TaskType.GetValue(task).Value == ECommunciationTaskType.BackgroundTransmitFrames)
                 {
-                    busCfgAbstractTaskData1.Offset.SetValue(task, OffsetBackup - (busCfgAbstractTaskData1.WCET.GetValue(task).Value + WCETBackup));
+                    busCfgAbstractTaskData1.Offset.SetValue(task, OffsetBackup - (busCfgAbstractTaskData1.WCET.GetValue(task).Value - WCETBackup));
                 }
             }
 
