@@ -221,18 +221,12 @@ namespace torneTec.FlexRayMM.FlexRayDataModel.Interfaces
 
 	public enum EFrameDirection
 	{
-		Config,
 		FrameError,
-		Input,
-		Outbound,
-		Output,
 		RX,
 		Rx,
 		TX,
-		Transmit,
 		Tx,
-		TxRx,
-		transmit
+		TxRx
 	}
 
 	public enum EFrameTriggeringType
@@ -382,11 +376,7 @@ namespace torneTec.FlexRayMM.FlexRayDataModel.Interfaces
 		Communication,
 		E2ECommunication,
 		GroundState,
-		GroundStateTask,
-		HW_TASK,
 		InterruptTriggered,
-		SW_TASK,
-		TimeTriggered,
-		freeCSM
+		TimeTriggered
 	}
 }

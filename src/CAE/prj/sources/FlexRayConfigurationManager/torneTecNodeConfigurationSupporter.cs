@@ -102,7 +102,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
                 ECommunciationTaskType? commTaskType = busCfgCommunicationTaskData1.TaskType.GetValue(task);
                 if (commTaskType.Value == ECommunciationTaskType.TransmitFrames || busCfgCommunicationTaskData1.TaskType.GetValue(task).Value == ECommunciationTaskType.BackgroundTransmitFrames)
                 {
-                    busCfgAbstractTaskData1.Offset.SetValue(task, OffsetBackup - (busCfgAbstractTaskData1.WCET.GetValue(task).Value + WCETBackup));
+                    busCfgAbstractTaskData1.Offset.SetValue(task, OffsetBackup - (busCfgAbstractTaskData1.WCET.GetValue(task).Value - WCETBackup));
                 }
             }
 
@@ -112,7 +112,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
                 // Re-estimate WCETs of existing tasks
                 foreach (var t in busCfgData.Entities.CommunicationTask.TopNodes)
                 {
-                    if (TaskFrameDirectionContainsFrame(t, frame) && GetTaskFrameDirection(t, frame) != EFrameDirection.transmit)
+                    if (TaskFrameDirectionContainsFrame(t, frame) && GetTaskFrameDirection(t, frame) != EFrameDirection.Tx)
                     {
                         // Try to get appl task for Communication task
                         IObjectBase applTask = null;
