@@ -147,16 +147,19 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.Tests
 		}
 
 		[Fact]
-		public void FitsSignalsAndSignalLessFramesToACommunicationTaskOnly()
+		public void FitsStaticFramesAndSignalsToAnApplicationTaskOnly()
 		{
 			this.SimulateEngineFrames();
 			IBusCfgEntities cfg = this.net.BusCfg;
 			string signalPort = this.Id(cfg.SignalInstance.Relations.IsChildOfBusCfgOutPort.Children(cfg.SignalInstance.GetEntity("EngineSpeed_InstanceA")).Single());
 			string framePort = this.Id(cfg.Frame.Relations.IsChildOfBusCfgOutPort.Children(cfg.Frame.GetEntity("EngineRawDataA")).Single());
-			string task = this.Id(this.Task("Task1"));
+			IObjectBase application = this.Supporter.CreateTask(this.net.NodeId, ETaskType.Application, "App1");
+			this.TaskData.Offset.SetValue(application, 1000); // after slot 1, in which the task must not write the frame
+			string task = this.Id(application);
 			string gst = this.Id(this.GST);
 			Assert.True(this.Checker.IsSignalWithTaskCompatible("EngineSpeed_InstanceA", task, signalPort));
 			Assert.True(this.Checker.IsFrameWithTaskCompatible("EngineRawDataA", task, framePort));
+			Assert.False(this.Checker.IsSignalWithTaskCompatible("EngineSpeed_InstanceA", this.Id(this.Task("Task1")), signalPort));
 			Assert.False(this.Checker.IsSignalWithTaskCompatible("EngineSpeed_InstanceA", gst, signalPort));
 			Assert.False(this.Checker.IsFrameWithTaskCompatible("EngineRawDataA", gst, framePort));
 			Assert.False(this.Checker.IsFrameWithTaskCompatible("EngineStatusA", task, signalPort));
