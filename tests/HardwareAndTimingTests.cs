@@ -79,7 +79,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.Tests
 		public void RefusesAnIncompatibleHardwareAndListsTheViolation()
 		{
 			// the task ends just before the ground state task on the DS1006, where the DS1007's longer one would start
-			IObjectBase task = this.Task(4870);
+			IObjectBase task = this.Task(4910);
 			uint offset = this.GSTOffset;
 			this.net.Messages.Messages.Clear();
 
@@ -90,7 +90,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.Tests
 
 			Assert.Equal("DS1006", this.Helper.UsedProcessorBoardType);
 			Assert.Equal(offset, this.GSTOffset);
-			Assert.Equal(4870u, this.net.BusCfg.AbstractTask.Data.Offset.GetValue(task));
+			Assert.Equal(4910u, this.net.BusCfg.AbstractTask.Data.Offset.GetValue(task));
 			Assert.Empty(this.net.Messages.Messages);
 
 			this.Supporter.ListConfigurationViolations(this.net.NodeId, ESupportedBoardType.DS1007, ESupportedIOBoardType.DS2211, ESupportedCCType.DS180);

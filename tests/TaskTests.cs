@@ -18,12 +18,6 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.Tests
 	{
 		private readonly ExampleNetwork net = new ExampleNetwork();
 
-		public TaskTests()
-		{
-			// a node on one bus only: no cycle start interrupt in the tasks' WCET
-			((IdSPACENodeConfigurationSupporterExtended)this.Supporter).SetMultipleBusses(false, 0);
-		}
-
 		private IdSPACENodeConfigurationSupporter Supporter
 		{
 			get { return this.net.Manager.GetdSPACENodeConfigurationSupporter(); }

@@ -363,6 +363,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
             busCfgProjectSettingsData.BufferTransmissionMode.SetValue(parentObject, EBufferTransmissionMode.PartitionBuffering);
             busCfgProjectSettingsData.PhysicalDataTypeConversionLayer.SetValue(parentObject, EPhysicalDataTypeConversionLayer.Port);
             busCfgProjectSettingsData.PreparedForMultipleBussesOnCN.SetValue(parentObject, false);
+            busCfgProjectSettingsData.ConfigurationId.SetSettable(parentObject, false);
             busCfgProjectSettingsData.AutomaticComDeliverTaskOffsetShift.SetValue(parentObject, 0);
             busCfgProjectSettingsData.ArePhysicalDataTypesDeduced.SetValue(parentObject, false);
             busCfgProjectSettingsData.UseFillBits.SetValue(parentObject, false);
