@@ -242,17 +242,19 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
         /// </summary>
         private IEnumerable<IObjectBase> GetTransmissionModeTimingsOfHilPDU(IObjectBase PDU, IKMatrixData kMatrixData)
         {
+            // the KMatrix frame of the HIL PDU (or the KMatrix sub PDU itself)
+            var kmFrame = busCfgData.Entities.Frame.Relations.ECUFrameRef.Children(PDU).FirstOrDefault() ?? PDU;
             // get all transmission mode timings of the pdu in the transmit direction 
-            foreach (var kmPdu in kMatrixData.Entities.LPDU.TopNodes)
+            foreach (var kmPdu in kMatrixData.Entities.Frame.Relations.IsChildOfKMatrixLPDU.Children(kmFrame))
             {
-                var kmPduFrameCluster = kMatrixData.Entities.LPDU.Relations.IsChildOfKMatrixFrame.Ancestors(kmPdu).FirstOrDefault() != null
-                    ? kMatrixData.Entities.Frame.Relations.IsParentOfKMatrixCluster.Ancestors(kMatrixData.Entities.LPDU.Relations.IsChildOfKMatrixFrame.Ancestors(kmPdu).First()).FirstOrDefault() : null;
+                var kmPduFrameCluster = kMatrixData.Entities.Frame.Relations.IsParentOfKMatrixCluster.Ancestors(kmFrame).FirstOrDefault();
                 // get the cycle repetition of the lpdu and look if it is a transmit frame
                 if (kmPduFrameCluster != null)
                 {
                     var cycleRepetition = kMatrixData.Entities.LPDU.Data.CycleRepetition.GetValue(kmPdu).Value;
                     foreach (var transmissionModeTiming in this.GetTransmissionModeTimingsOfCycleRepetition(cycleRepetition, kmPduFrameCluster))
-                        yield return transmissionModeTiming;
+                        if (kMatrixData.Entities.LPDU.Relations.IsParentOfKMatrixFrame.Ancestors(transmissionModeTiming).Contains(kmFrame))
+                            yield return transmissionModeTiming;
                 }
             }
         }
