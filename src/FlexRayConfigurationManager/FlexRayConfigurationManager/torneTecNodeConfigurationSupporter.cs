@@ -417,14 +417,14 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
                                 {
                                     if ((codingData.CodedDataType.GetValue(codingObject) != EDataTypes.bitfield) &&
                                         (codingData.CodedDataType.GetValue(codingObject) != EDataTypes.unknown) &&
-                                        (codingData.CodedDataType.GetValue(codingObject) != EDataTypes.uint16) &&
-                                        (codingData.CodedDataType.GetValue(codingObject) != EDataTypes.int16) &&
-                                        (codingData.CodedDataType.GetValue(codingObject) != EDataTypes.bytefield))
+                                        (codingData.CodedDataType.GetValue(codingObject) != EDataTypes.ETypeUInt16) &&
+                                        (codingData.CodedDataType.GetValue(codingObject) != EDataTypes.ETypeInt16) &&
+                                        (codingData.CodedDataType.GetValue(codingObject) != EDataTypes.ETypeBinary))
                                     {
                                         if (n0 != 0 || n1 != 1)
                                         {
                                             //linear transformation, double type is only reasonable option
-                                            codingData.PhysicalDataType.SetValue(codingObject, EDataTypes.doubleValue);
+                                            codingData.PhysicalDataType.SetValue(codingObject, EDataTypes.ETypeDouble);
                                         }
                                         else
                                         {

@@ -58,25 +58,25 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.ParameterAccessLib
             //check Datatype
             switch (dataType)
             {
-                case EDataTypes.SINGLE:
+                case EDataTypes.ETypeSingle:
                     return ParseToFloat(value, bitLength ?? 32, float.TryParse, 32);
-                case EDataTypes.DOUBLE:
+                case EDataTypes.ETypeDouble:
                     return ParseToDouble(value, bitLength ?? 64, double.TryParse, 64);
-                case EDataTypes.INT16:
+                case EDataTypes.ETypeInt16:
                     return ParseToInt16(value, bitLength ?? 16);
-                case EDataTypes.INT32:
+                case EDataTypes.ETypeInt32:
                     return ParseToInt32(value, bitLength ?? 32);
-                case EDataTypes.INT64:
+                case EDataTypes.ETypeInt64:
                     return ParseToInt64(value, bitLength ?? 64);
-                case EDataTypes.INT8:
+                case EDataTypes.ETypeInt8:
                     return ParseToInt8(value, bitLength ?? 8);
-                case EDataTypes.UINT16:
+                case EDataTypes.ETypeUInt16:
                     return ParseToUInt16(value, bitLength ?? 16);
-                case EDataTypes.UINT32:
+                case EDataTypes.ETypeUInt32:
                     return ParseToUInt32(value, bitLength ?? 32);
-                case EDataTypes.UINT8:
+                case EDataTypes.ETypeUInt8:
                     return ParseToUInt8(value, bitLength ?? 8);
-                case EDataTypes.UINT64:
+                case EDataTypes.ETypeUInt64:
                 case EDataTypes.BIT:
                 case EDataTypes.PACKED_BIT:
                     return ParseToUInt64(value, bitLength ?? 64);

@@ -108,10 +108,10 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
 
                     result = false;
                     EDataTypes gsCDataType = kMatrixCodingData.CodedDataType.GetValue(kMatrixCodingObjectBase).Value;
-                    if (gsCDataType != EDataTypes.SIGNED_INTEGER_32_BIT && gsCDataType != EDataTypes.UNSIGNED_INTEGER_32_BIT &&
-                        gsCDataType != EDataTypes.SIGNED_INTEGER_16_BIT && gsCDataType != EDataTypes.UNSIGNED_INTEGER_16_BIT &&
-                        gsCDataType != EDataTypes.FLOAT_32_BIT_IEEE_754 && gsCDataType != EDataTypes.FLOAT_64_BIT_IEEE_754 &&
-                        gsCDataType != EDataTypes.BINARY)
+                    if (gsCDataType != EDataTypes.ETypeInt32 && gsCDataType != EDataTypes.ETypeUInt32 &&
+                        gsCDataType != EDataTypes.ETypeInt16 && gsCDataType != EDataTypes.ETypeUInt16 &&
+                        gsCDataType != EDataTypes.ETypeSingle && gsCDataType != EDataTypes.ETypeDouble &&
+                        gsCDataType != EDataTypes.ETypeBinary)
                     {
                         IObjectBase gekSignalInstanceObjectBase = kMatrixSignalRelations.IsParentOfKMatrixSignalInstance.Children(kMatrixSignalObjectBase).First();
                         IObjectBase kMatrixFrameObjectBase = kMatrixSignalInstanceRelations.IsChildOfKMatrixFrame.Children(gekSignalInstanceObjectBase).First();

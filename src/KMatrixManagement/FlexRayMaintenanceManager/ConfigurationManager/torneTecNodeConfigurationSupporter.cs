@@ -93,8 +93,8 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
         {
             switch (dataType)
             {
-                case EDataTypes.SInt8:
-                    DeduceMinMaxValues(EDataTypes.SInt8, 8, out object min, out object max);
+                case EDataTypes.ETypeInt8:
+                    DeduceMinMaxValues(EDataTypes.ETypeInt8, 8, out object min, out object max);
                     if (value < Convert.ToDouble(min))
                     {
                         value = Convert.ToDouble(min);
@@ -109,8 +109,8 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
                     }
                     break;
 
-                case EDataTypes.SInt16:
-                    DeduceMinMaxValues(EDataTypes.SInt16, 16, out min, out max);
+                case EDataTypes.ETypeInt16:
+                    DeduceMinMaxValues(EDataTypes.ETypeInt16, 16, out min, out max);
                     if (value < Convert.ToDouble(min))
                     {
                         value = Convert.ToDouble(min);
@@ -125,8 +125,8 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
                     }
                     break;
 
-                case EDataTypes.SInt32:
-                    DeduceMinMaxValues(EDataTypes.SInt32, 32, out min, out max);
+                case EDataTypes.ETypeInt32:
+                    DeduceMinMaxValues(EDataTypes.ETypeInt32, 32, out min, out max);
                     if (value < Convert.ToDouble(min))
                     {
                         value = Convert.ToDouble(min);
@@ -141,8 +141,8 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
                     }
                     break;
 
-                case EDataTypes.UInt8:
-                    DeduceMinMaxValues(EDataTypes.UInt8, 8, out min, out max);
+                case EDataTypes.ETypeUInt8:
+                    DeduceMinMaxValues(EDataTypes.ETypeUInt8, 8, out min, out max);
                     if (value < Convert.ToDouble(min))
                     {
                         value = Convert.ToDouble(min);
@@ -157,8 +157,8 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
                     }
                     break;
 
-                case EDataTypes.UInt16:
-                    DeduceMinMaxValues(EDataTypes.UInt16, 16, out min, out max);
+                case EDataTypes.ETypeUInt16:
+                    DeduceMinMaxValues(EDataTypes.ETypeUInt16, 16, out min, out max);
                     if (value < Convert.ToDouble(min))
                     {
                         value = Convert.ToDouble(min);
@@ -173,8 +173,8 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
                     }
                     break;
 
-                case EDataTypes.UInt32:
-                    DeduceMinMaxValues(EDataTypes.UInt32, 32, out min, out max);
+                case EDataTypes.ETypeUInt32:
+                    DeduceMinMaxValues(EDataTypes.ETypeUInt32, 32, out min, out max);
                     if (value < Convert.ToDouble(min))
                     {
                         value = Convert.ToDouble(min);
@@ -199,14 +199,14 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
         {
             var codingData = kMatrixData.Entities.Coding.Data;
 
-            if (codingData.IsPhysicalMinValueDeduced.GetValue(coding).Value == true)
+            if (codingData.IsPhysicalMinValueDeduced.GetValue(coding) == true)
             {
                 codingData.PhysicalMinValue.SetValue(coding, null);
                 codingData.PhysicalMinValueIntervalType.SetValue(coding, null);
                 codingData.IsPhysicalMinValueDeduced.SetValue(coding, false);
             }
 
-            if (codingData.IsPhysicalMaxValueDeduced.GetValue(coding).Value == true)
+            if (codingData.IsPhysicalMaxValueDeduced.GetValue(coding) == true)
             {
                 codingData.PhysicalMaxValue.SetValue(coding, null);
                 codingData.PhysicalMaxValueIntervalType.SetValue(coding, null);
