@@ -270,7 +270,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.ParameterAccessLib
                 EDataTypeTypes dataTypeTypesEnumValue =
                     (EDataTypeTypes)Enum.Parse(
                         typeof(EDataTypeTypes),
-                        Convert.ToString(defaultSLDataTypeAccessor.GetValue(hilSignal),
+                        Convert.ToString(defaultSLDataTypeAccessor.GetValue(hilSignal) ?? EDataTypeTypes.Coded,
                         CultureInfo.GetCultureInfo("en-US")));
 
                 this.SetParameter(hilSignal, defaultSLDataTypeAccessor, dataTypeTypesEnumValue);
@@ -711,7 +711,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.ParameterAccessLib
 
         private EDataTypeTypes GetNamedType(string parameterName)
         {
-            EDataTypeTypes retVal = EDataTypeTypes.Unspecified;
+            EDataTypeTypes retVal = EDataTypeTypes.Coded;
 
             if (parameterName.Contains("Physical"))
             {
