@@ -327,7 +327,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.ParameterAccessLib
 
             if (parameter.GetValue(element) is EFlexRayKeySlotType)
             {
-                if ((EFlexRayKeySlotType)parameter.GetValue(element) != EFlexRayKeySlotType.Idle)
+                if ((EFlexRayKeySlotType)parameter.GetValue(element) != EFlexRayKeySlotType.e_Null)
                 {
                     #region Range Restrictions
 
@@ -364,7 +364,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.ParameterAccessLib
                                             foreach (var frame in ((IForest<IObjectBase>)outportrel.IsParentOfBusCfgFrame).Children(port))
                                             {
                                                 // -> Throw exception
-                                                this.Owner.SetParameter<EFlexRayKeySlotType?>(element, type, EFlexRayKeySlotType.Idle);
+                                                this.Owner.SetParameter<EFlexRayKeySlotType?>(element, type, EFlexRayKeySlotType.e_Null);
 
                                                 throw new ArgumentOutOfRangeException(null, Resources.FlexRayKeyFrameTypeError);
                                             }
@@ -405,7 +405,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.ParameterAccessLib
                         type.SetValue(hilframe, keyType);
                         simStart.SetSettable(hilframe, true);
                         this.Owner.SetParameterInternal<bool?>(hilframe, simStart, true, false);
-                        simStart.SetSettable(hilframe, keyType == EFlexRayKeySlotType.Idle);
+                        simStart.SetSettable(hilframe, keyType == EFlexRayKeySlotType.e_Null);
                         this.Owner.Synchronizer.SetKeyFrameTypeToAllLPDUsOfFrame(keyType, hilframe, ecuFrameRefChild);
                     }
                 }
@@ -643,7 +643,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.ParameterAccessLib
                         {
                             foreach (var frame in ((IForest<IObjectBase>)outportrel.IsParentOfBusCfgFrame).Children(port))
                             {
-                                if (frameType.GetValue(frame).Value != EFlexRayKeySlotType.Idle)
+                                if (frameType.GetValue(frame).Value != EFlexRayKeySlotType.e_Null)
                                 {
                                     this.Owner.SetParameter(element, ecuDisData, EECUDisableMode.DisableOnlyPlugged);
                                     throw new ArgumentOutOfRangeException(null, Resources.ECUDisableModeError);

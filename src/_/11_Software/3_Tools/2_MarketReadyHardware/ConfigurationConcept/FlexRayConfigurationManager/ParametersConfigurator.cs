@@ -808,7 +808,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
       IBusCfgFrameData frameData = busCfgData.Entities.Frame.Data;
       EFlexRayKeySlotType hilKeySlotUsage =
         frameData.FlexRayKeyFrameType.GetValue(hilFrame).Value;
-      return hilKeySlotUsage != EFlexRayKeySlotType.NotUsedAsKeyslot;
+      return hilKeySlotUsage != EFlexRayKeySlotType.e_Null;
     }
 
     /// 
@@ -837,6 +837,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
 
       switch (frameTriggeringType)
       {
+        case EFrameTriggeringType.STATIC:
         case EFrameTriggeringType.StaticEvenTransmitted:
         case EFrameTriggeringType.SemiStaticOddlyTransmitted:
         case EFrameTriggeringType.OddlyTOEStatic:
