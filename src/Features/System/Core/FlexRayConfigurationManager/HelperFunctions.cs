@@ -14,17 +14,15 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.ParameterAccessLib
     {
         private IFlexRayConfigurationManager flexRayConfigManager;
 
-        private IBusCfgData busCfgData;
+        private IBusCfgData busCfgData { get { return this.flexRayConfigManager.GetBusCfgData(); } }
 
-        private IKMatrixData kMatrixData;
+        private IKMatrixData kMatrixData { get { return this.flexRayConfigManager.GetKMatrixData(); } }
 
         private IDataAccessor<string> IdAccessor;
 
         public HelperFunctions(ParameterAccess owner, IFlexRayConfigurationManager flexRayConfigManager)
         {
             this.flexRayConfigManager = flexRayConfigManager;
-            this.busCfgData = flexRayConfigManager.GetBusCfgData();
-            this.kMatrixData = flexRayConfigManager.GetKMatrixData();
             this.Owner = owner;
         }
 
