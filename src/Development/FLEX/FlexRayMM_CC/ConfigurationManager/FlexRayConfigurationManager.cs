@@ -95,6 +95,16 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
 					throw new ArgumentException("Value is null");
 				}
 
+				//The project manager replaces its dataobjectwrapper by a new top level command,
+				//which holds a new instance of the data model. Therefore we need to give
+				//out references of maintained data structures.
+				if (value is IBusDataAccessSupporter)
+				{
+					this.SetDataStructuresReferences(
+						((IBusDataAccessSupporter)value).FlexRayDataModel.KMatrixData(null),
+						((IBusDataAccessSupporter)value).FlexRayDataModel.BusCfgData(null));
+				}
+
 				IBusCfgRootData rootData = this.busCfgData.Entities.Root.Data;
 
 				IObjectBase root;
@@ -127,15 +137,8 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
 					throw new ArgumentException("Project load failed");
 				}
 
-				//The project manager replaces its dataobjectwrapper by a new top level command,
-				//which holds a new instance of the data model. Therefore we need to give
-				//out references of maintained data structures.
 				if (value is IBusDataAccessSupporter)
 				{
-					this.SetDataStructuresReferences(
-						((IBusDataAccessSupporter)value).FlexRayDataModel.KMatrixData(null),
-						((IBusDataAccessSupporter)value).FlexRayDataModel.BusCfgData(null));
-
 					IObjectBase projectSettingsRoot = this.busCfgData.Entities.ProjectSettings.TopNodes.First();
 					IParameterAccess parameterAccess = GetParameterAccess();
 					bool arePhysicalDataTypesDeduced =
