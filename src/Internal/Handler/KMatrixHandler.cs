@@ -173,6 +173,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.Internal.Handler
 
         public void ClearDataStructure()
         {
+            KMatrixFileImporter.SetDataStructureReference(FlexRayConfigurationManager.GetKMatrixData());
             KMatrixFileImporter.ClearDataStructure();
                        
             KMatrixFilePathWasChangedInLoading = false;
@@ -371,6 +372,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.Internal.Handler
         {
             try
             {
+                KMatrixFileImporter.SetDataStructureReference(FlexRayConfigurationManager.GetKMatrixData());
                 KMatrixFileImporter.KMatrixFileValidationEnable = this.FlexRayConfigurationManager.SchemaValidation;
                 KMatrixFileImporter.ImportECUNetwork(fileName, false);
 
@@ -404,6 +406,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.Internal.Handler
         {
             try
             {
+                KMatrixFileImporter.SetDataStructureReference(FlexRayConfigurationManager.GetKMatrixData());
                 KMatrixFileImporter.KMatrixFileValidationEnable = false;
                 KMatrixFileImporter.ImportECUNetwork(fileName, false);
 
