@@ -97,8 +97,8 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
                 else
                 {
                     if (busCfgCommunicationTaskData.TaskType.GetValue(task).Value == ECommunciationTaskType.FT ||
-                        busCfgCommunicationTaskData.TaskType.GetValue(task).Value == ECommunciationTaskType.AUTOSAR_StartupFrame_Transmission ||
-                        busCfgCommunicationTaskData.TaskType.GetValue(task).Value == ECommunciationTaskType.AUTOSAR_Sync_Frame_Transmission)
+                        busCfgCommunicationTaskData.TaskType.GetValue(task).Value == ECommunciationTaskType.StaticDeliverTask ||
+                        busCfgCommunicationTaskData.TaskType.GetValue(task).Value == ECommunciationTaskType.StaticFetchTask)
                     {
                         if (!taskOfFrameCanHandlePayload)
                         {
@@ -230,8 +230,8 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
                 else
                 {
                     if (busCfgCommunicationTaskData.TaskType.GetValue(task).Value == ECommunciationTaskType.FT ||
-                        busCfgCommunicationTaskData.TaskType.GetValue(task).Value == ECommunciationTaskType.AUTOSAR_StartupFrame_Transmission ||
-                        busCfgCommunicationTaskData.TaskType.GetValue(task).Value == ECommunciationTaskType.AUTOSAR_Sync_Frame_Transmission)
+                        busCfgCommunicationTaskData.TaskType.GetValue(task).Value == ECommunciationTaskType.StaticDeliverTask ||
+                        busCfgCommunicationTaskData.TaskType.GetValue(task).Value == ECommunciationTaskType.StaticFetchTask)
                     {
                         if (!taskOfFrameCanHandlePayload)
                         {
