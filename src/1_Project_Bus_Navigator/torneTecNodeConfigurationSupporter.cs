@@ -107,7 +107,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
                     ECommunciationTaskType taskType2;
                     taskType2 = communincationTaskData.TaskType.GetValue(currentCommunicationTask).Value;
 
-                    if ((taskType == ECommunciationTaskType.EntryCode) || (taskType2 == ECommunciationTaskType.ExitCode))
+                    if ((taskType == ECommunciationTaskType.StaticDeliverTask) || (taskType2 == ECommunciationTaskType.DynamicDeliverTask))
                     {
                         if ((oldOffset > (Convert.ToInt32(communincationTaskData.WCET.GetValue(currentCommunicationTask).Value, formatProvider) - Convert.ToInt32(oldWCET, formatProvider))))
                         {

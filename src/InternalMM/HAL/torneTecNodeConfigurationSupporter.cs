@@ -103,7 +103,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
                     }
                     else
                     {
-                        if (((ECommunciationTaskType?)taskData.TaskType.GetValue(task) == ECommunciationTaskType.Tx) || ((ECommunciationTaskType?)taskData.TaskType.GetValue(task) == ECommunciationTaskType.Rx))
+                        if (((ECommunciationTaskType?)taskData.TaskType.GetValue(task) == ECommunciationTaskType.StaticDeliverTask) || ((ECommunciationTaskType?)taskData.TaskType.GetValue(task) == ECommunciationTaskType.DynamicDeliverTask))
                         {
                             if (stored_task_offset > ((Convert.ToInt32(taskData.WCET.GetValue(task), formatProvider)) - (Convert.ToInt32(stored_task_wcet, formatProvider))))
                             {
