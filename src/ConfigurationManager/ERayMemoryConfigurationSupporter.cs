@@ -137,9 +137,9 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
                 int payloadLength = Convert.ToInt32(busCfgPayloadLength.GetValue(buffer), formatProvider);
                 var bufferDirection = BufferDirection.GetValue(buffer).Value;
                 bool isKeySlot = false;
-                if (bufferDirection == EBufferDirection.Tx)
+                if (bufferDirection == EBufferDirection.Producer)
                 {
-                    isKeySlot = FlexRayKeySlotType.GetValue(busCfgLPDU).Value != EFlexRayKeySlotType.None;
+                    isKeySlot = FlexRayKeySlotType.GetValue(busCfgLPDU).Value != EFlexRayKeySlotType.e_Null;
                 }
 
                 // check if the Slot id belongs to the static Slots to be able to deal with it in a special way
@@ -177,7 +177,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
                     int payloadLength = Convert.ToInt32(busCfgPayloadLength.GetValue(buffer), formatProvider);
                     var bufferDirection = BufferDirection.GetValue(buffer).Value;
 
-                    if ((slotId > lastStaticSlotId) || bufferDirection == EBufferDirection.Rx)
+                    if ((slotId > lastStaticSlotId) || bufferDirection == EBufferDirection.Consumer)
                     {
                         busCfgBufferNumber.SetValue(buffer, (uint)numberOfAssignedBuffers);
                         numberOfAssignedBuffers++;
@@ -191,7 +191,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
                     memoryOverload = MemoryOverload(numberOfUsedMemory, numberOfAssignedBuffers);
                     if (memoryOverload)
                     {
-                        if ((slotId > lastStaticSlotId || bufferDirection == EBufferDirection.Rx))
+                        if ((slotId > lastStaticSlotId || bufferDirection == EBufferDirection.Consumer))
                         {
                             busCfgBufferNumber.SetValue(buffer, null);
                             numberOfAssignedBuffers--;

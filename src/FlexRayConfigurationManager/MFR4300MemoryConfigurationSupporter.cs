@@ -108,11 +108,11 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
                 memoryForFrames = memoryForFrames*2;
             }
 
-            if (CCType == ESupportedCCType.E_ERAY)
+            if (CCType == ESupportedCCType.DS181_PCC)
             {
                 totalBuffersCount = MFR4300Memory.BuffersCount;
             }
-            else if (CCType == ESupportedCCType.E_FPGA)
+            else if (CCType == ESupportedCCType.DS181_FIUC)
             {
                 totalBuffersCount = MFR4300Memory.FPGAv11BuffersCount;
             }
@@ -301,8 +301,8 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
 
                 // Rx buffers that are not startup key slots
                 isRxNonKeySlotBuffer =
-                    (bufferKindAccessor.GetValue(buffer).Value == EBufferDirection.Rx &&
-                    keyTypeAccessor.GetValue(busCfgLPDU).Value != EFlexRayKeySlotType.Startup);
+                    (bufferKindAccessor.GetValue(buffer).Value == EBufferDirection.Consumer &&
+                    keyTypeAccessor.GetValue(busCfgLPDU).Value != EFlexRayKeySlotType.e_Startup);
 
                 if (isRxNonKeySlotBuffer)
                 {
@@ -551,7 +551,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
                             bufferKindAccessor.GetValue(buffer).Value;
 
                         if (bufferSlotId > lastStaticSlotId ||
-                            bufferKind == EBufferDirection.Tx)
+                            bufferKind == EBufferDirection.Producer)
                         {
                             occupiedBufferNumberAccessor.SetValue(buffer,
                             Convert.ToUInt32(usedBuffersInSegment));
@@ -575,7 +575,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
                         if (allBufferAssigned)
                         {
                             if (bufferSlotId > lastStaticSlotId ||
-                                bufferKind == EBufferDirection.Tx)
+                                bufferKind == EBufferDirection.Producer)
                             {
                                 usedBuffersInSegment = usedBuffersInSegment - 1;
 

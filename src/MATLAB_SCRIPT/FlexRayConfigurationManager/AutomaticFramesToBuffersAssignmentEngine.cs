@@ -187,7 +187,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
 
                                 foreach (IList<IObjectBase> GroupToBeAssigned in BufferGroups)
                                 {
-                                    if (CCType == ESupportedCCType.eCC_MFR4300 || CCType == ESupportedCCType.eCC_MFR4310 || CCType == ESupportedCCType.eCC_MFR4300_FPGA_V1)
+                                    if (CCType == ESupportedCCType.DS181_PCC || CCType == ESupportedCCType.DS181_QSC || CCType == ESupportedCCType.DS181_FIUC)
                                     {
                                         IList<IObjectBase> BuffersToBeAssigned;
                                         do
@@ -232,7 +232,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
                                     }
 
 
-                                    if (CCType == ESupportedCCType.eCC_MFR4200)
+                                    if (CCType == ESupportedCCType.DS183)
                                     {
                                         IList<IObjectBase> BuffersToBeAssigned;
 
@@ -271,7 +271,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
                                         } while (BuffersToBeAssigned.Count > 0);
                                     }
 
-                                    if (CCType == ESupportedCCType.eCC_ERAY || CCType == ESupportedCCType.eE_Ray_PFR37C5)
+                                    if (CCType == ESupportedCCType.DS180 || CCType == ESupportedCCType.eE_Ray_PFR37C5)
                                     {
                                         IList<IObjectBase> BuffersToBeAssigned;
 
@@ -325,19 +325,19 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
                             {
                                 switch (CCType)
                                 {
-                                    case ESupportedCCType.eCC_MFR4300:
+                                    case ESupportedCCType.DS181_PCC:
                                         ParametrizeCCBuffersMFR4300(nodeId);
                                         break;
-                                    case ESupportedCCType.eCC_MFR4310:
+                                    case ESupportedCCType.DS181_QSC:
                                         ParametrizeCCBuffersMFR4300(nodeId);
                                         break;
-                                    case ESupportedCCType.eCC_MFR4300_FPGA_V1:
+                                    case ESupportedCCType.DS181_FIUC:
                                         ParametrizeCCBuffersMFR4300(nodeId);
                                         break;                                    
-                                    case ESupportedCCType.eCC_MFR4200:
+                                    case ESupportedCCType.DS183:
                                         ParametrizeCCBuffersMFR4200(nodeId);
                                         break;
-                                    case ESupportedCCType.eCC_ERAY:
+                                    case ESupportedCCType.DS180:
                                         ParametrizeCCBuffersERay(nodeId);
                                         break;
                                     case ESupportedCCType.eE_Ray_PFR37C5:
@@ -349,17 +349,17 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
                                 {
                                     switch (CCType)
                                     {
-                                        case ESupportedCCType.eCC_MFR4300:
-                                        case ESupportedCCType.eCC_MFR4310:
+                                        case ESupportedCCType.DS181_PCC:
+                                        case ESupportedCCType.DS181_QSC:
                                             TerminationMode.SetValue(CController, 1);
                                             break;
-                                        case ESupportedCCType.eCC_MFR4300_FPGA_V1:
+                                        case ESupportedCCType.DS181_FIUC:
                                             TerminationMode.SetValue(CController, 0);
                                             break;
-                                        case ESupportedCCType.eCC_MFR4200:
+                                        case ESupportedCCType.DS183:
                                             TerminationMode.SetValue(CController, 0);
                                             break;
-                                        case ESupportedCCType.eCC_ERAY:
+                                        case ESupportedCCType.DS180:
                                             TerminationMode.SetValue(CController, 0);
                                             break;
                                         case ESupportedCCType.eE_Ray_PFR37C5:
@@ -367,7 +367,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
                                             break;
                                     }
 
-                                    if (CCType == ESupportedCCType.eCC_MFR4300 || CCType == ESupportedCCType.eCC_MFR4300_FPGA_V1)
+                                    if (CCType == ESupportedCCType.DS181_PCC || CCType == ESupportedCCType.DS181_FIUC)
                                     {
                                         //Re-Sort the buffers for measurement and simulation (MFR only!)
                                         IList<IObjectBase> BuffersForSimulation = new List<IObjectBase>();
@@ -433,7 +433,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
                                         }
                                     }
 
-                                    if (CCType == ESupportedCCType.eCC_MFR4300)
+                                    if (CCType == ESupportedCCType.DS181_PCC)
                                     {
                                         //Perform a buffer renumbering: buffers with numbers greater than 59 are shifted by 4
                                         uint Buffernumber = 0;
@@ -994,7 +994,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
                         foreach (IObjectBase Frame in ReLCCBuffer.IsParentOfBusCfgFrame.Children(Buffer))
                         {
 
-                            if (FrameTriggeringType.GetValue(Buffer) == EFrameTriggeringType.TransmitTriggered ||
+                            if (FrameTriggeringType.GetValue(Buffer) == EFrameTriggeringType.STATIC ||
                             FrameTriggeringType.GetValue(Buffer) == EFrameTriggeringType.TransmitTriggeredWithNexMatch ||
                             FrameTriggeringType.GetValue(Buffer) == EFrameTriggeringType.DoubleTransmitTriggered ||
                             FrameTriggeringType.GetValue(Buffer) == EFrameTriggeringType.TransmitTriggeredWithCycleMatch ||
@@ -1003,9 +1003,9 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
                             {
                                 FrameIsSoftwareDisable.SetValue(Frame, true);
 
-                                if (CCType != ESupportedCCType.eCC_MFR4200)
+                                if (CCType != ESupportedCCType.DS183)
                                 {
-                                    if (FrameFlexRayKeyFrameType.GetValue(Frame) == EFlexRayKeySlotType.KeyIndicatorForNextCycle)
+                                    if (FrameFlexRayKeyFrameType.GetValue(Frame) == EFlexRayKeySlotType.e_Null)
                                     {
                                         FrameIsHardwareDisable.SetValue(Frame, true);
                                     }
@@ -1025,7 +1025,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
                     {
                         foreach (IObjectBase LPDU in ReLCCBuffer.IsParentOfBusCfgLPDU.Children(Buffer))
                         {
-                            if (FrameTriggeringType.GetValue(Buffer) == EFrameTriggeringType.TransmitTriggered ||
+                            if (FrameTriggeringType.GetValue(Buffer) == EFrameTriggeringType.STATIC ||
                             FrameTriggeringType.GetValue(Buffer) == EFrameTriggeringType.TransmitTriggeredWithNexMatch ||
                             FrameTriggeringType.GetValue(Buffer) == EFrameTriggeringType.DoubleTransmitTriggered ||
                             FrameTriggeringType.GetValue(Buffer) == EFrameTriggeringType.TransmitTriggeredWithCycleMatch ||
@@ -1034,9 +1034,9 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
                             {
                                 LPDUIsSoftwareDisable.SetValue(LPDU, true);
 
-                                if (CCType != ESupportedCCType.eCC_MFR4200)
+                                if (CCType != ESupportedCCType.DS183)
                                 {
-                                    if (LPDUFlexRayKeyFrameType.GetValue(LPDU) == EFlexRayKeySlotType.KeyIndicatorForNextCycle)
+                                    if (LPDUFlexRayKeyFrameType.GetValue(LPDU) == EFlexRayKeySlotType.e_Null)
                                     {
                                         LPDUIsHardwareDisable.SetValue(LPDU, true);
                                     }
@@ -1334,14 +1334,14 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
 
                             BufferFrameContents.SetValue(Buffer, EFrameContentType.Default);
 
-                            if (BufferFrameTriggeringType.GetValue(Buffer) == EFrameTriggeringType.TransmitTriggered ||
+                            if (BufferFrameTriggeringType.GetValue(Buffer) == EFrameTriggeringType.STATIC ||
                                 BufferFrameTriggeringType.GetValue(Buffer) == EFrameTriggeringType.TransmitTriggeredWithNexMatch ||
                                 BufferFrameTriggeringType.GetValue(Buffer) == EFrameTriggeringType.DoubleTransmitTriggered ||
                                 BufferFrameTriggeringType.GetValue(Buffer) == EFrameTriggeringType.TransmitTriggeredWithCycleMatch ||
                                 BufferFrameTriggeringType.GetValue(Buffer) == EFrameTriggeringType.DoubleTransmitTriggeredWithNexMatch ||
                                 BufferFrameTriggeringType.GetValue(Buffer) == EFrameTriggeringType.DoubleTransmitTriggeredWithCycleMatch)
                             {
-                                if (CCType == ESupportedCCType.eCC_ERAY || CCType == ESupportedCCType.eE_Ray_PFR37C5)
+                                if (CCType == ESupportedCCType.DS180 || CCType == ESupportedCCType.eE_Ray_PFR37C5)
                                 {
                                     double paylaodLength = Convert.ToDouble(KMLPDUPayloadLength.GetValue(CorrespondingKMLPDUID), formatProvider);
                                     BufferPayloadLength.SetValue(Buffer, Convert.ToUInt32(Math.Ceiling(paylaodLength / 2.0), formatProvider));
@@ -1397,22 +1397,22 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
 
             switch (CCType)
             {
-                case ESupportedCCType.eCC_MFR4200:
+                case ESupportedCCType.DS183:
                     ccBufferCount                                                           = Convert.ToUInt32(MFR4200Memory.BuffersCount, formatProvider);
                     break;
-                case ESupportedCCType.eCC_MFR4300:
+                case ESupportedCCType.DS181_PCC:
                     ccBufferCount                                                           = Convert.ToUInt32(MFR4300Memory.BuffersCount, formatProvider);
                     break;
-                case ESupportedCCType.eCC_MFR4300_FPGA_V1:
+                case ESupportedCCType.DS181_FIUC:
                     ccBufferCount                                                           = Convert.ToUInt32(MFR4300Memory.FPGAv11BuffersCount, formatProvider);
                     break;                
-                case ESupportedCCType.eCC_ERAY:
+                case ESupportedCCType.DS180:
                     ccBufferCount                                                           = Convert.ToUInt32(ERayMemory.BuffersCount, formatProvider);
                     break;
                 case ESupportedCCType.eE_Ray_PFR37C5:
                     ccBufferCount                                                           = Convert.ToUInt32(ERayMemory.BuffersCount, formatProvider);
                     break;
-                case ESupportedCCType.eCC_MFR4310:
+                case ESupportedCCType.DS181_QSC:
                     ccBufferCount                                                           = Convert.ToUInt32(MFR4300Memory.PFR4310BuffersCount, formatProvider);
                     break;
                 default:
@@ -1454,13 +1454,13 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
 
                         if (BufferDirection.GetValue(Buffer).Value == EBufferDirection.Producer)
                         {
-                            if (LPDUFlexRayKeyFrameType.GetValue(LPDU).Value == EFlexRayKeySlotType.StartupFrame)
+                            if (LPDUFlexRayKeyFrameType.GetValue(LPDU).Value == EFlexRayKeySlotType.e_Startup)
                             {                                
                                 PKeySlotId.SetValue(CC, Convert.ToUInt32(LPDUSlotID.GetValue(ECULPDU), formatProvider));                                
                                 PKeySlotUsedForSync.SetValue(CC, true);
                                 PKeySlotUsedForStartup.SetValue(CC, true);
                             }
-                            else if (LPDUFlexRayKeyFrameType.GetValue(LPDU).Value == EFlexRayKeySlotType.SyncFrame)
+                            else if (LPDUFlexRayKeyFrameType.GetValue(LPDU).Value == EFlexRayKeySlotType.e_Sync)
                             {
                                 PKeySlotId.SetValue(CC, Convert.ToUInt32(LPDUSlotID.GetValue(ECULPDU), formatProvider));
                                 PKeySlotUsedForSync.SetValue(CC, true);
@@ -1470,7 +1470,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
                     }
 
 
-                    if (!(((BufferFrameTriggeringType.GetValue(Buffer) == EFrameTriggeringType.TransmitTriggered)) ||
+                    if (!(((BufferFrameTriggeringType.GetValue(Buffer) == EFrameTriggeringType.STATIC)) ||
                         ((BufferFrameTriggeringType.GetValue(Buffer) == EFrameTriggeringType.TransmitTriggeredWithNexMatch)) ||
                         ((BufferFrameTriggeringType.GetValue(Buffer) == EFrameTriggeringType.DoubleTransmitTriggered)) ||
                         ((BufferFrameTriggeringType.GetValue(Buffer) == EFrameTriggeringType.TransmitTriggeredWithCycleMatch)) ||
@@ -1664,19 +1664,19 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
 
             switch (HILBoardType)
             {
-                case ESupportedBoardType.FRBase:
+                case ESupportedBoardType.DS1006:
                     CCsPerBoard                                                                 = 4;
                     slotPrefix                                                                  = 15;
                     break;
-                case ESupportedBoardType.FRMultiCC:
+                case ESupportedBoardType.DS1007:
                     CCsPerBoard                                                                 = 4;
                     slotPrefix                                                                  = 15;
                     break;
-                case ESupportedBoardType.FRConfigurable:
+                case ESupportedBoardType.DS2655:
                     CCsPerBoard                                                                 = 2;
                     slotPrefix                                                                  = 0;
                     break;
-                case ESupportedBoardType.APU82481:
+                case ESupportedBoardType.DS2650:
                     CCsPerBoard                                                                 = 4;
                     slotPrefix                                                                  = 15;
                     break;
@@ -1774,7 +1774,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
                     uint SlotId = Convert.ToUInt32(lPDUSlotIDAccessorDA.GetValue(ECULPDU), this.formatProvider);
 
                     if ((bufferDirectionAccessorDA.GetValue(Buffer).Value == EBufferDirection.Producer) &&
-                        (flexRayKeySlotTypeAccessorDA.GetValue(LPDU).Value != EFlexRayKeySlotType.KeyIndicatorForNextCycle))
+                        (flexRayKeySlotTypeAccessorDA.GetValue(LPDU).Value != EFlexRayKeySlotType.e_Null))
                     {
                         CollectSameSlotIdBuffers(inBuffers, outBuffers, SlotId);
                         break;
@@ -1791,7 +1791,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
                     uint SlotId = Convert.ToUInt32(lPDUSlotIDAccessorDA.GetValue(ECULPDU), this.formatProvider);
 
                     if (!((bufferDirectionAccessorDA.GetValue(Buffer).Value == EBufferDirection.Producer) &&
-                        (flexRayKeySlotTypeAccessorDA.GetValue(LPDU).Value != EFlexRayKeySlotType.KeyIndicatorForNextCycle)))
+                        (flexRayKeySlotTypeAccessorDA.GetValue(LPDU).Value != EFlexRayKeySlotType.e_Null)))
                     {
                         if (outBuffers.Contains(Buffer) == false)
                         {

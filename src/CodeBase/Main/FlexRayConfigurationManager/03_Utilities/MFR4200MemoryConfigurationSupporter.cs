@@ -83,7 +83,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
 
                 var bDirection = bDirectionAccessor.GetValue(buffer);
                 
-                bool conditionMet = (bDirection.Value == EBufferDirection.TRANSMIT && keySlotAccessor.GetValue(busCfgLPDU).Value != EFlexRayKeySlotType.NONE);
+                bool conditionMet = (bDirection.Value == EBufferDirection.Producer && keySlotAccessor.GetValue(busCfgLPDU).Value != EFlexRayKeySlotType.e_Null);
                 if (conditionMet)
                 {
                     if (currentSlotID > lastStaticSlotId)
@@ -128,7 +128,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
                 var bDirection = bDirectionAccessor.GetValue(buffer).Value;
 
 
-                if (currentSlotID > lastStaticSlotId || bDirection == EBufferDirection.RECEIVE)
+                if (currentSlotID > lastStaticSlotId || bDirection == EBufferDirection.Consumer)
                 {
                     bNumberAccessor.SetValue(buffer, (uint)bufferNumber);
                     bufferNumber++;
@@ -142,7 +142,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
                 
                 if (canHandleAllBuffers)
                 {
-                    if (currentSlotID > lastStaticSlotId || bDirection == EBufferDirection.RECEIVE)
+                    if (currentSlotID > lastStaticSlotId || bDirection == EBufferDirection.Consumer)
                     {
                         bNumberAccessor.SetValue(buffer, null);
                         bufferNumber--;
