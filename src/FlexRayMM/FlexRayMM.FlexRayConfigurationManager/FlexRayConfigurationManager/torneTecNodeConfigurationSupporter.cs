@@ -183,7 +183,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
                 {
                     foreach (IObjectBase busCfgFrameObjectBase in busCfgOutPortRelations.IsParentOfBusCfgFrame.Children(busCfgOutPortObjectBase))
                     {
-                        if (busCfgFrameData.FlexRayKeyFrameType.GetValue(busCfgFrameObjectBase).Value == EFlexRayKeySlotType.SYNC_AND_NULL_FRAME)
+                        if (busCfgFrameData.FlexRayKeyFrameType.GetValue(busCfgFrameObjectBase).Value == EFlexRayKeySlotType.e_Sync)
                         {
                             numberOfSyncFrames += 1;
                         }
@@ -214,7 +214,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
                 {
                     foreach (IObjectBase busCfgFrameObjectBase in busCfgOutPortRelations.IsParentOfBusCfgFrame.Children(busCfgOutPortObjectBase))
                     {
-                        if (busCfgFrameData.FlexRayKeyFrameType.GetValue(busCfgFrameObjectBase).Value == EFlexRayKeySlotType.STARTUP_FRAME)
+                        if (busCfgFrameData.FlexRayKeyFrameType.GetValue(busCfgFrameObjectBase).Value == EFlexRayKeySlotType.e_Startup)
                         {
                             numberOfSyncFrames += 1;
                         }
