@@ -87,6 +87,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
             if (this.busCfgData.Entities.GroundStateTask.TopNodes.Any())
             { throw new ArgumentException(); }
             awNewTask = this.busCfgData.Entities.GroundStateTask.Generate(newTaskId);
+            gstData.EntryCCode.SetValue(awNewTask, new List<string>());
             break;
           default:
             throw new ArgumentException();
