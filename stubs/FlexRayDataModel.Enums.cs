@@ -5,11 +5,7 @@ namespace torneTec.FlexRayMM.FlexRayDataModel.Interfaces
 	{
 		Consumer,
 		Producer,
-		RECEIVE,
-		RequestedEventBuffer,
-		Rx,
-		TRANSMIT,
-		Tx
+		RequestedEventBuffer
 	}
 
 	public enum EBufferTransmissionMode
@@ -37,22 +33,16 @@ namespace torneTec.FlexRayMM.FlexRayDataModel.Interfaces
 
 	public enum ECommunciationTaskType
 	{
-		AUTOSAR_StartupFrame_Transmission,
-		AUTOSAR_Sync_Frame_Transmission,
 		BackgroundTransmitFrames,
 		DynamicDeliverTask,
 		DynamicFetchTask,
 		E2ETransmit,
-		EntryCode,
-		ExitCode,
 		FT,
 		InitTask,
 		InterruptTriggered,
 		Normal,
-		NullFrame_Transmission,
 		OnInterruptTask,
 		Receive,
-		Rx,
 		Send,
 		SendReceive,
 		StaticDeliverTask,
@@ -63,7 +53,6 @@ namespace torneTec.FlexRayMM.FlexRayDataModel.Interfaces
 		TransmitFrames,
 		TransmitRx,
 		TransmitTx,
-		Tx,
 		Unknown
 	}
 
@@ -76,18 +65,12 @@ namespace torneTec.FlexRayMM.FlexRayDataModel.Interfaces
 	{
 		Coded,
 		Physical,
-		PhysicalValue,
-		RawValue,
 		Unspecified
 	}
 
 	public enum EDataTypes
 	{
-		BINARY,
 		BIT,
-		Byte,
-		DOUBLE,
-		Double,
 		ETypeBinary,
 		ETypeDouble,
 		ETypeInt16,
@@ -100,43 +83,10 @@ namespace torneTec.FlexRayMM.FlexRayDataModel.Interfaces
 		ETypeUInt32,
 		ETypeUInt64,
 		ETypeUInt8,
-		FLOAT_32_BIT_IEEE_754,
-		FLOAT_64_BIT_IEEE_754,
-		Float,
-		INT16,
-		INT32,
-		INT64,
-		INT8,
-		Int,
-		Long,
 		PACKED_BIT,
-		SByte,
-		SIGNED_INTEGER_16_BIT,
-		SIGNED_INTEGER_32_BIT,
-		SINGLE,
-		SInt16,
-		SInt32,
-		SInt8,
-		Short,
 		U32,
 		U64,
-		UINT16,
-		UINT32,
-		UINT64,
-		UINT8,
-		UInt,
-		UInt16,
-		UInt32,
-		UInt8,
-		ULong,
-		UNSIGNED_INTEGER_16_BIT,
-		UNSIGNED_INTEGER_32_BIT,
-		UShort,
 		bitfield,
-		bytefield,
-		doubleValue,
-		int16,
-		uint16,
 		unknown
 	}
 
@@ -156,38 +106,19 @@ namespace torneTec.FlexRayMM.FlexRayDataModel.Interfaces
 
 	public enum EElementType
 	{
-		ECUMapping,
-		FlexRayCfg,
 		FrameData,
-		HILInPort,
-		HILOutPort,
-		HILSignal,
 		InPortData,
 		LPDUData,
 		OutPortData,
-		PDUMapping,
-		SignalCoding,
 		SignalData,
-		SignalInstanceData,
-		SignalMapping
+		SignalInstanceData
 	}
 
 	public enum EFlexRayKeySlotType
 	{
 		DynamicSlot,
-		Idle,
 		KEY_SLOT,
-		KeyIndicatorForNextCycle,
-		NONE,
-		None,
-		NotUsedAsKeyslot,
-		STARTUP_FRAME,
-		SYNC_AND_NULL_FRAME,
 		Startup,
-		StartupFrame,
-		Sync,
-		SyncAndStartUp,
-		SyncFrame,
 		Unspecified,
 		e_Null,
 		e_Startup,
@@ -206,8 +137,6 @@ namespace torneTec.FlexRayMM.FlexRayDataModel.Interfaces
 		PayloadAndNetworkManagement,
 		Signals,
 		XCP,
-		XCPInAndXCPOut,
-		XCPOut,
 		XCPRequest,
 		XCPResponse,
 		XCPRuntimeConfigured,
@@ -245,7 +174,6 @@ namespace torneTec.FlexRayMM.FlexRayDataModel.Interfaces
 		Dual,
 		EvenlyTOEStatic,
 		FIXED_ASYNC,
-		Inhibited_In_EXF,
 		Inhibited_In_SYNC_Frames,
 		Mixed,
 		Not_Supported_OR_Inhibited,
@@ -255,16 +183,12 @@ namespace torneTec.FlexRayMM.FlexRayDataModel.Interfaces
 		STATIC,
 		SemiStaticEvenTransmitted,
 		SemiStaticOddlyTransmitted,
-		Static,
 		Static16bit,
-		StaticDouble,
 		StaticEvenTransmitted,
 		StaticOddTransmitted,
-		StaticSingle,
 		StaticStartupSync,
 		StaticSync,
 		StatorSyncReserved,
-		TransmitTriggered,
 		TransmitTriggeredWithCycleMatch,
 		TransmitTriggeredWithNexMatch,
 		Transmit_Even_Cycle,
@@ -295,7 +219,6 @@ namespace torneTec.FlexRayMM.FlexRayDataModel.Interfaces
 
 	public enum ESupportedBoardType
 	{
-		APU82481,
 		DS1005,
 		DS1006,
 		DS1007,
@@ -304,9 +227,6 @@ namespace torneTec.FlexRayMM.FlexRayDataModel.Interfaces
 		DS2655,
 		DS4QNX,
 		DS600,
-		FRBase,
-		FRConfigurable,
-		FRMultiCC,
 		SCALEXIO
 	}
 
@@ -330,8 +250,6 @@ namespace torneTec.FlexRayMM.FlexRayDataModel.Interfaces
 		ERay,
 		ERay5200,
 		ERay5203,
-		E_ERAY,
-		E_FPGA,
 		ExternalERay,
 		FPGAv11,
 		MFR4200,
@@ -345,11 +263,6 @@ namespace torneTec.FlexRayMM.FlexRayDataModel.Interfaces
 		V850ES,
 		ds3342,
 		ds4340,
-		eCC_ERAY,
-		eCC_MFR4200,
-		eCC_MFR4300,
-		eCC_MFR4300_FPGA_V1,
-		eCC_MFR4310,
 		eE_Ray_PFR37C5,
 		torneTec
 	}
