@@ -23,11 +23,6 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.Tests
 			get { return this.net.Manager.GetdSPACENodeConsistencyChecker(); }
 		}
 
-		private IdSPACENodeConfigurationSupporter Supporter
-		{
-			get { return this.net.Manager.GetdSPACENodeConfigurationSupporter(); }
-		}
-
 		private IBusCfgAbstractTaskData TaskData
 		{
 			get { return this.net.BusCfg.AbstractTask.Data; }
@@ -38,14 +33,9 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.Tests
 			get { return this.net.BusCfg.GroundStateTask.TopNodes.Single(); }
 		}
 
-		private string Id(IObjectBase element)
-		{
-			return this.net.BusCfg.Element.Data.Id.GetValue(element);
-		}
-
 		private IObjectBase Task(string name)
 		{
-			return this.Supporter.CreateTask(this.net.NodeId, ETaskType.Communication, name);
+			return this.net.Supporter.CreateTask(this.net.NodeId, ETaskType.Communication, name);
 		}
 
 		/// <summary>
@@ -63,9 +53,9 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.Tests
 		/// </summary>
 		private void SimulateEngineFrames()
 		{
-			this.Supporter.AssignSignalToSimulation(this.net.NodeId, "EngineSpeed_Instance", "Engine_Out_A");
-			this.Supporter.AssignSignalToSimulation(this.net.NodeId, "EngineTemperature_Instance", "Engine_Out_A");
-			this.Supporter.AssignFrameToSimulation(this.net.NodeId, "EngineRawData", "Engine_Out_A");
+			this.net.Supporter.AssignSignalToSimulation(this.net.NodeId, "EngineSpeed_Instance", "Engine_Out_A");
+			this.net.Supporter.AssignSignalToSimulation(this.net.NodeId, "EngineTemperature_Instance", "Engine_Out_A");
+			this.net.Supporter.AssignFrameToSimulation(this.net.NodeId, "EngineRawData", "Engine_Out_A");
 		}
 
 		[Fact]
@@ -91,15 +81,15 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.Tests
 		{
 			IObjectBase task1 = this.Task("Task1");
 			IObjectBase task2 = this.Task("Task2");
-			Assert.True(this.Checker.IsTaskNameValid(this.Id(task2)));
-			Assert.True(this.Checker.IsTaskNameValid(this.Id(this.GST)));
+			Assert.True(this.Checker.IsTaskNameValid(this.net.Id(task2)));
+			Assert.True(this.Checker.IsTaskNameValid(this.net.Id(this.GST)));
 
 			this.TaskData.ShortName.SetValue(task2, string.Empty);
-			Assert.False(this.Checker.IsTaskNameValid(this.Id(task2)));
+			Assert.False(this.Checker.IsTaskNameValid(this.net.Id(task2)));
 			Assert.True(this.SentOnce(MessageIDList.ID_FLCM_TASK_INVALID_NAME));
 
 			this.TaskData.ShortName.SetValue(task2, "Task1");
-			Assert.False(this.Checker.IsTaskNameValid(this.Id(task1)));
+			Assert.False(this.Checker.IsTaskNameValid(this.net.Id(task1)));
 			Assert.True(this.SentOnce(MessageIDList.ID_FLCM_NAME_NOT_UNIQUE));
 		}
 
@@ -107,9 +97,9 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.Tests
 		public void RefusesATaskTimingThatDoesNotFitTheCycle()
 		{
 			IObjectBase task = this.Task("Task1");
-			string id = this.Id(task);
+			string id = this.net.Id(task);
 			Assert.True(this.Checker.IsTaskTimingValid(id));
-			Assert.True(this.Checker.IsTaskTimingValid(this.Id(this.GST)));
+			Assert.True(this.Checker.IsTaskTimingValid(this.net.Id(this.GST)));
 
 			this.TaskData.Offset.SetValue(task, this.TaskData.Offset.GetValue(this.GST) + 1);
 			Assert.False(this.Checker.IsTaskTimingValid(id));
@@ -130,9 +120,9 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.Tests
 		public void KeepsTheGroundStateTask()
 		{
 			IObjectBase task = this.Task("Task1");
-			Assert.True(this.Checker.CanTaskBeRemoved(this.Id(task)));
-			Assert.False(this.Checker.CanTaskBeRemoved(this.Id(this.GST)));
-			Assert.Throws<IncorrectEntityTypeException>(() => this.Supporter.RemoveTask(this.Id(this.GST)));
+			Assert.True(this.Checker.CanTaskBeRemoved(this.net.Id(task)));
+			Assert.False(this.Checker.CanTaskBeRemoved(this.net.Id(this.GST)));
+			Assert.Throws<IncorrectEntityTypeException>(() => this.net.Supporter.RemoveTask(this.net.Id(this.GST)));
 			Assert.Single(this.net.BusCfg.GroundStateTask.TopNodes);
 		}
 
@@ -151,22 +141,22 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.Tests
 		{
 			this.SimulateEngineFrames();
 			IBusCfgEntities cfg = this.net.BusCfg;
-			string signalPort = this.Id(cfg.SignalInstance.Relations.IsChildOfBusCfgOutPort.Children(cfg.SignalInstance.GetEntity("EngineSpeed_InstanceA")).Single());
-			string framePort = this.Id(cfg.Frame.Relations.IsChildOfBusCfgOutPort.Children(cfg.Frame.GetEntity("EngineRawDataA")).Single());
-			IObjectBase application = this.Supporter.CreateTask(this.net.NodeId, ETaskType.Application, "App1");
+			string signalPort = this.net.Id(cfg.SignalInstance.Relations.IsChildOfBusCfgOutPort.Children(cfg.SignalInstance.GetEntity("EngineSpeed_InstanceA")).Single());
+			string framePort = this.net.Id(cfg.Frame.Relations.IsChildOfBusCfgOutPort.Children(cfg.Frame.GetEntity("EngineRawDataA")).Single());
+			IObjectBase application = this.net.Supporter.CreateTask(this.net.NodeId, ETaskType.Application, "App1");
 			this.TaskData.Offset.SetValue(application, 1000); // after slot 1, in which the task must not write the frame
-			string task = this.Id(application);
-			string gst = this.Id(this.GST);
+			string task = this.net.Id(application);
+			string gst = this.net.Id(this.GST);
 			Assert.True(this.Checker.IsSignalWithTaskCompatible("EngineSpeed_InstanceA", task, signalPort));
 			Assert.True(this.Checker.IsFrameWithTaskCompatible("EngineRawDataA", task, framePort));
-			Assert.False(this.Checker.IsSignalWithTaskCompatible("EngineSpeed_InstanceA", this.Id(this.Task("Task1")), signalPort));
+			Assert.False(this.Checker.IsSignalWithTaskCompatible("EngineSpeed_InstanceA", this.net.Id(this.Task("Task1")), signalPort));
 			Assert.False(this.Checker.IsSignalWithTaskCompatible("EngineSpeed_InstanceA", gst, signalPort));
 			Assert.False(this.Checker.IsFrameWithTaskCompatible("EngineRawDataA", gst, framePort));
 			Assert.False(this.Checker.IsFrameWithTaskCompatible("EngineStatusA", task, signalPort));
 
 			// the ports are served by a task already
-			this.Supporter.AssignSignalToTask(task, "EngineSpeed_InstanceA", signalPort);
-			this.Supporter.AssignFrameToTask(task, "EngineRawDataA", framePort);
+			this.net.Supporter.AssignSignalToTask(task, "EngineSpeed_InstanceA", signalPort);
+			this.net.Supporter.AssignFrameToTask(task, "EngineRawDataA", framePort);
 			Assert.False(this.Checker.IsSignalWithTaskCompatible("EngineSpeed_InstanceA", task, signalPort));
 			Assert.False(this.Checker.IsFrameWithTaskCompatible("EngineRawDataA", task, framePort));
 		}
@@ -188,10 +178,10 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.Tests
 		public void RefusesALoadedProjectThatRefersToWhatTheKMatrixNoLongerHolds()
 		{
 			// a simulated frame that lacks a signal its ECU sends
-			this.Supporter.AssignSignalToSimulation(this.net.NodeId, "EngineSpeed_Instance", "Engine_Out_A");
+			this.net.Supporter.AssignSignalToSimulation(this.net.NodeId, "EngineSpeed_Instance", "Engine_Out_A");
 			Assert.False(this.Checker.CheckProjectDataConsistency());
 			Assert.True(this.SentOnce(MessageIDList.CheckErrorMonitorSignalInstanceMissing));
-			this.Supporter.RemoveSignalFromSimulation(this.net.NodeId, "EngineSpeed_InstanceA", "Engine_Out_A");
+			this.net.Supporter.RemoveSignalFromSimulation(this.net.NodeId, "EngineSpeed_InstanceA", "Engine_Out_A");
 
 			// a monitor ECU that is gone
 			IObjectBase cluster = this.net.BusCfg.Cluster.TopNodes.Single();
@@ -201,7 +191,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.Tests
 			this.net.BusCfg.Cluster.Data.XCPMasterNodeId.SetValue(cluster, null);
 
 			// a simulated frame that its ECU port no longer sends
-			this.Supporter.AssignFrameToSimulation(this.net.NodeId, "EngineRawData", "Engine_Out_A");
+			this.net.Supporter.AssignFrameToSimulation(this.net.NodeId, "EngineRawData", "Engine_Out_A");
 			Assert.True(this.Checker.CheckProjectDataConsistency());
 			IKMatrixEntities km = this.net.KMatrix;
 			km.Frame.Relations.IsChildOfKMatrixOutPort.Remove(km.OutPort.GetEntity("Engine_Out_A"), km.Frame.GetEntity("EngineRawData"));

@@ -7,6 +7,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.Tests
 	using TorneTec.Hbc.Data;
 	using torneTec.Bus.Common.BusDataAccessSupporter;
 	using torneTec.Bus.Common.BusDataAccessSupporter.Interfaces.FlexRayDataModel;
+	using torneTec.FlexRayMM.FlexRayConfigurationManager.Interfaces;
 	using torneTec.FlexRayMM.MessageManager;
 	using torneTec.FlexRayMM.MessageManager.Interfaces;
 
@@ -43,6 +44,24 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.Tests
 		public IKMatrixEntities KMatrix
 		{
 			get { return this.Manager.GetKMatrixData().Entities; }
+		}
+
+		public IdSPACENodeConfigurationSupporterExtended Supporter
+		{
+			get { return (IdSPACENodeConfigurationSupporterExtended)this.Manager.GetdSPACENodeConfigurationSupporter(); }
+		}
+
+		public string Id(IObjectBase element)
+		{
+			return this.BusCfg.Element.Data.Id.GetValue(element);
+		}
+
+		/// <summary>
+		/// The id of the HIL port of the node that simulates the HIL frame.
+		/// </summary>
+		public string PortOf(string hilFrameId)
+		{
+			return this.Id(this.BusCfg.Frame.Relations.IsChildOfBusCfgOutPort.Children(this.BusCfg.Frame.GetEntity(hilFrameId)).Single());
 		}
 
 		/// <summary>

@@ -17,11 +17,6 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.Tests
 	{
 		private readonly ExampleNetwork net = new ExampleNetwork();
 
-		private IdSPACENodeConfigurationSupporter Supporter
-		{
-			get { return this.net.Manager.GetdSPACENodeConfigurationSupporter(); }
-		}
-
 		private IHardwareConfigurationHelper Helper
 		{
 			get { return this.net.Manager.GetHardwareConfigurationHelper(); }
@@ -37,7 +32,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.Tests
 		/// </summary>
 		private IObjectBase Task(uint offset)
 		{
-			IObjectBase task = this.Supporter.CreateTask(this.net.NodeId, ETaskType.Communication, "Task1");
+			IObjectBase task = this.net.Supporter.CreateTask(this.net.NodeId, ETaskType.Communication, "Task1");
 			this.net.BusCfg.AbstractTask.Data.Offset.SetValue(task, offset);
 			return task;
 		}
@@ -46,11 +41,11 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.Tests
 		public void ListsTheSupportedHardware()
 		{
 			Assert.Equal(new[] { ESupportedBoardType.DS1006, ESupportedBoardType.DS1007, ESupportedBoardType.DS2650, ESupportedBoardType.DS2655 },
-				this.Supporter.GetSupportedProcessorBoards());
-			Assert.Equal(new[] { ESupportedIOBoardType.FIU, ESupportedIOBoardType.FIU_QUAD }, this.Supporter.GetSupportedIOBoards(ESupportedBoardType.DS2650));
+				this.net.Supporter.GetSupportedProcessorBoards());
+			Assert.Equal(new[] { ESupportedIOBoardType.FIU, ESupportedIOBoardType.FIU_QUAD }, this.net.Supporter.GetSupportedIOBoards(ESupportedBoardType.DS2650));
 			// DS183 is for single channel clusters only
 			Assert.Equal(new[] { ESupportedCCType.DS180, ESupportedCCType.DS181_PCC, ESupportedCCType.DS181_QSC },
-				this.Supporter.GetSupportedCCs(ESupportedBoardType.DS1006, ESupportedIOBoardType.DS2211));
+				this.net.Supporter.GetSupportedCCs(ESupportedBoardType.DS1006, ESupportedIOBoardType.DS2211));
 			Assert.Equal(new[] { "DS181_FIUC" }, this.Helper.GetAvailableControllerModules("DS2655", "FIUC"));
 		}
 
@@ -59,9 +54,9 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.Tests
 		{
 			Assert.Equal(new[] { "DS1006", "DS2211", "DS180" }, new[] { this.Helper.UsedProcessorBoardType, this.Helper.UsedIOBoardType, this.Helper.UsedControllerModule });
 			Assert.Equal(EBoardTypeCompatibilityLevel.Equal,
-				this.Supporter.CheckConfigurationAgainstHardware(this.net.NodeId, ESupportedBoardType.DS1007, ESupportedIOBoardType.DS2211, ESupportedCCType.DS181_PCC));
+				this.net.Supporter.CheckConfigurationAgainstHardware(this.net.NodeId, ESupportedBoardType.DS1007, ESupportedIOBoardType.DS2211, ESupportedCCType.DS181_PCC));
 
-			this.Supporter.SetHardwareType(this.net.NodeId, ESupportedBoardType.DS1007, ESupportedIOBoardType.DS2211, ESupportedCCType.DS181_PCC, false);
+			this.net.Supporter.SetHardwareType(this.net.NodeId, ESupportedBoardType.DS1007, ESupportedIOBoardType.DS2211, ESupportedCCType.DS181_PCC, false);
 
 			IObjectBase node = this.net.BusCfg.ECU.TopNodes.Single();
 			Assert.Equal(ESupportedBoardType.DS1007, this.net.BusCfg.ECU.Data.BoardType.GetValue(node));
@@ -84,16 +79,16 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.Tests
 			this.net.Messages.Messages.Clear();
 
 			Assert.Equal(EBoardTypeCompatibilityLevel.CanNotBeCreated,
-				this.Supporter.CheckConfigurationAgainstHardware(this.net.NodeId, ESupportedBoardType.DS1007, ESupportedIOBoardType.DS2211, ESupportedCCType.DS180));
+				this.net.Supporter.CheckConfigurationAgainstHardware(this.net.NodeId, ESupportedBoardType.DS1007, ESupportedIOBoardType.DS2211, ESupportedCCType.DS180));
 			Assert.Throws<ArgumentException>(() =>
-				this.Supporter.SetHardwareType(this.net.NodeId, ESupportedBoardType.DS1007, ESupportedIOBoardType.DS2211, ESupportedCCType.DS180, false));
+				this.net.Supporter.SetHardwareType(this.net.NodeId, ESupportedBoardType.DS1007, ESupportedIOBoardType.DS2211, ESupportedCCType.DS180, false));
 
 			Assert.Equal("DS1006", this.Helper.UsedProcessorBoardType);
 			Assert.Equal(offset, this.GSTOffset);
 			Assert.Equal(4910u, this.net.BusCfg.AbstractTask.Data.Offset.GetValue(task));
 			Assert.Empty(this.net.Messages.Messages);
 
-			this.Supporter.ListConfigurationViolations(this.net.NodeId, ESupportedBoardType.DS1007, ESupportedIOBoardType.DS2211, ESupportedCCType.DS180);
+			this.net.Supporter.ListConfigurationViolations(this.net.NodeId, ESupportedBoardType.DS1007, ESupportedIOBoardType.DS2211, ESupportedCCType.DS180);
 			Assert.True(this.net.Sent(MessageIDList.ID_FLCM_APPTASK_AND_GROUNDSTATETASK_ARE_OVERLAPPED));
 
 			// by name the helper overrides the configuration: it removes the tasks
@@ -106,9 +101,9 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.Tests
 		public void RefusesHardwareThatIsNotOffered()
 		{
 			Assert.Throws<ArgumentException>(() =>
-				this.Supporter.CheckConfigurationAgainstHardware(this.net.NodeId, ESupportedBoardType.DS1006, ESupportedIOBoardType.DS2211, ESupportedCCType.DS183));
+				this.net.Supporter.CheckConfigurationAgainstHardware(this.net.NodeId, ESupportedBoardType.DS1006, ESupportedIOBoardType.DS2211, ESupportedCCType.DS183));
 			Assert.Throws<ArgumentException>(() =>
-				this.Supporter.SetHardwareType(this.net.NodeId, ESupportedBoardType.DS1006, ESupportedIOBoardType.FIU, ESupportedCCType.DS180, false));
+				this.net.Supporter.SetHardwareType(this.net.NodeId, ESupportedBoardType.DS1006, ESupportedIOBoardType.FIU, ESupportedCCType.DS180, false));
 			Assert.Throws<ArgumentException>(() => this.Helper.CheckHardwareConfiguration("DS2655", "FIUC", "DS180"));
 			Assert.Equal("DS180", this.Helper.UsedControllerModule);
 		}
@@ -133,7 +128,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.Tests
 		[Fact]
 		public void SetsMultipleBussesAndRollsThemBackWhenTheGroundStateTaskCannotMove()
 		{
-			var supporter = (IdSPACENodeConfigurationSupporterExtended)this.Supporter;
+			var supporter = (IdSPACENodeConfigurationSupporterExtended)this.net.Supporter;
 			IObjectBase settings = this.net.BusCfg.ProjectSettings.TopNodes.Single();
 			var data = this.net.BusCfg.ProjectSettings.Data;
 

@@ -22,11 +22,6 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.Tests
 	{
 		private readonly ExampleNetwork net = new ExampleNetwork();
 
-		private IdSPACENodeConfigurationSupporterExtended Supporter
-		{
-			get { return (IdSPACENodeConfigurationSupporterExtended)this.net.Manager.GetdSPACENodeConfigurationSupporter(); }
-		}
-
 		private IParameterAccess Access
 		{
 			get { return this.net.Manager.GetParameterAccess(); }
@@ -44,7 +39,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.Tests
 		{
 			foreach (string portId in portIds)
 			{
-				this.Supporter.AssignSignalToSimulation(this.net.NodeId, signalId + "_Instance", portId);
+				this.net.Supporter.AssignSignalToSimulation(this.net.NodeId, signalId + "_Instance", portId);
 			}
 			return this.Cfg.Element.GetEntity(hilId);
 		}
@@ -113,7 +108,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.Tests
 			this.Cfg.ECUMembership.Data.EcuID.SetValue(membership, "Engine");
 			this.Cfg.ECUMembership.Data.ECUDisableMode.SetValue(membership, EECUDisableMode.LeaveComplete);
 			this.Cfg.ECUMembership.Data.TxCCMembership.SetValue(membership, 1);
-			this.Supporter.AssignFrameToSimulation(this.net.NodeId, "EngineRawData", "Engine_Out_A");
+			this.net.Supporter.AssignFrameToSimulation(this.net.NodeId, "EngineRawData", "Engine_Out_A");
 			IObjectBase frame = this.Cfg.Frame.GetEntity("EngineRawDataA");
 			this.Cfg.ECUMembership.Relations.IsParentOfBusCfgOutPort.Add(this.OutPort(frame), membership);
 			// a frame that is no key frame may start the model by hardware
@@ -148,13 +143,13 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.Tests
 		{
 			IObjectBase signal = this.Simulate("EngineTemperature", "EngineTemperatureA", "Engine_Out_A");
 			const string Coding = "EngineTemperature_Coding";
-			Assert.Null(this.Supporter.GetPhysicalValue(100, Coding));
+			Assert.Null(this.net.Supporter.GetPhysicalValue(100, Coding));
 
 			// physical = coded - 40, coded values are unsigned 8 bit integers
 			this.DeducePhysicalDataTypes(true);
-			Assert.Equal(60.0, this.Supporter.GetPhysicalValue(100, Coding));
-			Assert.Equal(new object[] { 100.0, 255.0, 0.0 }, new[] { 60.4, 300, -50 }.Select(value => this.Supporter.GetCodedValue(value, Coding)));
-			Assert.Throws<EntityDoesNotExistException>(() => this.Supporter.GetCodedValue(1, "NoSuchCoding"));
+			Assert.Equal(60.0, this.net.Supporter.GetPhysicalValue(100, Coding));
+			Assert.Equal(new object[] { 100.0, 255.0, 0.0 }, new[] { 60.4, 300, -50 }.Select(value => this.net.Supporter.GetCodedValue(value, Coding)));
+			Assert.Throws<EntityDoesNotExistException>(() => this.net.Supporter.GetCodedValue(1, "NoSuchCoding"));
 
 			IBusCfgSignalData data = this.Cfg.Signal.Data;
 			this.Access.SetParameter(signal, data.PhysicalInitialValue, "20");
@@ -190,25 +185,25 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.Tests
 			IObjectBase driveMode = this.net.KMatrix.Coding.GetEntity("DriveMode_Coding");
 			Assert.Equal(new object[] { (byte)0, 15 }, new[] { coding.CodedMinValue.GetValue(driveMode), coding.CodedMaxValue.GetValue(driveMode) });
 
-			this.Supporter.ClearDeducedCodedMinMaxValues();
+			this.net.Supporter.ClearDeducedCodedMinMaxValues();
 			Assert.Null(coding.CodedMaxValue.GetValue(driveMode));
-			this.Supporter.DeduceCodedMinMaxValues();
+			this.net.Supporter.DeduceCodedMinMaxValues();
 			Assert.Equal(15, coding.CodedMaxValue.GetValue(driveMode));
 		}
 
 		[Fact]
 		public void SetsTheTransmissionModeTheKMatrixDeclaresForTheFrame()
 		{
-			this.Supporter.AssignFrameToSimulation(this.net.NodeId, "EngineRawData", "Engine_Out_A");
+			this.net.Supporter.AssignFrameToSimulation(this.net.NodeId, "EngineRawData", "Engine_Out_A");
 			IObjectBase frame = this.Cfg.Frame.GetEntity("EngineRawDataA");
 			Func<string> timing = () => this.Cfg.Frame.Data.DefaultTransmissionModeTimingId.GetValue(frame);
 			Assert.Equal("EngineRawData_Timing", timing());
-			Assert.Equal(new[] { 1u }, this.Supporter.GetSupportedTransmissionModesOfHilPDU(frame));
+			Assert.Equal(new[] { 1u }, this.net.Supporter.GetSupportedTransmissionModesOfHilPDU(frame));
 
 			this.Cfg.Frame.Relations.DefaultTransmissionModeTiming.Clear(frame);
-			this.Supporter.SetTransmissionModeOfHilPDU(frame, 2);
+			this.net.Supporter.SetTransmissionModeOfHilPDU(frame, 2);
 			Assert.Empty(this.Cfg.Frame.Relations.DefaultTransmissionModeTiming.Children(frame));
-			this.Supporter.SetTransmissionModeOfHilPDU(frame, 1);
+			this.net.Supporter.SetTransmissionModeOfHilPDU(frame, 1);
 			Assert.Same(this.net.KMatrix.TransmissionModeTiming.GetEntity("EngineRawData_Timing"),
 				this.Cfg.Frame.Relations.DefaultTransmissionModeTiming.Children(frame).Single());
 		}
@@ -243,7 +238,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.Tests
 			Func<object[]> counter = () => new[] { data.AliveCounterStart.GetValue(port), data.AliveCounterStop.GetValue(port), data.AliveCounterIncrement.GetValue(port) };
 			Assert.Equal(new object[] { 0, 1, 1 }, counter());
 			data.IsUsedAsAliveCounter.SetValue(port, false);
-			this.Supporter.SetAliveCounterProperty(this.Cfg.Element.Data.Id.GetValue(port));
+			this.net.Supporter.SetAliveCounterProperty(this.Cfg.Element.Data.Id.GetValue(port));
 			Assert.Equal(new object[] { null, null, null }, counter());
 		}
 
@@ -253,7 +248,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.Tests
 			IObjectBase frame = this.Simulate("GearPosition", "GearDataA", "Gateway_Out_A");
 			this.Simulate("GearRequest", "GearDataA", "Gateway_Out_A");
 			IList<uint> eventCodes, cyclicCodes;
-			this.Supporter.GetMuxPDUSwitchCodes("GearDataA", out eventCodes, out cyclicCodes);
+			this.net.Supporter.GetMuxPDUSwitchCodes("GearDataA", out eventCodes, out cyclicCodes);
 			Assert.Equal(new[] { 2u }, eventCodes);
 			Assert.Equal(new[] { 1u }, cyclicCodes);
 
@@ -261,14 +256,14 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.Tests
 			Assert.Equal(new uint?[] { 1, 2 }, new[] { data.DefaultCyclicSwitchCode.GetValue(frame), data.DefaultEventSwitchCode.GetValue(frame) });
 			Assert.Throws<ArgumentOutOfRangeException>(() => this.Access.SetParameter(frame, data.DefaultCyclicSwitchCode, 2u));
 			data.DefaultCyclicSwitchCode.SetValue(frame, 7);
-			this.Supporter.SetDefaultSwitchCode(frame, this.net.KMatrix.Frame.GetEntity("GearData"), this.net.Manager.GetKMatrixData());
+			this.net.Supporter.SetDefaultSwitchCode(frame, this.net.KMatrix.Frame.GetEntity("GearData"), this.net.Manager.GetKMatrixData());
 			Assert.Equal(1u, data.DefaultCyclicSwitchCode.GetValue(frame));
 
 			// its PDU has an update bit, the PDU of EngineStatus has none
-			this.Supporter.SetIgnoreUpdateBitParameter(frame, false);
+			this.net.Supporter.SetIgnoreUpdateBitParameter(frame, false);
 			Assert.False(data.IgnoreUpdateBit.GetValue(frame));
 			IObjectBase other = this.Simulate("EngineSpeed", "EngineStatusA", "Engine_Out_A");
-			this.Supporter.SetIgnoreUpdateBitParameter(other, false);
+			this.net.Supporter.SetIgnoreUpdateBitParameter(other, false);
 			Assert.Null(data.IgnoreUpdateBit.GetValue(other));
 			Assert.False(data.IgnoreUpdateBit.IsSettable(other));
 		}

@@ -37,7 +37,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.Tests
 			supporter.AssignSignalToMonitoring(this.saved.NodeId, "BrakePressure_Instance", "Brake_Out_B");
 			IObjectBase task = supporter.CreateTask(this.saved.NodeId, ETaskType.Application, "App1");
 			this.Cfg.AbstractTask.Data.Offset.SetValue(task, 1000);
-			supporter.AssignFrameToTask(this.Id(task), "EngineRawDataA", this.Id(this.Port("EngineRawDataA")));
+			supporter.AssignFrameToTask(this.saved.Id(task), "EngineRawDataA", this.saved.Id(this.Port("EngineRawDataA")));
 
 			// an L-PDU that an older version made and that no port uses
 			IObjectBase unused = this.Cfg.LPDU.Generate("EngineStatus_LPDU");
@@ -58,11 +58,6 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.Tests
 		private IObjectBase Root
 		{
 			get { return this.Cfg.Root.TopNodes.Single(); }
-		}
-
-		private string Id(IObjectBase element)
-		{
-			return this.Cfg.Element.Data.Id.GetValue(element);
 		}
 
 		/// <summary>

@@ -19,11 +19,6 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.Tests
 	{
 		private readonly ExampleNetwork net = new ExampleNetwork();
 
-		private IdSPACENodeConfigurationSupporter Supporter
-		{
-			get { return this.net.Manager.GetdSPACENodeConfigurationSupporter(); }
-		}
-
 		private IBusCfgEntities Cfg
 		{
 			get { return this.net.BusCfg; }
@@ -89,19 +84,19 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.Tests
 		public void SimulatesAFrameAndASignalOfAnotherECUAndRemovesThem()
 		{
 			string node = this.net.NodeId;
-			this.Supporter.AssignFrameToSimulation(node, "EngineRawData", "Engine_Out_A");
+			this.net.Supporter.AssignFrameToSimulation(node, "EngineRawData", "Engine_Out_A");
 			IObjectBase port = this.HilPort("Engine_Out_A", "Engine", "ChannelA", true);
 			this.HilFrame("EngineRawData", port);
-			this.Supporter.RemoveFrameFromSimulation(node, "EngineRawDataA", "Engine_Out_A");
+			this.net.Supporter.RemoveFrameFromSimulation(node, "EngineRawDataA", "Engine_Out_A");
 			this.AssertNoHilObjectLeft();
 
-			this.Supporter.AssignSignalToSimulation(node, "EngineTemperature_Instance", "Engine_Out_A");
+			this.net.Supporter.AssignSignalToSimulation(node, "EngineTemperature_Instance", "Engine_Out_A");
 			port = this.HilPort("Engine_Out_A", "Engine", "ChannelA", true);
 			IObjectBase frame = this.HilFrame("EngineStatus", port);
 			IObjectBase signal = this.HilSignal("EngineTemperature", frame, port);
 			Assert.Equal(40UL, this.Cfg.Signal.Data.CodedInitialValue.GetValue(signal));
 			Assert.Equal(EFlexRayKeySlotType.e_Startup, this.Cfg.Frame.Data.FlexRayKeyFrameType.GetValue(frame));
-			this.Supporter.RemoveSignalFromSimulation(node, "EngineTemperature_InstanceA", "Engine_Out_A");
+			this.net.Supporter.RemoveSignalFromSimulation(node, "EngineTemperature_InstanceA", "Engine_Out_A");
 			this.AssertNoHilObjectLeft();
 			Assert.Empty(this.Cfg.Signal.TopNodes);
 		}
@@ -110,23 +105,23 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.Tests
 		public void MonitorsAFrameAndASignalOfAnotherECUAndRemovesThem()
 		{
 			string node = this.net.NodeId;
-			this.Supporter.AssignFrameToMonitoring(node, "EngineRawData", "Engine_Out_A");
+			this.net.Supporter.AssignFrameToMonitoring(node, "EngineRawData", "Engine_Out_A");
 			this.HilFrame("EngineRawData", this.HilPort("Engine_Out_A", "Engine", "ChannelA", false));
-			this.Supporter.RemoveFrameFromMonitoring(node, "EngineRawDataA", "Engine_Out_A");
+			this.net.Supporter.RemoveFrameFromMonitoring(node, "EngineRawDataA", "Engine_Out_A");
 			this.AssertNoHilObjectLeft();
 
-			this.Supporter.AssignSignalToMonitoring(node, "BrakePressure_Instance", "Brake_Out_A");
+			this.net.Supporter.AssignSignalToMonitoring(node, "BrakePressure_Instance", "Brake_Out_A");
 			IObjectBase port = this.HilPort("Brake_Out_A", "Brake", "ChannelA", false);
 			this.HilSignal("BrakePressure", this.HilFrame("BrakeStatus", port), port);
-			this.Supporter.RemoveSignalFromMonitoring(node, "BrakePressure_InstanceA", "Brake_Out_A");
+			this.net.Supporter.RemoveSignalFromMonitoring(node, "BrakePressure_InstanceA", "Brake_Out_A");
 			this.AssertNoHilObjectLeft();
 		}
 
 		[Fact]
 		public void LinksTheHilObjectsOfBothChannelsAndUnlinksThemOnRemoval()
 		{
-			this.Supporter.AssignSignalToSimulation(this.net.NodeId, "EngineSpeed_Instance", "Engine_Out_A");
-			this.Supporter.AssignSignalToSimulation(this.net.NodeId, "EngineSpeed_Instance", "Engine_Out_B");
+			this.net.Supporter.AssignSignalToSimulation(this.net.NodeId, "EngineSpeed_Instance", "Engine_Out_A");
+			this.net.Supporter.AssignSignalToSimulation(this.net.NodeId, "EngineSpeed_Instance", "Engine_Out_B");
 
 			Func<IObjectBase, IRelationAccessor, IObjectBase> other = (element, relation) => relation.Children(element).Single();
 			IObjectBase portA = this.HilPort("Engine_Out_A", "Engine", "ChannelA", true);
@@ -142,7 +137,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.Tests
 			Assert.Equal("EngineSpeed_InstanceB", this.Cfg.SignalInstance.Data.Id.GetValue(other(this.Cfg.SignalInstance.GetEntity("EngineSpeed_InstanceA"),
 				this.Cfg.SignalInstance.Relations.RelatedHILSignalInstanceOnTheSecondChannel)));
 
-			this.Supporter.RemoveSignalFromSimulation(this.net.NodeId, "EngineSpeed_InstanceA", "Engine_Out_A");
+			this.net.Supporter.RemoveSignalFromSimulation(this.net.NodeId, "EngineSpeed_InstanceA", "Engine_Out_A");
 			Assert.Same(portB, this.Cfg.AbstractPort.TopNodes.Single());
 			Assert.Empty(this.Cfg.OutPort.Relations.RelatedHILOutPortOnTheSecondChannel.Children(portB));
 			Assert.Empty(this.Cfg.Frame.Relations.RelatedHILFrameOnTheSecondChannel.Children(frameB));
@@ -153,25 +148,25 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.Tests
 		{
 			string node = this.net.NodeId;
 			IdSPACENodeConsistencyChecker checker = this.net.Manager.GetdSPACENodeConsistencyChecker();
-			Assert.Throws<EntityDoesNotExistException>(() => this.Supporter.AssignSignalToSimulation(node, "NoSuchSignal_Instance", "Engine_Out_A"));
-			Assert.Throws<EntityDoesNotExistException>(() => this.Supporter.AssignFrameToMonitoring(node, "EngineRawData", "NoSuchPort"));
+			Assert.Throws<EntityDoesNotExistException>(() => this.net.Supporter.AssignSignalToSimulation(node, "NoSuchSignal_Instance", "Engine_Out_A"));
+			Assert.Throws<EntityDoesNotExistException>(() => this.net.Supporter.AssignFrameToMonitoring(node, "EngineRawData", "NoSuchPort"));
 
 			// a port that does not send the signal, a frame with signals, a port that does not send the frame
 			Assert.False(checker.CanSignalBeSimulated(node, "EngineSpeed_Instance", "Brake_Out_A"));
-			Assert.Throws<ArgumentException>(() => this.Supporter.AssignSignalToSimulation(node, "EngineSpeed_Instance", "Brake_Out_A"));
+			Assert.Throws<ArgumentException>(() => this.net.Supporter.AssignSignalToSimulation(node, "EngineSpeed_Instance", "Brake_Out_A"));
 			Assert.False(checker.CanFrameBeSimulated(node, "EngineStatus", "Engine_Out_A"));
-			Assert.Throws<ArgumentException>(() => this.Supporter.AssignFrameToSimulation(node, "EngineStatus", "Engine_Out_A"));
+			Assert.Throws<ArgumentException>(() => this.net.Supporter.AssignFrameToSimulation(node, "EngineStatus", "Engine_Out_A"));
 			Assert.False(checker.CanSignalBeMonitored(node, "BrakePressure_Instance", "Engine_In_A"));
-			Assert.Throws<ArgumentException>(() => this.Supporter.AssignSignalToMonitoring(node, "BrakePressure_Instance", "Engine_In_A"));
+			Assert.Throws<ArgumentException>(() => this.net.Supporter.AssignSignalToMonitoring(node, "BrakePressure_Instance", "Engine_In_A"));
 			Assert.False(checker.CanFrameBeMonitored(node, "EngineRawData", "Gateway_In_A"));
 
 			// twice on the same port, and removed from simulation while it is monitored
-			this.Supporter.AssignSignalToSimulation(node, "EngineSpeed_Instance", "Engine_Out_A");
+			this.net.Supporter.AssignSignalToSimulation(node, "EngineSpeed_Instance", "Engine_Out_A");
 			Assert.False(checker.CanSignalBeSimulated(node, "EngineSpeed_Instance", "Engine_Out_A"));
-			Assert.Throws<ArgumentException>(() => this.Supporter.AssignSignalToSimulation(node, "EngineSpeed_Instance", "Engine_Out_A"));
-			this.Supporter.AssignFrameToMonitoring(node, "EngineRawData", "Engine_Out_A");
+			Assert.Throws<ArgumentException>(() => this.net.Supporter.AssignSignalToSimulation(node, "EngineSpeed_Instance", "Engine_Out_A"));
+			this.net.Supporter.AssignFrameToMonitoring(node, "EngineRawData", "Engine_Out_A");
 			Assert.False(checker.CanFrameBeMonitored(node, "EngineRawData", "Engine_Out_A"));
-			Assert.Throws<ArgumentException>(() => this.Supporter.RemoveFrameFromSimulation(node, "EngineRawDataA", "Engine_Out_A"));
+			Assert.Throws<ArgumentException>(() => this.net.Supporter.RemoveFrameFromSimulation(node, "EngineRawDataA", "Engine_Out_A"));
 			Assert.Equal(2, this.Cfg.AbstractPort.TopNodes.Count());
 		}
 
@@ -184,10 +179,10 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.Tests
 			km.Frame.Relations.IsChildOfKMatrixOutPort.Add(portB, km.Frame.GetEntity("EngineRawData"));
 			km.LPDU.Relations.IsChildOfKMatrixOutPort.Add(portB, km.LPDU.GetEntity("EngineRawData_LPDU"));
 
-			this.Supporter.AssignFrameToMonitoring(this.net.NodeId, "EngineRawData", "Engine_Out_B");
+			this.net.Supporter.AssignFrameToMonitoring(this.net.NodeId, "EngineRawData", "Engine_Out_B");
 
 			Assert.False(this.net.Manager.GetdSPACENodeConsistencyChecker().CanFrameBeMonitored(this.net.NodeId, "EngineRawData", "Engine_Out_B"));
-			Assert.Throws<ArgumentException>(() => this.Supporter.AssignFrameToMonitoring(this.net.NodeId, "EngineRawData", "Engine_Out_B"));
+			Assert.Throws<ArgumentException>(() => this.net.Supporter.AssignFrameToMonitoring(this.net.NodeId, "EngineRawData", "Engine_Out_B"));
 			Assert.Single(this.Cfg.AbstractPort.TopNodes);
 		}
 
@@ -203,11 +198,11 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.Tests
 			data.IsInMonitoring.SetValue(membership, false);
 			this.Cfg.ProjectSettings.Relations.IsParentOfBusCfgECUMembership.Add(membership, this.Cfg.ProjectSettings.TopNodes.Single());
 
-			this.Supporter.AssignFrameToSimulation(this.net.NodeId, "EngineRawData", "Engine_Out_A");
+			this.net.Supporter.AssignFrameToSimulation(this.net.NodeId, "EngineRawData", "Engine_Out_A");
 			Assert.True(this.net.Sent(MessageIDList.MsgCFGCheck3));
 			this.AssertNoHilObjectLeft();
 
-			this.Supporter.AssignFrameToMonitoring(this.net.NodeId, "EngineRawData", "Engine_Out_A");
+			this.net.Supporter.AssignFrameToMonitoring(this.net.NodeId, "EngineRawData", "Engine_Out_A");
 			Assert.Equal((int?)2, data.MonitoringCCMembership.GetValue(membership));
 		}
 	}

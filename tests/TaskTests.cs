@@ -6,7 +6,6 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.Tests
 	using TorneTec.Hbc.Data;
 	using torneTec.Bus.Common.BusDataAccessSupporter.Interfaces.FlexRayDataModel;
 	using torneTec.Bus.Common.BusDataAccessSupporterBase.Interfaces.Exceptions;
-	using torneTec.FlexRayMM.FlexRayConfigurationManager.Interfaces;
 	using torneTec.FlexRayMM.FlexRayDataModel.Interfaces;
 
 	using Xunit;
@@ -18,11 +17,6 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.Tests
 	{
 		private readonly ExampleNetwork net = new ExampleNetwork();
 
-		private IdSPACENodeConfigurationSupporter Supporter
-		{
-			get { return this.net.Manager.GetdSPACENodeConfigurationSupporter(); }
-		}
-
 		private IBusCfgEntities Cfg
 		{
 			get { return this.net.BusCfg; }
@@ -33,19 +27,6 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.Tests
 			return this.Cfg.AbstractTask.Data.WCET.GetValue(task);
 		}
 
-		private string Id(IObjectBase element)
-		{
-			return this.Cfg.Element.Data.Id.GetValue(element);
-		}
-
-		/// <summary>
-		/// The id of the HIL port of the node that simulates the HIL frame.
-		/// </summary>
-		private string PortOf(string frameId)
-		{
-			return this.Id(this.Cfg.Frame.Relations.IsChildOfBusCfgOutPort.Children(this.Cfg.Frame.GetEntity(frameId)).Single());
-		}
-
 		[Fact]
 		public void CreatesAnApplicationTaskGivesItAFrameAndASignalAndRemovesIt()
 		{
@@ -53,23 +34,23 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.Tests
 			IObjectBase gst = this.Cfg.GroundStateTask.TopNodes.Single();
 			uint? gstWCET = this.WCET(gst);
 
-			IObjectBase app = this.Supporter.CreateTask(node, ETaskType.Application, "App1");
+			IObjectBase app = this.net.Supporter.CreateTask(node, ETaskType.Application, "App1");
 			Assert.Equal(0u, this.Cfg.AbstractTask.Data.Offset.GetValue(app));
 			Assert.Equal(6u, this.WCET(app));
 			// placed after the first one
-			IObjectBase app2 = this.Supporter.CreateTask(node, ETaskType.Application, "App2");
+			IObjectBase app2 = this.net.Supporter.CreateTask(node, ETaskType.Application, "App2");
 			Assert.Equal(7u, this.Cfg.AbstractTask.Data.Offset.GetValue(app2));
 
 			// the function's own WCET, as the host sets it
 			this.Cfg.ApplicationTask.Data.FunctionWCET.SetValue(app, 100);
-			this.Supporter.RecalculateWCET(this.Id(app));
+			this.net.Supporter.RecalculateWCET(this.net.Id(app));
 			Assert.Equal(106u, this.WCET(app));
 
 			// after slot 1 (EngineStatus), in which the task must not write the frame
 			this.Cfg.AbstractTask.Data.Offset.SetValue(app, 1000);
-			this.Supporter.AssignSignalToSimulation(node, "EngineTemperature_Instance", "Engine_Out_A");
-			this.Supporter.AssignFrameToSimulation(node, "EngineRawData", "Engine_Out_A");
-			this.Supporter.AssignSignalToTask(this.Id(app), "EngineTemperature_InstanceA", this.PortOf("EngineStatusA"));
+			this.net.Supporter.AssignSignalToSimulation(node, "EngineTemperature_Instance", "Engine_Out_A");
+			this.net.Supporter.AssignFrameToSimulation(node, "EngineRawData", "Engine_Out_A");
+			this.net.Supporter.AssignSignalToTask(this.net.Id(app), "EngineTemperature_InstanceA", this.net.PortOf("EngineStatusA"));
 			IObjectBase exit = this.Cfg.ApplicationTask.Relations.IsParentOfBusCfgCommunicationTask.Children(app).Single();
 			Assert.Equal("ExitCode", this.Cfg.AbstractTask.Data.ShortName.GetValue(exit));
 			Assert.Equal(new[] { this.Cfg.Frame.GetEntity("EngineStatusA") }, this.Cfg.CommunicationTask.Relations.IsParentOfBusCfgFrame.Children(exit));
@@ -77,18 +58,18 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.Tests
 			Assert.Equal(22u, this.WCET(exit));
 			Assert.Equal(128u, this.WCET(app));
 
-			this.Supporter.AssignFrameToTask(this.Id(app), "EngineRawDataA", this.PortOf("EngineRawDataA"));
+			this.net.Supporter.AssignFrameToTask(this.net.Id(app), "EngineRawDataA", this.net.PortOf("EngineRawDataA"));
 			Assert.Equal(2, this.Cfg.CommunicationTask.Relations.IsParentOfBusCfgLPDU.Children(exit).Count());
 			Assert.Equal(150u, this.WCET(app));
 
-			this.Supporter.RemoveSignalFromTask(this.Id(app), "EngineTemperature_InstanceA", this.PortOf("EngineStatusA"));
+			this.net.Supporter.RemoveSignalFromTask(this.net.Id(app), "EngineTemperature_InstanceA", this.net.PortOf("EngineStatusA"));
 			Assert.Equal(134u, this.WCET(app));
-			this.Supporter.RemoveFrameFromTask(this.Id(app), "EngineRawDataA", this.PortOf("EngineRawDataA"));
+			this.net.Supporter.RemoveFrameFromTask(this.net.Id(app), "EngineRawDataA", this.net.PortOf("EngineRawDataA"));
 			Assert.Equal(106u, this.WCET(app));
 			Assert.Empty(this.Cfg.CommunicationTask.TopNodes);
 
-			this.Supporter.RemoveTask(this.Id(app));
-			this.Supporter.RemoveTask(this.Id(app2));
+			this.net.Supporter.RemoveTask(this.net.Id(app));
+			this.net.Supporter.RemoveTask(this.net.Id(app2));
 			Assert.Same(gst, this.Cfg.AbstractTask.TopNodes.Single());
 			Assert.Equal(gstWCET, this.WCET(gst));
 		}
@@ -97,12 +78,12 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.Tests
 		public void RefusesATaskNameTwiceASecondGroundStateTaskAndRemovingIt()
 		{
 			string node = this.net.NodeId;
-			this.Supporter.CreateTask(node, ETaskType.Application, "App1");
-			Assert.Throws<EntityAlreadyExistsException>(() => this.Supporter.CreateTask(node, ETaskType.Communication, "App1"));
-			Assert.Throws<EntityAlreadyExistsException>(() => this.Supporter.CreateTask(node, ETaskType.Application, "Synchronization task"));
-			Assert.Throws<ArgumentException>(() => this.Supporter.CreateTask(node, ETaskType.GroundState, "GST2"));
+			this.net.Supporter.CreateTask(node, ETaskType.Application, "App1");
+			Assert.Throws<EntityAlreadyExistsException>(() => this.net.Supporter.CreateTask(node, ETaskType.Communication, "App1"));
+			Assert.Throws<EntityAlreadyExistsException>(() => this.net.Supporter.CreateTask(node, ETaskType.Application, "Synchronization task"));
+			Assert.Throws<ArgumentException>(() => this.net.Supporter.CreateTask(node, ETaskType.GroundState, "GST2"));
 			IObjectBase gst = this.Cfg.GroundStateTask.TopNodes.Single();
-			Assert.Throws<IncorrectEntityTypeException>(() => this.Supporter.RemoveTask(this.Id(gst)));
+			Assert.Throws<IncorrectEntityTypeException>(() => this.net.Supporter.RemoveTask(this.net.Id(gst)));
 			Assert.Equal(2, this.Cfg.AbstractTask.TopNodes.Count());
 		}
 
@@ -110,16 +91,16 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.Tests
 		public void RefusesASignalTheApplicationTaskCannotHandle()
 		{
 			string node = this.net.NodeId;
-			IObjectBase app = this.Supporter.CreateTask(node, ETaskType.Application, "App1");
-			this.Supporter.AssignSignalToSimulation(node, "EngineTemperature_Instance", "Engine_Out_A");
-			this.Supporter.AssignSignalToSimulation(node, "DiagnosticRequest_Instance", "Gateway_Out_A");
+			IObjectBase app = this.net.Supporter.CreateTask(node, ETaskType.Application, "App1");
+			this.net.Supporter.AssignSignalToSimulation(node, "EngineTemperature_Instance", "Engine_Out_A");
+			this.net.Supporter.AssignSignalToSimulation(node, "DiagnosticRequest_Instance", "Gateway_Out_A");
 
 			// at offset 0 the task would write EngineStatus while slot 1 is sent; Diagnostics is a dynamic frame
 			Assert.Throws<ArgumentException>(() =>
-				this.Supporter.AssignSignalToTask(this.Id(app), "EngineTemperature_InstanceA", this.PortOf("EngineStatusA")));
+				this.net.Supporter.AssignSignalToTask(this.net.Id(app), "EngineTemperature_InstanceA", this.net.PortOf("EngineStatusA")));
 			this.Cfg.AbstractTask.Data.Offset.SetValue(app, 1000);
 			Assert.Throws<ArgumentException>(() =>
-				this.Supporter.AssignSignalToTask(this.Id(app), "DiagnosticRequest_InstanceA", this.PortOf("DiagnosticsA")));
+				this.net.Supporter.AssignSignalToTask(this.net.Id(app), "DiagnosticRequest_InstanceA", this.net.PortOf("DiagnosticsA")));
 			Assert.Empty(this.Cfg.CommunicationTask.TopNodes);
 		}
 	}

@@ -19,11 +19,6 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.Tests
 	{
 		private readonly ExampleNetwork net = new ExampleNetwork();
 
-		private IdSPACENodeConfigurationSupporter Supporter
-		{
-			get { return this.net.Manager.GetdSPACENodeConfigurationSupporter(); }
-		}
-
 		private IdSPACENodeConfigurationWizard Wizard
 		{
 			get { return this.net.Manager.GetdSPACENodeConfigurationWizard(); }
@@ -34,19 +29,9 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.Tests
 			get { return this.net.BusCfg; }
 		}
 
-		private string Id(IObjectBase element)
-		{
-			return this.Cfg.Element.Data.Id.GetValue(element);
-		}
-
 		private IObjectBase Task(string shortName)
 		{
 			return this.Cfg.AbstractTask.TopNodes.Single(t => this.Cfg.AbstractTask.Data.ShortName.GetValue(t) == shortName);
-		}
-
-		private string PortOf(string hilFrameId)
-		{
-			return this.Id(this.Cfg.Frame.Relations.IsChildOfBusCfgOutPort.Children(this.Cfg.Frame.GetEntity(hilFrameId)).Single());
 		}
 
 		/// <summary>
@@ -56,11 +41,11 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.Tests
 		private void ConfigureNode(ESupportedCCType ccType)
 		{
 			string node = this.net.NodeId;
-			this.Supporter.SetHardwareType(node, ESupportedBoardType.DS1006, ESupportedIOBoardType.DS2211, ccType, false);
-			this.Supporter.AssignSignalToSimulation(node, "EngineTemperature_Instance", "Engine_Out_A");
-			this.Supporter.AssignFrameToSimulation(node, "EngineRawData", "Engine_Out_A");
-			this.Supporter.AssignSignalToSimulation(node, "DiagnosticRequest_Instance", "Gateway_Out_A");
-			this.Supporter.AssignSignalToMonitoring(node, "VehicleSpeed_Instance", "Gateway_Out_A");
+			this.net.Supporter.SetHardwareType(node, ESupportedBoardType.DS1006, ESupportedIOBoardType.DS2211, ccType, false);
+			this.net.Supporter.AssignSignalToSimulation(node, "EngineTemperature_Instance", "Engine_Out_A");
+			this.net.Supporter.AssignFrameToSimulation(node, "EngineRawData", "Engine_Out_A");
+			this.net.Supporter.AssignSignalToSimulation(node, "DiagnosticRequest_Instance", "Gateway_Out_A");
+			this.net.Supporter.AssignSignalToMonitoring(node, "VehicleSpeed_Instance", "Gateway_Out_A");
 			this.Wizard.AutomaticallyCreateAndConfigureTasks(node);
 		}
 
@@ -72,7 +57,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.Tests
 			IBusCfgCCBufferData data = this.Cfg.CCBuffer.Data;
 			return this.Cfg.CommunicationController.Relations.IsParentOfBusCfgCCBuffer.Children(controller)
 				.OrderBy(b => data.BufferNumber.GetValue(b))
-				.Select(b => data.BufferNumber.GetValue(b) + " " + this.Id(this.Cfg.CCBuffer.Relations.IsParentOfBusCfgLPDU.Children(b).Single())
+				.Select(b => data.BufferNumber.GetValue(b) + " " + this.net.Id(this.Cfg.CCBuffer.Relations.IsParentOfBusCfgLPDU.Children(b).Single())
 					+ " " + data.BufferDirection.GetValue(b) + " " + data.PayloadLength.GetValue(b) + " " + data.Channel.GetValue(b))
 				.ToArray();
 		}
@@ -87,17 +72,17 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.Tests
 				this.Cfg.AbstractTask.TopNodes.Select(t => this.Cfg.AbstractTask.Data.ShortName.GetValue(t)));
 			IObjectBase staticDeliver = this.Task("ComTaskStaticDeliver");
 			Assert.Equal(ECommunciationTaskType.StaticDeliverTask, this.Cfg.CommunicationTask.Data.TaskType.GetValue(staticDeliver));
-			Assert.Equal(new[] { "EngineStatusA", "EngineRawDataA" }, relations.IsParentOfBusCfgFrame.Children(staticDeliver).Select(this.Id));
-			Assert.Equal(new[] { "DiagnosticsA" }, relations.IsParentOfBusCfgFrame.Children(this.Task("ComTaskDynamicDeliver")).Select(this.Id));
-			Assert.Equal(new[] { "GatewayInfoA" }, relations.IsParentOfBusCfgFrame.Children(this.Task("ComTaskStaticFetch")).Select(this.Id));
+			Assert.Equal(new[] { "EngineStatusA", "EngineRawDataA" }, relations.IsParentOfBusCfgFrame.Children(staticDeliver).Select(this.net.Id));
+			Assert.Equal(new[] { "DiagnosticsA" }, relations.IsParentOfBusCfgFrame.Children(this.Task("ComTaskDynamicDeliver")).Select(this.net.Id));
+			Assert.Equal(new[] { "GatewayInfoA" }, relations.IsParentOfBusCfgFrame.Children(this.Task("ComTaskStaticFetch")).Select(this.net.Id));
 			// the deliver tasks end where they were placed (4790 before the ground state task, 2925 before the dynamic
 			// part) however long they run, the static fetch task starts after the static part (3000 us)
 			Assert.Equal(new uint?[] { 4923, 4746, 2898, 3075 }, this.Cfg.AbstractTask.TopNodes.Select(t => this.Cfg.AbstractTask.Data.Offset.GetValue(t)));
 			Assert.False(this.Cfg.AbstractTask.Data.Offset.IsSettable(staticDeliver));
 
-			this.Supporter.AssignSignalToSimulation(this.net.NodeId, "BrakePressure_Instance", "Brake_Out_A");
-			this.Wizard.AutomaticallyAssignSignalToTask(this.net.NodeId, "BrakePressure_InstanceA", this.PortOf("BrakeStatusA"));
-			Assert.Equal(new[] { "EngineStatusA", "EngineRawDataA", "BrakeStatusA" }, relations.IsParentOfBusCfgFrame.Children(staticDeliver).Select(this.Id));
+			this.net.Supporter.AssignSignalToSimulation(this.net.NodeId, "BrakePressure_Instance", "Brake_Out_A");
+			this.Wizard.AutomaticallyAssignSignalToTask(this.net.NodeId, "BrakePressure_InstanceA", this.net.PortOf("BrakeStatusA"));
+			Assert.Equal(new[] { "EngineStatusA", "EngineRawDataA", "BrakeStatusA" }, relations.IsParentOfBusCfgFrame.Children(staticDeliver).Select(this.net.Id));
 		}
 
 		[Fact]
@@ -145,17 +130,17 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.Tests
 		public void CountsTheSyncAndStartupFramesTheNodeSends()
 		{
 			string node = this.net.NodeId;
-			this.Supporter.AssignSignalToSimulation(node, "EngineTemperature_Instance", "Engine_Out_A");
-			this.Supporter.AssignSignalToSimulation(node, "BrakePressure_Instance", "Brake_Out_A");
-			this.Supporter.AssignFrameToSimulation(node, "EngineRawData", "Engine_Out_A");
+			this.net.Supporter.AssignSignalToSimulation(node, "EngineTemperature_Instance", "Engine_Out_A");
+			this.net.Supporter.AssignSignalToSimulation(node, "BrakePressure_Instance", "Brake_Out_A");
+			this.net.Supporter.AssignFrameToSimulation(node, "EngineRawData", "Engine_Out_A");
 			// only frames of the tasks count
-			Assert.Equal(0u, this.Supporter.GetNumberOfStartUpSyncFrames(node));
+			Assert.Equal(0u, this.net.Supporter.GetNumberOfStartUpSyncFrames(node));
 			this.Wizard.AutomaticallyCreateAndConfigureTasks(node);
-			Assert.Equal(new uint[] { 0, 2 }, new[] { this.Supporter.GetNumberOfSyncFrames(node), this.Supporter.GetNumberOfStartUpSyncFrames(node) });
+			Assert.Equal(new uint[] { 0, 2 }, new[] { this.net.Supporter.GetNumberOfSyncFrames(node), this.net.Supporter.GetNumberOfStartUpSyncFrames(node) });
 
 			// BrakeStatus made a sync frame only: its controller's key slot is no startup slot
 			this.net.Manager.GetParameterAccess().SetParameter(this.Cfg.Frame.GetEntity("BrakeStatusA"), this.Cfg.Frame.Data.FlexRayKeyFrameType, EFlexRayKeySlotType.e_Sync);
-			Assert.Equal(new uint[] { 1, 1 }, new[] { this.Supporter.GetNumberOfSyncFrames(node), this.Supporter.GetNumberOfStartUpSyncFrames(node) });
+			Assert.Equal(new uint[] { 1, 1 }, new[] { this.net.Supporter.GetNumberOfSyncFrames(node), this.net.Supporter.GetNumberOfStartUpSyncFrames(node) });
 			this.Wizard.AutomaticallyAssignFramesToCCsAndBuffers(node);
 			IBusCfgCommunicationControllerData data = this.Cfg.CommunicationController.Data;
 			Assert.Equal(new[] { "1 True True", "2 True False" }, this.Cfg.CommunicationController.TopNodes.OrderBy(c => data.ControllerNo.GetValue(c))
@@ -166,21 +151,21 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.Tests
 		public void PreparesTheCodeGenerationOfACompleteNode()
 		{
 			string node = this.net.NodeId;
-			IObjectBase app = this.Supporter.CreateTask(node, ETaskType.Application, "App1");
+			IObjectBase app = this.net.Supporter.CreateTask(node, ETaskType.Application, "App1");
 			this.Cfg.AbstractTask.Data.Offset.SetValue(app, 1000);
-			this.Supporter.AssignSignalToSimulation(node, "EngineTemperature_Instance", "Engine_Out_A");
-			this.Supporter.AssignSignalToTask(this.Id(app), "EngineTemperature_InstanceA", this.PortOf("EngineStatusA"));
+			this.net.Supporter.AssignSignalToSimulation(node, "EngineTemperature_Instance", "Engine_Out_A");
+			this.net.Supporter.AssignSignalToTask(this.net.Id(app), "EngineTemperature_InstanceA", this.net.PortOf("EngineStatusA"));
 			this.Cfg.ApplicationTask.Data.OffsetsVector.SetValue(app, new List<uint> { 3000 });
-			this.Supporter.AssignSignalToMonitoring(node, "VehicleSpeed_Instance", "Gateway_Out_A");
+			this.net.Supporter.AssignSignalToMonitoring(node, "VehicleSpeed_Instance", "Gateway_Out_A");
 			this.Wizard.AutomaticallyCreateAndConfigureTasks(node);
 
-			this.Supporter.PrepareForCodeGeneration(node);
+			this.net.Supporter.PrepareForCodeGeneration(node);
 			Assert.Equal(new[] { "", "App1", "dsftcom_exit_App1", "dsftcom_task_at_3075_0_1" },
 				this.Cfg.AbstractTask.TopNodes.Select(t => this.Cfg.CommunicationTask.Data.CCode.GetValue(t)));
 			Assert.Equal(new[] { "DSFTCOM_TASKCHAIN_CNT_RESET_App1" }, this.Cfg.GroundStateTask.Data.EntryCCode.GetValue(this.Task("Synchronization task")));
 			// EngineStatus (offset 0) is sent with the data of the last of the two runs of App1 in the cycle
-			Assert.Equal(1, this.Cfg.AbstractPort.Data.TaskChainCounterValue.GetValue(this.Cfg.AbstractPort.GetEntity(this.PortOf("EngineStatusA"))));
-			Assert.True(this.Supporter.IsCodeGenerationPossible);
+			Assert.Equal(1, this.Cfg.AbstractPort.Data.TaskChainCounterValue.GetValue(this.Cfg.AbstractPort.GetEntity(this.net.PortOf("EngineStatusA"))));
+			Assert.True(this.net.Supporter.IsCodeGenerationPossible);
 			Assert.Single(this.Cfg.CommunicationController.TopNodes);
 		}
 
@@ -188,13 +173,13 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.Tests
 		public void CodeGenerationIsNotPossibleWithoutControllersOrWithABadTaskTiming()
 		{
 			// nothing simulated or monitored: no controller
-			Assert.False(this.Supporter.IsCodeGenerationPossible);
+			Assert.False(this.net.Supporter.IsCodeGenerationPossible);
 
 			this.ConfigureNode(ESupportedCCType.DS180);
-			Assert.True(this.Supporter.IsCodeGenerationPossible);
+			Assert.True(this.net.Supporter.IsCodeGenerationPossible);
 			// a task moved onto the ground state task
 			this.Cfg.AbstractTask.Data.Offset.SetValue(this.Task("ComTaskStaticFetch"), 4930);
-			Assert.False(this.Supporter.IsCodeGenerationPossible);
+			Assert.False(this.net.Supporter.IsCodeGenerationPossible);
 			Assert.True(this.net.Sent(MessageIDList.ID_FLCM_APPTASK_AND_GROUNDSTATETASK_ARE_OVERLAPPED));
 		}
 	}
