@@ -3,10 +3,8 @@ using System.Linq;
 
 using torneTec.Bus.Common.BusDataAccessSupporter.Interfaces.FlexRayDataModel;
 using torneTec.Bus.Common.BusDataAccessSupporterBase.Interfaces.Exceptions;
-using torneTec.Bus.Common.BusDataAccessSupporterBase.Interfaces.Common;
 using torneTec.FlexRayMM.FlexRayConfigurationManager.Interfaces;
 using torneTec.FlexRayMM.FlexRayDataModel.Interfaces;
-using torneTec.FlexRayMM.KMatrixImporter.Interfaces;
 using torneTec.FlexRayMM.MessageManager.Interfaces;
 using TorneTec.Hbc.Data;
 

@@ -3,12 +3,9 @@ using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 
-using torneTec.Bus.Common.BusDataAccessSupporterBase.Interfaces.Common;
 using torneTec.FlexRayMM.FlexRayConfigurationManager.Interfaces;
 using torneTec.FlexRayMM.FlexRayDataModel.Interfaces;
-using torneTec.FlexRayMM.KMatrixImporter.Interfaces;
 using torneTec.FlexRayMM.MessageManager.Interfaces;
-using torneTec.FlexRayMM.ProjectManager.Interfaces;
 
 using TorneTec.Hbc.Data;
 

@@ -6,10 +6,8 @@ using TorneTec.Hbc.Data;
 using torneTec.FlexRayMM.FlexRayConfigurationManager.Interfaces;
 using torneTec.FlexRayMM.FlexRayDataModel.Interfaces;
 using torneTec.FlexRayMM.MessageManager.Interfaces;
-using torneTec.FlexRayMM.ProjectManager.Interfaces;
 using torneTec.Bus.Common.BusDataAccessSupporterBase.Interfaces.Common;
 using torneTec.Bus.Common.BusDataAccessSupporterBase.Interfaces.Exceptions;
-using torneTec.FlexRayMM.KMatrixImporter.Interfaces;
 
 namespace torneTec.FlexRayMM.FlexRayConfigurationManager
 {

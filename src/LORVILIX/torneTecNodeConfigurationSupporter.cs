@@ -3,9 +3,7 @@ using System.Linq;
 using torneTec.FlexRayMM.FlexRayConfigurationManager.Interfaces;
 
 using TorneTec.Hbc.Data;
-using torneTec.Bus.Common.BusDataAccessSupporterBase.Interfaces.Common;
 using torneTec.Bus.Common.BusDataAccessSupporter.Interfaces.FlexRayDataModel;
-using torneTec.Common.Foundation.BasicDataStructureInterfaces;
 
 namespace torneTec.FlexRayMM.FlexRayConfigurationManager
 {

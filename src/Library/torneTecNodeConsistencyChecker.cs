@@ -8,7 +8,6 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
     using System.Linq;
     using System.Reflection;
     using torneTec.Bus.Common.BusDataAccessSupporter.Interfaces.FlexRayDataModel;
-    using torneTec.Bus.Common.BusDataAccessSupporterBase.Interfaces.Common;
     using torneTec.Common.Foundation.BasicDataStructureInterfaces;
     using TorneTec.Hbc.Data;
     using torneTec.FlexRayMM.FlexRayConfigurationManager.Interfaces;

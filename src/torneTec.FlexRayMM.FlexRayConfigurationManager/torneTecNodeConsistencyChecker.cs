@@ -1,10 +1,8 @@
 namespace torneTec.FlexRayMM.FlexRayConfigurationManager
 {
     using TorneTec.Hbc.Data;
-    using torneTec.Bus.Common.BusDataAccessSupporter.Interfaces;
     using torneTec.Bus.Common.BusDataAccessSupporter.Interfaces.FlexRayDataModel;
     using torneTec.FlexRayMM.FlexRayConfigurationManager.Interfaces;
-    using torneTec.FlexRayMM.FlexRayDataModel.Interfaces;
     using System.Linq;
 
     internal partial class torneTecNodeConsistencyChecker : IdSPACENodeConsistencyChecker

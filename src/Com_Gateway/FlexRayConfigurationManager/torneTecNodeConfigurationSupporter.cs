@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using TorneTec.Hbc.Data;
-using torneTec.Common.Foundation.BasicDataStructureInterfaces;
 using torneTec.Bus.Common.BusDataAccessSupporter.Interfaces.FlexRayDataModel;
 using torneTec.Bus.Common.BusDataAccessSupporterBase.Interfaces.Common;
 using torneTec.Bus.Common.BusDataAccessSupporterBase.Interfaces.Exceptions;

@@ -8,10 +8,8 @@ using torneTec.FlexRayMM.FlexRayDataModel.Interfaces;
 using torneTec.FlexRayMM.MessageManager.Interfaces;
 using torneTec.FlexRayMM.FlexRayConfigurationManager.Interfaces;
 
-using torneTec.Bus.Common.BusDataAccessSupporter.Interfaces.FlexRayDataModel;
 
 using TorneTec.Hbc.Data;
-using torneTec.Bus.Common.BusDataAccessSupporterBase.Interfaces.Common;
 
 #endregion
 

@@ -2,12 +2,9 @@ using System;
 using System.Linq;
 using torneTec.FlexRayMM.FlexRayConfigurationManager.Interfaces;
 using torneTec.FlexRayMM.MessageManager.Interfaces;
-using torneTec.FlexRayMM.ProjectManager.Interfaces;
 using torneTec.FlexRayMM.FlexRayDataModel.Interfaces;
-using torneTec.Bus.Common.BusDataAccessSupporterBase.Interfaces.Common;
 using torneTec.Bus.Common.BusDataAccessSupporter.Interfaces.FlexRayDataModel;
 using TorneTec.Hbc.Data;
-using torneTec.Common.Foundation.BasicDataStructureInterfaces;
 using torneTec.FlexRayMM.KMatrixImporter.Interfaces;
 using torneTec.FlexRayMM.FlexRayDataModel;
 

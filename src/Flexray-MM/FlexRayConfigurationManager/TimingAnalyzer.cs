@@ -4,7 +4,6 @@ using System.Linq;
 using System.Xml.XPath;
 using torneTec.Bus.Common.BusDataAccessSupporter.Interfaces;
 using torneTec.Bus.Common.BusDataAccessSupporter.Interfaces.FlexRayDataModel;
-using torneTec.FlexRayMM.FlexRayConfigurationManager;
 using torneTec.FlexRayMM.FlexRayDataModel.Interfaces;
 using TorneTec.Hbc.Data;
 

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Threading;
 using System.ComponentModel;
 using System.Reflection;
-using TorneTec.Hbc.Data;
 using torneTec.Bus.Common.BusDataAccessSupporterBase.Interfaces.Common;
 using torneTec.FlexRayMM.ProjectManager.Interfaces;
 using torneTec.FlexRayMM.FlexRayConfigurationManager.Interfaces;

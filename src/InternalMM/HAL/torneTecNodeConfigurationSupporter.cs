@@ -1,14 +1,11 @@
 namespace torneTec.FlexRayMM.FlexRayConfigurationManager
 {
     using TorneTec.Hbc.Data;
-    using torneTec.Bus.Common.BusDataAccessSupporter.Interfaces.FlexRayDataModel;
     using torneTec.Bus.Common.BusDataAccessSupporterBase.Interfaces.Common;
     using torneTec.Bus.Common.BusDataAccessSupporterBase.Interfaces.Exceptions;
     using torneTec.FlexRayMM.FlexRayConfigurationManager.Interfaces;
     using torneTec.FlexRayMM.FlexRayDataModel.Interfaces;
-    using torneTec.FlexRayMM.KMatrixImporter.Interfaces;
     using torneTec.FlexRayMM.MessageManager.Interfaces;
-    using torneTec.FlexRayMM.ProjectManager.Interfaces;
     using System;
     using System.Linq;
 

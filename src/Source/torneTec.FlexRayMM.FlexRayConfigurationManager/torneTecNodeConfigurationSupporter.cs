@@ -3,14 +3,12 @@ using torneTec.FlexRayMM.FlexRayConfigurationManager.Interfaces;
 using TorneTec.Hbc.Data;
 using torneTec.Bus.Common.BusDataAccessSupporter.Interfaces.FlexRayDataModel;
 using torneTec.FlexRayMM.FlexRayDataModel.Interfaces;
-using torneTec.FlexRayMM.MessageManager.Interfaces;
 using System.Collections;
 using System;
 using System.Linq;
 using System.Resources;
 using torneTec.FlexRayMM.ProjectManager.Interfaces;
 using System.Reflection;
-using torneTec.Bus.Common.BusDataAccessSupporterBase.Interfaces.Common;
 using System.ComponentModel;
 
 namespace torneTec.FlexRayMM.FlexRayConfigurationManager

@@ -3,7 +3,6 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
     using TorneTec.Hbc.Data;
     using System;
     using torneTec.FlexRayMM.FlexRayConfigurationManager.Interfaces;
-    using torneTec.FlexRayMM.ProjectManager.Interfaces;
     using torneTec.FlexRayMM.MessageManager.Interfaces;
     using BusCfgClusterInterface = Bus.Common.BusDataAccessSupporter.Interfaces.FlexRayDataModel.IBusCfgClusterData;
     using KMatrixClusterInterface = Bus.Common.BusDataAccessSupporter.Interfaces.FlexRayDataModel.IKMatrixClusterData;

@@ -8,12 +8,9 @@ using System.Diagnostics.CodeAnalysis;
 using torneTec.FlexRayMM.ProjectManager.Interfaces;
 using torneTec.FlexRayMM.FlexRayConfigurationManager.Interfaces;
 using TorneTec.Hbc.Data;
-using torneTec.FlexRayMM.MessageManager.Interfaces;
 using torneTec.FlexRayMM.KMatrixImporter.Interfaces;
 using torneTec.FlexRayMM.FlexRayDataModel.Interfaces;
-using torneTec.Bus.Common.BusDataAccessSupporter.Interfaces;
 using torneTec.FlexRayMM.FlexRayConfigurationManager.Internal.Handler;
-using torneTec.Bus.Common.BusDataAccessSupporterBase.Interfaces.Common;
 using torneTec.Bus.Common.BusDataAccessSupporter.Interfaces.FlexRayDataModel;
 
 

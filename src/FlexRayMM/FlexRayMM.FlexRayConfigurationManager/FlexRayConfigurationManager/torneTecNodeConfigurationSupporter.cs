@@ -4,14 +4,11 @@ using System.Collections.Generic;
 
 using torneTec.FlexRayMM.FlexRayConfigurationManager.Interfaces;
 
-using torneTec.FlexRayMM.FlexRayDataModel;
 using torneTec.FlexRayMM.FlexRayDataModel.Interfaces;
 
-using torneTec.FlexRayMM.MessageManager.Interfaces;
 
 using torneTec.Bus.Common.BusDataAccessSupporter.Interfaces.FlexRayDataModel;
 using torneTec.Bus.Common.BusDataAccessSupporterBase.Interfaces.Exceptions;
-using torneTec.Bus.Common.BusDataAccessSupporterBase.Interfaces.Common;
 
 using TorneTec.Hbc.Data;
 

@@ -1,12 +1,9 @@
 using System;
 using System.Linq;
-using torneTec.FlexRayMM.MessageManager.Interfaces;
 using torneTec.FlexRayMM.FlexRayConfigurationManager.Interfaces;
-using torneTec.FlexRayMM.FlexRayDataModel.Interfaces;
 using torneTec.Bus.Common.BusDataAccessSupporter.Interfaces.FlexRayDataModel;
 using torneTec.Bus.Common.BusDataAccessSupporterBase.Interfaces.Exceptions;
 using TorneTec.Hbc.Data;
-using torneTec.Common.Foundation.BasicDataStructureInterfaces;
 using Microsoft.CSharp;
 
 namespace torneTec.FlexRayMM.FlexRayConfigurationManager

@@ -1,9 +1,7 @@
-using torneTec.Bus.Common.BusDataAccessSupporter.Interfaces.FlexRayDataModel;
 using torneTec.Bus.Common.BusDataAccessSupporterBase.Interfaces.Common;
 using torneTec.FlexRayMM.FlexRayConfigurationManager.Interfaces;
 using torneTec.FlexRayMM.FlexRayConfigurationManager.Internal.Handler;
 using torneTec.FlexRayMM.FlexRayDataModel.Interfaces;
-using torneTec.FlexRayMM.ProjectManager.Interfaces;
 using TorneTec.Hbc.Data;
 using System;
 using System.Collections.Concurrent;

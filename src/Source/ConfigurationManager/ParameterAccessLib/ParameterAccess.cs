@@ -7,7 +7,6 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.ParameterAccessLib
     using System.Linq;
     using TorneTec.Hbc.Data;
     using torneTec.Bus.Common.BusDataAccessSupporter.Interfaces.FlexRayDataModel;
-    using torneTec.Bus.Common.BusDataAccessSupporterBase.Interfaces.Common;
     using torneTec.Bus.Common.BusDataAccessSupporterBase.Interfaces.Exceptions;
     using torneTec.FlexRayMM.FlexRayConfigurationManager.Interfaces;
     using torneTec.FlexRayMM.FlexRayConfigurationManager.Properties;

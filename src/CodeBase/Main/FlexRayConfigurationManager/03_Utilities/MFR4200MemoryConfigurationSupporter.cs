@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using TorneTec.Hbc.Data;
 using System.Globalization;
-using torneTec.FlexRayMM.FlexRayConfigurationManager.Interfaces;
 using torneTec.Bus.Common.BusDataAccessSupporter.Interfaces.FlexRayDataModel;
 using torneTec.FlexRayMM.FlexRayDataModel.Interfaces;
 

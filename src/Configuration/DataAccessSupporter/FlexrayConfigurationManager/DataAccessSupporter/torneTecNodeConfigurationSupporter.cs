@@ -2,7 +2,6 @@
 
 
 using torneTec.Bus.Common.BusDataAccessSupporter.Interfaces.FlexRayDataModel;
-using torneTec.Bus.Common.BusDataAccessSupporterBase.Interfaces.Common;
 using torneTec.FlexRayMM.FlexRayConfigurationManager.Interfaces;
 using TorneTec.Hbc.Data;
 using System;

@@ -5,11 +5,9 @@ using TorneTec.Hbc.Data;
 
 
 using torneTec.FlexRayMM.FlexRayConfigurationManager.Interfaces;
-using torneTec.FlexRayMM.KMatrixImporter.Interfaces;
 
 using torneTec.Bus.Common.BusDataAccessSupporter.Interfaces;
 using torneTec.Bus.Common.BusDataAccessSupporter.Interfaces.FlexRayDataModel;
-using torneTec.Bus.Common.BusDataAccessSupporterBase.Interfaces.Common;
 using torneTec.Common.Foundation.BasicDataStructureInterfaces;
 
 

@@ -4,7 +4,6 @@ using System.Reflection;
 using TorneTec.Hbc.Data;
 using torneTec.FlexRayMM.FlexRayConfigurationManager.Interfaces;
 using torneTec.Bus.Common.BusDataAccessSupporter.Interfaces.FlexRayDataModel;
-using torneTec.Bus.Common.BusDataAccessSupporterBase.Interfaces.Common;
 using torneTec.FlexRayMM.FlexRayDataModel.Interfaces;
 using System.Linq;
 

@@ -9,7 +9,6 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
 
 	using torneTec.Bus.Common.BusDataAccessSupporter.Interfaces;
 	using torneTec.Bus.Common.BusDataAccessSupporter.Interfaces.FlexRayDataModel;
-	using torneTec.Bus.Common.BusDataAccessSupporterBase.Interfaces.Common;
 	using torneTec.FlexRayMM.FlexRayConfigurationManager.Interfaces;
 	using torneTec.FlexRayMM.FlexRayConfigurationManager.Internal.Handler;
 	using torneTec.FlexRayMM.FlexRayConfigurationManager.ParameterAccessLib;

@@ -2,13 +2,11 @@ using TorneTec.Hbc.Data;
 using torneTec.Bus.Common.BusDataAccessSupporter.Interfaces.FlexRayDataModel;
 using torneTec.FlexRayMM.FlexRayConfigurationManager.Interfaces;
 using torneTec.FlexRayMM.FlexRayDataModel.Interfaces;
-using torneTec.FlexRayMM.KMatrixImporter.Interfaces;
 using torneTec.FlexRayMM.MessageManager.Interfaces;
 using torneTec.FlexRayMM.ProjectManager.Interfaces;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using torneTec.Bus.Common.BusDataAccessSupporterBase.Interfaces.Common;
 using System.Collections;
 
 namespace torneTec.FlexRayMM.FlexRayConfigurationManager

@@ -4,10 +4,8 @@ using System.Collections.Generic;
 using System.Linq;
 using torneTec.FlexRayMM.FlexRayDataModel.Interfaces;
 using torneTec.FlexRayMM.FlexRayConfigurationManager.Interfaces;
-using torneTec.FlexRayMM.KMatrixImporter.Interfaces;
 using torneTec.FlexRayMM.MessageManager.Interfaces;
 using torneTec.FlexRayMM.ProjectManager.Interfaces;
-using torneTec.Bus.Common.BusDataAccessSupporter.Interfaces;
 using Data = torneTec.Bus.Common.BusDataAccessSupporterBase.Interfaces.Common;
 using TorneTec.Hbc.Data;
 

@@ -4,14 +4,12 @@ using System.IO;
 using System.Xml;
 using System.Xml.Schema;
 using TorneTec.Hbc.Data;
-using torneTec.Bus.Common.BusDataAccessSupporterBase.Interfaces.Common;
 using torneTec.Bus.Common.BusDataAccessSupporter.Interfaces.FlexRayDataModel;
 using torneTec.FlexRayMM.FlexRayConfigurationManager.Interfaces;
 using System.Collections.ObjectModel;
 using System.Linq;
 using torneTec.FlexRayMM.ProjectManager.Interfaces;
 using torneTec.FlexRayMM.MessageManager.Interfaces;
-using torneTec.FlexRayMM.KMatrixImporter.Interfaces;
 
 namespace torneTec.FlexRayMM.FlexRayConfigurationManager.Internal.Handler
 {

@@ -7,7 +7,6 @@ using torneTec.FlexRayMM.FlexRayConfigurationManager.Interfaces;
 using torneTec.FlexRayMM.MessageManager.Interfaces;
 using torneTec.Bus.Common.BusDataAccessSupporter.Interfaces.FlexRayDataModel;
 using torneTec.FlexRayMM.FlexRayDataModel.Interfaces;
-using torneTec.Bus.Common.BusDataAccessSupporter.Interfaces;
 
 namespace torneTec.FlexRayMM.FlexRayConfigurationManager.Internal.Handler
 {

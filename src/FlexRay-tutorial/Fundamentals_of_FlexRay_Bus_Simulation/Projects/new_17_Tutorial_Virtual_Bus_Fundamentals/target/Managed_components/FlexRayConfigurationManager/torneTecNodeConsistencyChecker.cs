@@ -4,14 +4,12 @@ using System.Linq;
 
 using TorneTec.Hbc.Data;
 using torneTec.FlexRayMM.MessageManager.Interfaces;
-using torneTec.FlexRayMM.FlexRayConfigurationManager;
 using torneTec.FlexRayMM.KMatrixImporter.Interfaces;
 using torneTec.FlexRayMM.ProjectManager.Interfaces;
 
 using torneTec.FlexRayMM.FlexRayConfigurationManager.Interfaces;
 using torneTec.FlexRayMM.FlexRayDataModel.Interfaces;
 using torneTec.Bus.Common.BusDataAccessSupporter.Interfaces.FlexRayDataModel;
-using torneTec.Common.Foundation.BasicDataStructureInterfaces;
 
 namespace torneTec.FlexRayMM.FlexRayConfigurationManager
 {
