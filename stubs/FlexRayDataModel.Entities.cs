@@ -7,6 +7,108 @@ namespace torneTec.Bus.Common.BusDataAccessSupporter.Interfaces.FlexRayDataModel
 	using TorneTec.Hbc.Data;
 	using torneTec.FlexRayMM.FlexRayDataModel.Interfaces;
 
+	/// <summary>
+	/// The values the BusCfg and the KMatrix Channel share.
+	/// </summary>
+	public interface IFlexRayChannelData
+	{
+		IDataAccessor<string> DescriptionDe { get; }
+		IDataAccessor<string> DescriptionEn { get; }
+		IDataAccessor<string> FibexId { get; }
+		IDataAccessor<char?> FlexRayChannelName { get; }
+		IDataAccessor<string> Id { get; }
+		IDataAccessor<string> LongNameDe { get; }
+		IDataAccessor<string> LongNameEn { get; }
+		IDataAccessor<string> ShortName { get; }
+	}
+
+	/// <summary>
+	/// The values the BusCfg and the KMatrix Cluster share.
+	/// </summary>
+	public interface IFlexRayClusterData
+	{
+		IDataAccessor<string> BitCountingPolicy { get; }
+		IDataAccessor<string> DescriptionDe { get; }
+		IDataAccessor<string> DescriptionEn { get; }
+		IDataAccessor<uint?> DynamicPartLength { get; }
+		IDataAccessor<string> FibexId { get; }
+		IDataAccessor<uint?> GColdStartAttempts { get; }
+		IDataAccessor<uint?> GListenNoise { get; }
+		IDataAccessor<uint?> GMacroInitialOffset { get; }
+		IDataAccessor<uint?> GMacroPerCycle { get; }
+		IDataAccessor<uint?> GMaxPayloadLengthDynamic { get; }
+		IDataAccessor<uint?> GMaxWithoutClockCorrectionFatal { get; }
+		IDataAccessor<uint?> GMaxWithoutClockCorrectionPassive { get; }
+		IDataAccessor<uint?> GNetworkManagementVectorLength { get; }
+		IDataAccessor<uint?> GNumberOfMinislots { get; }
+		IDataAccessor<uint?> GNumberOfStaticSlots { get; }
+		IDataAccessor<uint?> GOffsetCorrectionStart { get; }
+		IDataAccessor<uint?> GPayloadLengthStatic { get; }
+		IDataAccessor<uint?> GSyncNodeMax { get; }
+		IDataAccessor<uint?> GdActionPointOffset { get; }
+		IDataAccessor<double?> GdBit { get; }
+		IDataAccessor<uint?> GdCASRxLowMax { get; }
+		IDataAccessor<double?> GdCycle { get; }
+		IDataAccessor<uint?> GdDynamicSlotIdlePhase { get; }
+		IDataAccessor<double?> GdMacrotick { get; }
+		IDataAccessor<uint?> GdMinislot { get; }
+		IDataAccessor<uint?> GdMinislotActionPointOffset { get; }
+		IDataAccessor<uint?> GdNIT { get; }
+		IDataAccessor<double?> GdSampleClockPeriod { get; }
+		IDataAccessor<uint?> GdStaticSlot { get; }
+		IDataAccessor<uint?> GdSymbolWindow { get; }
+		IDataAccessor<uint?> GdTSSTransmitter { get; }
+		IDataAccessor<uint?> GdWakeupSymbolRxIdle { get; }
+		IDataAccessor<uint?> GdWakeupSymbolRxLow { get; }
+		IDataAccessor<uint?> GdWakeupSymbolRxWindow { get; }
+		IDataAccessor<uint?> GdWakeupSymbolTxIdle { get; }
+		IDataAccessor<uint?> GdWakeupSymbolTxLow { get; }
+		IDataAccessor<string> LongNameDe { get; }
+		IDataAccessor<string> LongNameEn { get; }
+		IDataAccessor<uint?> NumberOfCycles { get; }
+		IDataAccessor<uint?> NumberOfDynamicCycles { get; }
+		IDataAccessor<uint?> NumberOfStaticCycles { get; }
+		IDataAccessor<string> Physical { get; }
+		IDataAccessor<string> PhysicalLayer { get; }
+		IDataAccessor<string> PhysicalVersion { get; }
+		IDataAccessor<string> ShortName { get; }
+		IDataAccessor<string> SingleChannelCRCSelection { get; }
+		IDataAccessor<double?> Speed { get; }
+		IDataAccessor<uint?> StaticPartLength { get; }
+	}
+
+	/// <summary>
+	/// The values the BusCfg and the KMatrix CommunicationController share.
+	/// </summary>
+	public interface IFlexRayCommunicationControllerData
+	{
+		IDataAccessor<bool?> IsLeadingColdStarter { get; }
+		IDataAccessor<uint?> PClusterDriftDamping { get; }
+		IDataAccessor<uint?> PDecodingCorrection { get; }
+		IDataAccessor<uint?> PDelayCompensationA { get; }
+		IDataAccessor<uint?> PDelayCompensationB { get; }
+		IDataAccessor<uint?> PExternOffsetCorrection { get; }
+		IDataAccessor<uint?> PExternRateCorrection { get; }
+		IDataAccessor<uint?> PKeySlotId { get; }
+		IDataAccessor<uint?> PLatestTx { get; }
+		IDataAccessor<uint?> PMacroInitialOffsetA { get; }
+		IDataAccessor<uint?> PMacroInitialOffsetB { get; }
+		IDataAccessor<uint?> PMicroInitialOffsetA { get; }
+		IDataAccessor<uint?> PMicroInitialOffsetB { get; }
+		IDataAccessor<uint?> PMicroPerCycle { get; }
+		IDataAccessor<uint?> PMicroPerMacroNom { get; }
+		IDataAccessor<uint?> POffsetCorrectionOut { get; }
+		IDataAccessor<uint?> PPayloadLengthDynMax { get; }
+		IDataAccessor<uint?> PRateCorrectionOut { get; }
+		IDataAccessor<uint?> PSamplesPerMicrotick { get; }
+		IDataAccessor<string> PWakeupChannel { get; }
+		IDataAccessor<uint?> PWakeupPattern { get; }
+		IDataAccessor<uint?> PdAcceptedStartupRange { get; }
+		IDataAccessor<uint?> PdListenTimeout { get; }
+		IDataAccessor<uint?> PdMaxDrift { get; }
+		IDataAccessor<double?> PdMicrotick { get; }
+	}
+
 	public interface IBusCfgEntities
 	{
 		IBusCfgAbstractPort AbstractPort { get; }
@@ -128,16 +230,8 @@ namespace torneTec.Bus.Common.BusDataAccessSupporter.Interfaces.FlexRayDataModel
 
 	public interface IBusCfgChannel : IEntityContainer<IBusCfgChannelData, IBusCfgChannelRelations> { }
 
-	public interface IBusCfgChannelData
+	public interface IBusCfgChannelData : IFlexRayChannelData
 	{
-		IDataAccessor<string> DescriptionDe { get; }
-		IDataAccessor<string> DescriptionEn { get; }
-		IDataAccessor<string> FibexId { get; }
-		IDataAccessor<char?> FlexRayChannelName { get; }
-		IDataAccessor<string> Id { get; }
-		IDataAccessor<string> LongNameDe { get; }
-		IDataAccessor<string> LongNameEn { get; }
-		IDataAccessor<string> ShortName { get; }
 	}
 
 	public interface IBusCfgChannelRelations
@@ -151,56 +245,8 @@ namespace torneTec.Bus.Common.BusDataAccessSupporter.Interfaces.FlexRayDataModel
 
 	public interface IBusCfgCluster : IEntityContainer<IBusCfgClusterData, IBusCfgClusterRelations> { }
 
-	public interface IBusCfgClusterData
+	public interface IBusCfgClusterData : IFlexRayClusterData
 	{
-		IDataAccessor<string> BitCountingPolicy { get; }
-		IDataAccessor<string> DescriptionDe { get; }
-		IDataAccessor<string> DescriptionEn { get; }
-		IDataAccessor<uint?> DynamicPartLength { get; }
-		IDataAccessor<string> FibexId { get; }
-		IDataAccessor<uint?> GColdStartAttempts { get; }
-		IDataAccessor<uint?> GListenNoise { get; }
-		IDataAccessor<uint?> GMacroInitialOffset { get; }
-		IDataAccessor<uint?> GMacroPerCycle { get; }
-		IDataAccessor<uint?> GMaxPayloadLengthDynamic { get; }
-		IDataAccessor<uint?> GMaxWithoutClockCorrectionFatal { get; }
-		IDataAccessor<uint?> GMaxWithoutClockCorrectionPassive { get; }
-		IDataAccessor<uint?> GNetworkManagementVectorLength { get; }
-		IDataAccessor<uint?> GNumberOfMinislots { get; }
-		IDataAccessor<uint?> GNumberOfStaticSlots { get; }
-		IDataAccessor<uint?> GOffsetCorrectionStart { get; }
-		IDataAccessor<uint?> GPayloadLengthStatic { get; }
-		IDataAccessor<uint?> GSyncNodeMax { get; }
-		IDataAccessor<uint?> GdActionPointOffset { get; }
-		IDataAccessor<double?> GdBit { get; }
-		IDataAccessor<uint?> GdCASRxLowMax { get; }
-		IDataAccessor<double?> GdCycle { get; }
-		IDataAccessor<uint?> GdDynamicSlotIdlePhase { get; }
-		IDataAccessor<double?> GdMacrotick { get; }
-		IDataAccessor<uint?> GdMinislot { get; }
-		IDataAccessor<uint?> GdMinislotActionPointOffset { get; }
-		IDataAccessor<uint?> GdNIT { get; }
-		IDataAccessor<double?> GdSampleClockPeriod { get; }
-		IDataAccessor<uint?> GdStaticSlot { get; }
-		IDataAccessor<uint?> GdSymbolWindow { get; }
-		IDataAccessor<uint?> GdTSSTransmitter { get; }
-		IDataAccessor<uint?> GdWakeupSymbolRxIdle { get; }
-		IDataAccessor<uint?> GdWakeupSymbolRxLow { get; }
-		IDataAccessor<uint?> GdWakeupSymbolRxWindow { get; }
-		IDataAccessor<uint?> GdWakeupSymbolTxIdle { get; }
-		IDataAccessor<uint?> GdWakeupSymbolTxLow { get; }
-		IDataAccessor<string> LongNameDe { get; }
-		IDataAccessor<string> LongNameEn { get; }
-		IDataAccessor<uint?> NumberOfCycles { get; }
-		IDataAccessor<uint?> NumberOfDynamicCycles { get; }
-		IDataAccessor<uint?> NumberOfStaticCycles { get; }
-		IDataAccessor<string> Physical { get; }
-		IDataAccessor<string> PhysicalLayer { get; }
-		IDataAccessor<string> PhysicalVersion { get; }
-		IDataAccessor<string> ShortName { get; }
-		IDataAccessor<string> SingleChannelCRCSelection { get; }
-		IDataAccessor<double?> Speed { get; }
-		IDataAccessor<uint?> StaticPartLength { get; }
 		IDataAccessor<string> XCPMasterNodeId { get; }
 	}
 
@@ -212,43 +258,18 @@ namespace torneTec.Bus.Common.BusDataAccessSupporter.Interfaces.FlexRayDataModel
 
 	public interface IBusCfgCommunicationController : IEntityContainer<IBusCfgCommunicationControllerData, IBusCfgCommunicationControllerRelations> { }
 
-	public interface IBusCfgCommunicationControllerData
+	public interface IBusCfgCommunicationControllerData : IFlexRayCommunicationControllerData
 	{
 		IDataAccessor<uint> BoardNo { get; }
 		IDataAccessor<uint> BuffersNumber { get; }
 		IDataAccessor<int?> CCMembership { get; }
 		IDataAccessor<ESupportedCCType> CCType { get; }
 		IDataAccessor<uint> ControllerNo { get; }
-		IDataAccessor<bool?> IsLeadingColdStarter { get; }
 		IDataAccessor<uint?> LastMessageBufferInSegment1 { get; }
 		IDataAccessor<uint?> MessageBuffer1DataSize { get; }
 		IDataAccessor<uint?> MessageBuffer2DataSize { get; }
-		IDataAccessor<uint?> PClusterDriftDamping { get; }
-		IDataAccessor<uint?> PDecodingCorrection { get; }
-		IDataAccessor<uint?> PDelayCompensationA { get; }
-		IDataAccessor<uint?> PDelayCompensationB { get; }
-		IDataAccessor<uint?> PExternOffsetCorrection { get; }
-		IDataAccessor<uint?> PExternRateCorrection { get; }
-		IDataAccessor<uint?> PKeySlotId { get; }
 		IDataAccessor<bool?> PKeySlotUsedForStartup { get; }
 		IDataAccessor<bool?> PKeySlotUsedForSync { get; }
-		IDataAccessor<uint?> PLatestTx { get; }
-		IDataAccessor<uint?> PMacroInitialOffsetA { get; }
-		IDataAccessor<uint?> PMacroInitialOffsetB { get; }
-		IDataAccessor<uint?> PMicroInitialOffsetA { get; }
-		IDataAccessor<uint?> PMicroInitialOffsetB { get; }
-		IDataAccessor<uint?> PMicroPerCycle { get; }
-		IDataAccessor<uint?> PMicroPerMacroNom { get; }
-		IDataAccessor<uint?> POffsetCorrectionOut { get; }
-		IDataAccessor<uint?> PPayloadLengthDynMax { get; }
-		IDataAccessor<uint?> PRateCorrectionOut { get; }
-		IDataAccessor<uint?> PSamplesPerMicrotick { get; }
-		IDataAccessor<string> PWakeupChannel { get; }
-		IDataAccessor<uint?> PWakeupPattern { get; }
-		IDataAccessor<uint?> PdAcceptedStartupRange { get; }
-		IDataAccessor<uint?> PdListenTimeout { get; }
-		IDataAccessor<uint?> PdMaxDrift { get; }
-		IDataAccessor<double?> PdMicrotick { get; }
 		IDataAccessor<string> ShortName { get; }
 		IDataAccessor<uint?> TerminationMode { get; }
 	}
@@ -638,16 +659,8 @@ namespace torneTec.Bus.Common.BusDataAccessSupporter.Interfaces.FlexRayDataModel
 
 	public interface IKMatrixChannel : IEntityContainer<IKMatrixChannelData, IKMatrixChannelRelations> { }
 
-	public interface IKMatrixChannelData
+	public interface IKMatrixChannelData : IFlexRayChannelData
 	{
-		IDataAccessor<string> DescriptionDe { get; }
-		IDataAccessor<string> DescriptionEn { get; }
-		IDataAccessor<string> FibexId { get; }
-		IDataAccessor<char?> FlexRayChannelName { get; }
-		IDataAccessor<string> Id { get; }
-		IDataAccessor<string> LongNameDe { get; }
-		IDataAccessor<string> LongNameEn { get; }
-		IDataAccessor<string> ShortName { get; }
 	}
 
 	public interface IKMatrixChannelRelations
@@ -656,56 +669,8 @@ namespace torneTec.Bus.Common.BusDataAccessSupporter.Interfaces.FlexRayDataModel
 
 	public interface IKMatrixCluster : IEntityContainer<IKMatrixClusterData, IKMatrixClusterRelations> { }
 
-	public interface IKMatrixClusterData
+	public interface IKMatrixClusterData : IFlexRayClusterData
 	{
-		IDataAccessor<string> BitCountingPolicy { get; }
-		IDataAccessor<string> DescriptionDe { get; }
-		IDataAccessor<string> DescriptionEn { get; }
-		IDataAccessor<uint?> DynamicPartLength { get; }
-		IDataAccessor<string> FibexId { get; }
-		IDataAccessor<uint?> GColdStartAttempts { get; }
-		IDataAccessor<uint?> GListenNoise { get; }
-		IDataAccessor<uint?> GMacroInitialOffset { get; }
-		IDataAccessor<uint?> GMacroPerCycle { get; }
-		IDataAccessor<uint?> GMaxPayloadLengthDynamic { get; }
-		IDataAccessor<uint?> GMaxWithoutClockCorrectionFatal { get; }
-		IDataAccessor<uint?> GMaxWithoutClockCorrectionPassive { get; }
-		IDataAccessor<uint?> GNetworkManagementVectorLength { get; }
-		IDataAccessor<uint?> GNumberOfMinislots { get; }
-		IDataAccessor<uint?> GNumberOfStaticSlots { get; }
-		IDataAccessor<uint?> GOffsetCorrectionStart { get; }
-		IDataAccessor<uint?> GPayloadLengthStatic { get; }
-		IDataAccessor<uint?> GSyncNodeMax { get; }
-		IDataAccessor<uint?> GdActionPointOffset { get; }
-		IDataAccessor<double?> GdBit { get; }
-		IDataAccessor<uint?> GdCASRxLowMax { get; }
-		IDataAccessor<double?> GdCycle { get; }
-		IDataAccessor<uint?> GdDynamicSlotIdlePhase { get; }
-		IDataAccessor<double?> GdMacrotick { get; }
-		IDataAccessor<uint?> GdMinislot { get; }
-		IDataAccessor<uint?> GdMinislotActionPointOffset { get; }
-		IDataAccessor<uint?> GdNIT { get; }
-		IDataAccessor<double?> GdSampleClockPeriod { get; }
-		IDataAccessor<uint?> GdStaticSlot { get; }
-		IDataAccessor<uint?> GdSymbolWindow { get; }
-		IDataAccessor<uint?> GdTSSTransmitter { get; }
-		IDataAccessor<uint?> GdWakeupSymbolRxIdle { get; }
-		IDataAccessor<uint?> GdWakeupSymbolRxLow { get; }
-		IDataAccessor<uint?> GdWakeupSymbolRxWindow { get; }
-		IDataAccessor<uint?> GdWakeupSymbolTxIdle { get; }
-		IDataAccessor<uint?> GdWakeupSymbolTxLow { get; }
-		IDataAccessor<string> LongNameDe { get; }
-		IDataAccessor<string> LongNameEn { get; }
-		IDataAccessor<uint?> NumberOfCycles { get; }
-		IDataAccessor<uint?> NumberOfDynamicCycles { get; }
-		IDataAccessor<uint?> NumberOfStaticCycles { get; }
-		IDataAccessor<string> Physical { get; }
-		IDataAccessor<string> PhysicalLayer { get; }
-		IDataAccessor<string> PhysicalVersion { get; }
-		IDataAccessor<string> ShortName { get; }
-		IDataAccessor<string> SingleChannelCRCSelection { get; }
-		IDataAccessor<double?> Speed { get; }
-		IDataAccessor<uint?> StaticPartLength { get; }
 	}
 
 	public interface IKMatrixClusterRelations
@@ -747,35 +712,10 @@ namespace torneTec.Bus.Common.BusDataAccessSupporter.Interfaces.FlexRayDataModel
 
 	public interface IKMatrixCommunicationController : IEntityContainer<IKMatrixCommunicationControllerData, IKMatrixCommunicationControllerRelations> { }
 
-	public interface IKMatrixCommunicationControllerData
+	public interface IKMatrixCommunicationControllerData : IFlexRayCommunicationControllerData
 	{
-		IDataAccessor<bool?> IsLeadingColdStarter { get; }
-		IDataAccessor<uint?> PClusterDriftDamping { get; }
-		IDataAccessor<uint?> PDecodingCorrection { get; }
-		IDataAccessor<uint?> PDelayCompensationA { get; }
-		IDataAccessor<uint?> PDelayCompensationB { get; }
-		IDataAccessor<uint?> PExternOffsetCorrection { get; }
-		IDataAccessor<uint?> PExternRateCorrection { get; }
-		IDataAccessor<uint?> PKeySlotId { get; }
 		IDataAccessor<bool> PKeySlotUsedForStartup { get; }
 		IDataAccessor<bool> PKeySlotUsedForSync { get; }
-		IDataAccessor<uint?> PLatestTx { get; }
-		IDataAccessor<uint?> PMacroInitialOffsetA { get; }
-		IDataAccessor<uint?> PMacroInitialOffsetB { get; }
-		IDataAccessor<uint?> PMicroInitialOffsetA { get; }
-		IDataAccessor<uint?> PMicroInitialOffsetB { get; }
-		IDataAccessor<uint?> PMicroPerCycle { get; }
-		IDataAccessor<uint?> PMicroPerMacroNom { get; }
-		IDataAccessor<uint?> POffsetCorrectionOut { get; }
-		IDataAccessor<uint?> PPayloadLengthDynMax { get; }
-		IDataAccessor<uint?> PRateCorrectionOut { get; }
-		IDataAccessor<uint?> PSamplesPerMicrotick { get; }
-		IDataAccessor<string> PWakeupChannel { get; }
-		IDataAccessor<uint?> PWakeupPattern { get; }
-		IDataAccessor<uint?> PdAcceptedStartupRange { get; }
-		IDataAccessor<uint?> PdListenTimeout { get; }
-		IDataAccessor<uint?> PdMaxDrift { get; }
-		IDataAccessor<double?> PdMicrotick { get; }
 	}
 
 	public interface IKMatrixCommunicationControllerRelations
