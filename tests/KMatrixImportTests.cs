@@ -40,7 +40,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.Tests
 		public void RefusesAFileThatIsNoKMatrix()
 		{
 			var network = new ExampleNetwork(import: false);
-			string file = Path.GetTempFileName();
+			string file = Path.Combine(AppContext.BaseDirectory, "gearbox.xml");
 			System.IO.File.WriteAllText(file, "<ECUNetworkFile><Root Id=\"r\"><Gearbox Id=\"g\" /></Root></ECUNetworkFile>");
 
 			Assert.False(network.Manager.GetKMatrixHandler().ImportKMatrixFile(file, network.Manager.GetHardwareConfigurationHelper()));
