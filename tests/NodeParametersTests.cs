@@ -159,6 +159,19 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.Tests
 		}
 
 		[Fact]
+		public void KeepsTheValuesOfAnIdenticallyCodedSignal()
+		{
+			IObjectBase signal = this.Simulate("BrakePressure", "BrakePressureA", "Brake_Out_A");
+			this.DeducePhysicalDataTypes(true);
+
+			IBusCfgSignalData data = this.Cfg.Signal.Data;
+			Assert.NotNull(data.PhysicalInitialValue.GetValue(signal));
+			Assert.Equal(data.CodedInitialValue.GetValue(signal), data.PhysicalInitialValue.GetValue(signal));
+			Assert.Equal(new object[] { 100, 100 },
+				new[] { this.net.Supporter.GetPhysicalValue(100, "BrakePressure_Coding"), this.net.Supporter.GetCodedValue(100, "BrakePressure_Coding") });
+		}
+
+		[Fact]
 		public void DeducesAndClearsThePhysicalDataTypes()
 		{
 			IObjectBase signal = this.Simulate("EngineTemperature", "EngineTemperatureA", "Engine_Out_A");

@@ -138,7 +138,8 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
         {
           switch (codingData.CodedToPhysConversionType.GetValue(coding).Value)
           {
-            case ECodedToPhysConversionType.Direct:
+            case ECodedToPhysConversionType.Identical:
+            case ECodedToPhysConversionType.FormulaIdentical:
               physicalValue = codedValue;
               break;
             case ECodedToPhysConversionType.Linear:
@@ -185,7 +186,8 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
         {
           switch (codingData.CodedToPhysConversionType.GetValue(coding).Value)
           {
-            case ECodedToPhysConversionType.Direct:
+            case ECodedToPhysConversionType.Identical:
+            case ECodedToPhysConversionType.FormulaIdentical:
               codedValue = physicalValue;
               break;
             case ECodedToPhysConversionType.Linear:
