@@ -117,7 +117,6 @@ namespace torneTec.FlexRayMM.FlexRayDataModel.Interfaces
 	public enum EFlexRayKeySlotType
 	{
 		DynamicSlot,
-		KEY_SLOT,
 		Startup,
 		Unspecified,
 		e_Null,

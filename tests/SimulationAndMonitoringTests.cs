@@ -118,6 +118,19 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.Tests
 		}
 
 		[Fact]
+		public void AFrameThatIsNoKeyFrameStaysSoWhenOneOfItsSignalsIsTakenBack()
+		{
+			string node = this.net.NodeId;
+			this.net.Supporter.AssignSignalToMonitoring(node, "VehicleSpeed_Instance", "Gateway_Out_A");
+			this.net.Supporter.AssignSignalToMonitoring(node, "DriveMode_Instance", "Gateway_Out_A");
+			this.net.Supporter.RemoveSignalFromMonitoring(node, "DriveMode_InstanceA", "Gateway_Out_A");
+
+			IObjectBase frame = this.Cfg.Frame.GetEntity("GatewayInfoA");
+			Assert.Equal(EFlexRayKeySlotType.e_Null, this.Cfg.Frame.Data.FlexRayKeyFrameType.GetValue(frame));
+			Assert.Equal(EFlexRayKeySlotType.e_Null, this.Cfg.LPDU.Data.FlexRayKeyFrameType.GetValue(this.Cfg.LPDU.GetEntity("GatewayInfo_LPDUA")));
+		}
+
+		[Fact]
 		public void LinksTheHilObjectsOfBothChannelsAndUnlinksThemOnRemoval()
 		{
 			this.net.Supporter.AssignSignalToSimulation(this.net.NodeId, "EngineSpeed_Instance", "Engine_Out_A");

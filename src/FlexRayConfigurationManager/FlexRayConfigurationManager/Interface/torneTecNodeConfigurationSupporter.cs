@@ -303,7 +303,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
                 if (busCfgLPDUEntity.ContainsEntity(IdAccessor.GetValue(lpdu)))
                 {
                     var lpduType = busCfgLPDUData.FlexRayKeyFrameType.GetValue(lpdu);
-                    if ((lpduType != EFlexRayKeySlotType.KEY_SLOT || !lpduType.HasValue) && !busCfgLPDURelations.IsChildOfBusCfgOutPort.Children(lpdu).Any())
+                    if ((lpduType != EFlexRayKeySlotType.e_Null || !lpduType.HasValue) && !busCfgLPDURelations.IsChildOfBusCfgOutPort.Children(lpdu).Any())
                     {
                         foreach (var hilFrameOfHilLPDU in busCfgLPDURelations.IsParentOfBusCfgFrame.Children(lpdu))
                         {
@@ -316,7 +316,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
                                     var isStartupFrame = kMatrixFrameData.IsStartUpFrame.GetValue(ecuFrameRef);
                                     if (isStartupFrame.HasValue && isStartupFrame.Value == false)
                                     {
-                                        ((FlexRayConfigurationManager)m_ConfigurationManager).GetParameterAccess().SetParameter<EFlexRayKeySlotType?>(hilFrameOfHilLPDU, busCfgFrameData.FlexRayKeyFrameType, EFlexRayKeySlotType.KEY_SLOT);
+                                        ((FlexRayConfigurationManager)m_ConfigurationManager).GetParameterAccess().SetParameter<EFlexRayKeySlotType?>(hilFrameOfHilLPDU, busCfgFrameData.FlexRayKeyFrameType, EFlexRayKeySlotType.e_Null);
                                         break;
                                     }
                                 }
