@@ -434,6 +434,10 @@ namespace torneTec.Bus.Common.BusDataAccessSupporter
 		{
 			var owner = (DataObject)element;
 			List<DataObject> related;
+			if (owner == null)
+			{
+				return new List<DataObject>();
+			}
 			if (this.toChildren == null)
 			{
 				return owner.Links.TryGetValue(this.Name, out related) ? related.ToList() : new List<DataObject>();

@@ -8,6 +8,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.Tests
 	using torneTec.FlexRayMM.FlexRayConfigurationManager.Interfaces;
 	using torneTec.FlexRayMM.FlexRayDataModel.Interfaces;
 	using torneTec.FlexRayMM.MessageManager.Interfaces;
+	using torneTec.FlexRayMM.ProjectManager.Interfaces;
 
 	using Xunit;
 
@@ -74,6 +75,16 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.Tests
 			Assert.False(this.Checker.CheckConfigurationConsistency(false));
 			Assert.True(this.SentOnce(MessageIDList.ID_FLCM_APPTASK_AND_GROUNDSTATETASK_ARE_OVERLAPPED));
 			Assert.True(this.Checker.CheckConfigurationConsistency(true));
+		}
+
+		[Fact]
+		public void FindsTheConfigurationConsistentBeforeAnyImportAndAfterAClear()
+		{
+			var fresh = new ExampleNetwork(import: false);
+			Assert.True(fresh.Manager.GetdSPACENodeConsistencyChecker().CheckConfigurationConsistency(false));
+
+			((IProjectComponent)this.net.Manager).ClearDataStructure();
+			Assert.True(this.Checker.CheckConfigurationConsistency(false));
 		}
 
 		[Fact]
