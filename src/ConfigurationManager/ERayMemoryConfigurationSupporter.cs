@@ -176,7 +176,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
                     int payloadLength = Convert.ToInt32(busCfgPayloadLength.GetValue(buffer), formatProvider);
                     var bufferDirection = BufferDirection.GetValue(buffer).Value;
 
-                    if ((slotId > lastStaticSlotId) || bufferDirection == EBufferDirection.Consumer)
+                    if (slotId > lastStaticSlotId)
                     {
                         busCfgBufferNumber.SetValue(buffer, (uint)numberOfAssignedBuffers);
                         numberOfAssignedBuffers++;
@@ -190,7 +190,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
                     memoryOverload = MemoryOverload(numberOfUsedMemory, numberOfAssignedBuffers);
                     if (memoryOverload)
                     {
-                        if ((slotId > lastStaticSlotId || bufferDirection == EBufferDirection.Consumer))
+                        if (slotId > lastStaticSlotId)
                         {
                             busCfgBufferNumber.SetValue(buffer, null);
                             numberOfAssignedBuffers--;
