@@ -106,15 +106,15 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
                         {
                             if (!busCfgLPDURelations.IsChildOfBusCfgInPort.Children(busCfgLpduNode2).Contains(outPortNodeFrame))
                             {
-                                busCfgAbstractPortRelations.IsParentOfBusCfgLPDU.Add(outPortNodeFrame, busCfgLpduNode2);
+                                busCfgAbstractPortRelations.IsParentOfBusCfgLPDU.Add(busCfgLpduNode2, outPortNodeFrame);
                             }
                         }
 
-                        foreach (IObjectBase outPortNodeHIL in busCfgFrameRelations.IsChildOfBusCfgOutPort.Children(busCfgLpduNode))
+                        foreach (IObjectBase outPortNodeHIL in busCfgFrameRelations.IsChildOfBusCfgInPort.Children(busCfgLpduNode))
                         {
                             if (!busCfgLPDURelations.IsChildOfBusCfgInPort.Children(busCfgLpduNode2).Contains(outPortNodeHIL))
                             {
-                                busCfgAbstractPortRelations.IsParentOfBusCfgLPDU.Add(outPortNodeHIL, busCfgLpduNode2);
+                                busCfgAbstractPortRelations.IsParentOfBusCfgLPDU.Add(busCfgLpduNode2, outPortNodeHIL);
                             }
                         }
 
