@@ -109,7 +109,8 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
                     foreach (IObjectBase KMatrixLPDU in kMatrixFrameRelations.IsChildOfKMatrixLPDU.Children(ecuFrameRef))
                     {
 
-                        busCfgCommunicationTaskRelations.IsParentOfBusCfgLPDU.Add(KMatrixLPDU, comTask);
+                        IObjectBase ecuLpdu = busCfgData.Entities.LPDU.GetEntity(IdAccessor.GetValue(KMatrixLPDU));
+                        busCfgCommunicationTaskRelations.IsParentOfBusCfgLPDU.Add(ecuLpdu, comTask);
                     }
                 }
                 newEntityList.Clear();
@@ -145,6 +146,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
 
             foreach (IObjectBase frame in busCfgData.Entities.Frame.TopNodes)
             {
+                inPort1 = null; outPort1 = null;
                 if (busCfgFrameRelations.IsChildOfBusCfgInPort.Children(frame).Any())
                 {
                     inPort1 = busCfgFrameRelations.IsChildOfBusCfgInPort.Children(frame).First();
