@@ -302,8 +302,8 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
 						{
 							// A signal can have only one sender but different receivers
 							if (
-								this.busCfgData.Entities.OutPort.CanHandleEntity(kMatrixPort) &&
-								peerKMatrixAbstractPort != peerECU
+								kMatrixData.Entities.OutPort.CanHandleEntity(kMatrixPort) &&
+								iBCAbstractPortRelations.ECURef.Children(busCfgPort).First() != peerECU
 							 )
 							{
 								Overlap = true;
