@@ -220,7 +220,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
                 if (currentMode != useCommonBuffer || !currentMode.HasValue)
                 {
                     //There should be only 1, cause this is the ECU view, so second channel should exist!
-                    var hilLpduCh2 = lpduRel.RelatedHILLPDUOnTheSecondChannel.Children(hilLpdu).First();
+                    var hilLpduCh2 = lpduRel.RelatedHILLPDUOnTheSecondChannel.Children(hilLpdu).FirstOrDefault();
                     //HilLpdu on Channel 2 can exist, when ECU has 2 Ch's
                     if (hilLpduCh2 != null)
                     {
