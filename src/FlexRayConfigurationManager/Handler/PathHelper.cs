@@ -79,8 +79,9 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.Internal.Handler
 			if(!string.IsNullOrEmpty(path) && !string.IsNullOrEmpty(absolutePath) && // valid paths
 				System.IO.Path.GetPathRoot(path).Equals(System.IO.Path.GetPathRoot(absolutePath), System.StringComparison.OrdinalIgnoreCase)) // same drive
 			{
-				int uncOffset = path.StartsWith(@"\\") ? -1 : path.StartsWith("/") ? 0 : 1;
-				string[] pathParts = NormalizePath(path).Split(new char[]{System.IO.Path.DirectorySeparatorChar}, StringSplitOptions.RemoveEmptyEntries);
+				string normalizedPath = NormalizePath(path);
+				int uncOffset = normalizedPath.StartsWith(@"\") || normalizedPath.StartsWith("/") ? 0 : 1;
+				string[] pathParts = normalizedPath.Split(new char[]{System.IO.Path.DirectorySeparatorChar}, StringSplitOptions.RemoveEmptyEntries);
 				string[] absolutePathParts = NormalizePath(absolutePath).Split(new char[]{System.IO.Path.DirectorySeparatorChar}, StringSplitOptions.RemoveEmptyEntries);
 
 
@@ -101,7 +102,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.Internal.Handler
 
 				couldConvert = true;
 
-				return @"." + CreateString(System.IO.Path.DirectorySeparatorChar + "..", newstart) + path.Substring(charlen-uncOffset);
+				return @"." + CreateString(System.IO.Path.DirectorySeparatorChar + "..", newstart) + normalizedPath.Substring(charlen-uncOffset);
 			}
 			else
 			{
