@@ -129,6 +129,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
               busCfgData.Entities.GroundStateTask.Delete(awNewTask);
               busCfgData.Entities.AbstractTask.Delete(awNewTask);
               awNewTask = null;
+              RecalculateAndCheckTimingGSTWCET(ecuToAddTask);
               if (silentMode) { break; }
               this.m_SendMessage(MessageIDList.MessageID_E2E_Wrong_Task_Placement, MessagePriority.enLowPriority, this, taskShortName);
               break;
