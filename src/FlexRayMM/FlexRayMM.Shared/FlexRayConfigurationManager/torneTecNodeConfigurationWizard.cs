@@ -166,7 +166,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
 
         uint oldGSTWCET = Convert.ToUInt32(groundStateTaskDataAccessor.WCET.GetValue(groundStateTask));
 
-        groundStateTaskDataAccessor.Offset.SetValue(groundStateTask, tempGSTOffset - oldGSTWCET);
+        groundStateTaskDataAccessor.Offset.SetValue(groundStateTask, tempGSTOffset - (GSTWCET > oldGSTWCET ? GSTWCET : oldGSTWCET));
       }
 
       IObjectBase comTaskDynamicFetch = null;
