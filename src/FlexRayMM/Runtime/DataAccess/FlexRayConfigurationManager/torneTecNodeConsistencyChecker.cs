@@ -330,7 +330,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
                 if (this.busCfgData.Entities.Channel.TopNodes.Count() > 1)
                 {
                     IObjectBase kMatrixChannel = kMatrixAbstractPortRelations.IsChildOfKMatrixChannel.Children(portEntity).First();
-                    IObjectBase busCfgChannel = this.busCfgData.Entities.Channel.GetEntity(busCfgChannelData.Id.GetValue(kMatrixChannel));
+                    IObjectBase busCfgChannel = this.busCfgData.Entities.Channel.GetEntity(this.IdAccessor.GetValue(kMatrixChannel));
 
                     StringBuilder idValue = new StringBuilder();
                     idValue.Append(newSignalId);
