@@ -232,6 +232,10 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.Internal.Handler
 
             IList<IDictionary<string, object>> crcDefinitionList = GetValueToKey<IList<IDictionary<string, object>>>(businessProjectNode, "AlgorithmDefinitionList", new List<IDictionary<string, object>>());
             var crcAlgoritmList = crcRelations.IsParentOfBusCfgCrcAlgorithm.Children(busCrcSettings).ToList();
+            foreach (IObjectBase oldCrcAlgorithm in crcAlgoritmList)
+            {
+                FlexRayConfigManager.GetBusCfgData().Entities.CrcAlgorithm.Delete(oldCrcAlgorithm);
+            }
             crcAlgoritmList.Clear();
 
             foreach (IDictionary<string, object> crcAlgorithm in crcDefinitionList)
@@ -523,6 +527,13 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.Internal.Handler
                 if (wasConfigurationConsistentBeforeChange)
                 {
                     insertMemberships = false;
+                    if (SetHilPortsMembership(ParameterAccess.GetParameter(hilEcuMembership, ecuIDPropertyAccessor.TxCCMembership).Value,
+                                              ParameterAccess.GetParameter(hilEcuMembership, ecuIDPropertyAccessor.RxCCMembership).Value,
+                                              ParameterAccess.GetParameter(hilEcuMembership, ecuIDPropertyAccessor.MonitoringCCMembership).Value,
+                                              ecuID))
+                    {
+                        RecalculateWCETForAllTasks();
+                    }
                 }                
             }
 
@@ -654,6 +665,10 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.Internal.Handler
             if (foundHilPort == null)
             {
                 CreateHILPortMembership(FlexRayConfigManager, Guid.NewGuid().ToString(), hilEcuMembership, hilPort, hilPortMembership, m_SendMessage);                
+            }
+            else
+            {
+                FlexRayConfigManager.GetBusCfgData().Entities.PortMembership.Data.Membership.SetValue(foundHilPort, hilPortMembership);
             }
 
             var ccMembershipPropertyAccessorHilPort = FlexRayConfigManager.GetBusCfgData().Entities.AbstractPort.Data.CCMembership;
