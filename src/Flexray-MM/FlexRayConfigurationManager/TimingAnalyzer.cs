@@ -746,6 +746,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
 
                 IsXCPFrame = IsXCPFrameUsedForXCP(busCfgData, kMatrixData, task, HILLPDU);
                 allSignalInstancesCount = 0;
+                staticSE = 0;
                 framesNumber = 0;
                 foreach (IObjectBase HILFrame in LPDURelations.IsParentOfBusCfgFrame.Children(HILLPDU))
                 {
@@ -764,8 +765,9 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
                             }
                         }
                     }
-                    staticSE = KframeRelations.IsParentOfKMatrixSignalInstance.Children(KFrameRef).Count() - signalInstancesCount;
-                    allSignalInstancesCount = staticSE + biggestSE;
+                    int frameStaticSE = KframeRelations.IsParentOfKMatrixSignalInstance.Children(KFrameRef).Count() - signalInstancesCount;
+                    staticSE += frameStaticSE;
+                    allSignalInstancesCount += frameStaticSE + biggestSE;
                     framesNumber++;
                 }
                 HILFramePayload = Convert.ToUInt32(KLPDUPayloadLengthAccessor.GetValue(KLPDU), formatProvider);
