@@ -227,7 +227,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.Internal.Handler
                 }
                 var receivedData = value as IDictionary<string, object>;
                 var pathToImportFile = GetPathNameFromDataObject(value);
-                if (receivedData["Version"].ToString().Equals("3"))
+                if (receivedData != null && receivedData["Version"].ToString().Equals("3"))
                 {
                     var bcmData = this.FlexRayConfigurationManager.GetKMatrixData();
                     bcmData.Clear();
@@ -266,7 +266,10 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.Internal.Handler
             }
             if (File.Exists(pathName))
             {
-                ImportKMatrixFile(pathName);
+                if (!ImportKMatrixFile(pathName))
+                {
+                    throw new ArgumentException();
+                }
                 KMatrixFilePathWasChangedInLoading = false;
                 IsChanged = false;
             }
