@@ -534,7 +534,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.ParameterAccessLib
             this.Owner.RecalculateAllWCETs(ownEcu, parameter);
             if (!this.FlexRayConfigurationManager.GetdSPACENodeConsistencyChecker().CheckConfigurationConsistency(false))
             {
-                var val = this.Owner.GetParameter<bool?>(element, isRX).Value;
+                var val = this.Owner.GetParameter<bool?>(element, parameter).Value;
                 this.Owner.SetParameterInternal(element, parameter, !val);
 
                 this.Owner.RecalculateAllWCETs(ownEcu, parameter);
