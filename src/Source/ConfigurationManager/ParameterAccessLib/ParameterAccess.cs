@@ -341,41 +341,45 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.ParameterAccessLib
             if (!this.WorkingSecondChannel)
             {
                 this.WorkingSecondChannel = true;
-
-                if (this.ConfigurationManager.GetBusCfgData().Entities.Signal.CanHandleEntity(element)
-                    || this.ConfigurationManager.GetBusCfgData().Entities.SignalInstance.CanHandleEntity(element)
-                    || this.ConfigurationManager.GetBusCfgData().Entities.InPort.CanHandleEntity(element)
-                    || this.ConfigurationManager.GetBusCfgData().Entities.OutPort.CanHandleEntity(element)
-                    || this.ConfigurationManager.GetBusCfgData().Entities.Frame.CanHandleEntity(element)
-                    || this.ConfigurationManager.GetBusCfgData().Entities.LPDU.CanHandleEntity(element))
+                try
                 {
-                    IObjectBase secondChannelElement = ParametersConfigurator
-                        .GetSecondChannelElement(element, this.ConfigurationManager.GetBusCfgData());
-
-                    if (ParameterAccess.UseCommonBuffer(this.ConfigurationManager, element)
-                        || ShallPropertyBeConfiguredForBothChannel(parameter))
+                    if (this.ConfigurationManager.GetBusCfgData().Entities.Signal.CanHandleEntity(element)
+                        || this.ConfigurationManager.GetBusCfgData().Entities.SignalInstance.CanHandleEntity(element)
+                        || this.ConfigurationManager.GetBusCfgData().Entities.InPort.CanHandleEntity(element)
+                        || this.ConfigurationManager.GetBusCfgData().Entities.OutPort.CanHandleEntity(element)
+                        || this.ConfigurationManager.GetBusCfgData().Entities.Frame.CanHandleEntity(element)
+                        || this.ConfigurationManager.GetBusCfgData().Entities.LPDU.CanHandleEntity(element))
                     {
-                        if (secondChannelElement != null)
-                        {
-                            if (this.GetConfigurable(element, parameter))
-                            {
-                                this.SetParameterInternal(secondChannelElement, parameter, value);
-                            }
-                            else
-                            {
-                                string parameterName =
-                                    parameter.AdditionalInformation("Name").ToString();
+                        IObjectBase secondChannelElement = ParametersConfigurator
+                            .GetSecondChannelElement(element, this.ConfigurationManager.GetBusCfgData());
 
-                                throw new AccessViolationException(string.Format(
-                                    "Parameter {0} on Element {1} is not configurable. Change this if wasn't intended.",
-                                    parameterName,
-                                    element));
+                        if (ParameterAccess.UseCommonBuffer(this.ConfigurationManager, element)
+                            || ShallPropertyBeConfiguredForBothChannel(parameter))
+                        {
+                            if (secondChannelElement != null)
+                            {
+                                if (this.GetConfigurable(element, parameter))
+                                {
+                                    this.SetParameterInternal(secondChannelElement, parameter, value);
+                                }
+                                else
+                                {
+                                    string parameterName =
+                                        parameter.AdditionalInformation("Name").ToString();
+
+                                    throw new AccessViolationException(string.Format(
+                                        "Parameter {0} on Element {1} is not configurable. Change this if wasn't intended.",
+                                        parameterName,
+                                        element));
+                                }
                             }
                         }
                     }
                 }
-
-                this.WorkingSecondChannel = false;
+                finally
+                {
+                    this.WorkingSecondChannel = false;
+                }
             }
         }
 
@@ -405,7 +409,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.ParameterAccessLib
                 var parent = prelation.IsParentOfBusCfgLPDU.Children(element).First();
                 var useCommonBuffer = useCommonBufferAcc.GetValue(parent);
 
-                if (useCommonBuffer.Value)
+                if (useCommonBuffer.GetValueOrDefault())
                 {
                     ret = true;
                 }
@@ -417,7 +421,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.ParameterAccessLib
                 var parent = frelation.IsChildOfBusCfgLPDU.Children(element).First();
                 var useCommonBuffer = useCommonBufferAcc.GetValue(parent);
 
-                if (useCommonBuffer.Value)
+                if (useCommonBuffer.GetValueOrDefault())
                 {
                     ret = true;
                 }
@@ -433,7 +437,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.ParameterAccessLib
 
                 var useCommonBuffer = useCommonBufferAcc.GetValue(element2);
 
-                if (useCommonBuffer.Value)
+                if (useCommonBuffer.GetValueOrDefault())
                 {
                     ret = true;
                 }
@@ -452,7 +456,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.ParameterAccessLib
 
                     var useCommonBuffer = useCommonBufferAcc.GetValue(element2);
 
-                    if (useCommonBuffer.Value)
+                    if (useCommonBuffer.GetValueOrDefault())
                     {
                         ret = true;
                         break;
