@@ -219,8 +219,8 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
                 }
                 else    //BDFr_M case where controller is bus only
                 {
-                    busCfgInPortData.SLBlockGeneration.SetValue(HILPort, true);
-                    busCfgInPortData.SLBlockGeneration.SetValue(HILPort, true);
+                    busCfgOutPortData.SLBlockGeneration.SetSettable(HILPort, true);
+                    busCfgOutPortData.SLBlockGeneration.SetValue(HILPort, true);
                 }
 	        }
         }
