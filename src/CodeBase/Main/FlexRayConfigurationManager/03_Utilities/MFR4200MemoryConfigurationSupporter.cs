@@ -127,7 +127,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
                 var bDirection = bDirectionAccessor.GetValue(buffer).Value;
 
 
-                if (currentSlotID > lastStaticSlotId || bDirection == EBufferDirection.Consumer)
+                if (currentSlotID > lastStaticSlotId)
                 {
                     bNumberAccessor.SetValue(buffer, (uint)bufferNumber);
                     bufferNumber++;
@@ -141,7 +141,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
                 
                 if (canHandleAllBuffers)
                 {
-                    if (currentSlotID > lastStaticSlotId || bDirection == EBufferDirection.Consumer)
+                    if (currentSlotID > lastStaticSlotId)
                     {
                         bNumberAccessor.SetValue(buffer, null);
                         bufferNumber--;
