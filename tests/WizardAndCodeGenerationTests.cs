@@ -111,6 +111,24 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.Tests
 		}
 
 		[Fact]
+		public void NumbersTheBuffersOfAStaticSlotOnceWhenItsReceivedFrameComesFirst()
+		{
+			string node = this.net.NodeId;
+			this.net.Supporter.SetHardwareType(node, ESupportedBoardType.DS1006, ESupportedIOBoardType.DS2211, ESupportedCCType.DS180, false);
+			this.net.Supporter.AssignSignalToMonitoring(node, "VehicleSpeed_Instance", "Gateway_Out_A");
+			this.net.Supporter.AssignSignalToSimulation(node, "EngineTemperature_Instance", "Engine_Out_A");
+			this.net.Supporter.AssignFrameToSimulation(node, "EngineRawData", "Engine_Out_A");
+			this.Wizard.AutomaticallyCreateAndConfigureTasks(node);
+			// EngineRawData moved into GatewayInfo's static slot 10, received before it is sent
+			this.net.KMatrix.LPDU.Data.SlotId.SetValue(this.net.KMatrix.LPDU.GetEntity("EngineRawData_LPDU"), 10);
+			this.Wizard.AutomaticallyAssignFramesToCCsAndBuffers(node);
+
+			IObjectBase controller = this.Cfg.CommunicationController.TopNodes.Single();
+			Assert.Equal(new[] { "0 EngineStatus_LPDUA Producer 4 A", "1 GatewayInfo_LPDUA Consumer 4 A", "2 EngineRawData_LPDUA Producer 8 A" }, this.Buffers(controller));
+			Assert.Equal(2u, this.Cfg.CommunicationController.Data.LastMessageBufferInSegment1.GetValue(controller));
+		}
+
+		[Fact]
 		public void AssignsTheFramesToTheBuffersOfAnMFR4300Controller()
 		{
 			this.ConfigureNode(ESupportedCCType.DS181_PCC);
