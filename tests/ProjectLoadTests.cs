@@ -118,6 +118,19 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.Tests
 		}
 
 		[Fact]
+		public void LinksTheLPDUsMadeAgainForAProjectOfAnOlderComponentToTheirPorts()
+		{
+			// a project of a component that wrote no version of its own, on a FIBEX+ KMatrix
+			this.Cfg.Root.Data.FlexRayConfigurationManagerAssemblyVersion.SetValue(this.Root, null);
+			this.KMatrix.Root.Data.ECUNetworkFileFormat.SetValue(this.KMatrix.Root.TopNodes.Single(), "FIBEX+");
+			this.saved.Supporter.RestoreReferencesBetweenDataStructures(true, false, false);
+
+			IBusCfgLPDURelations relations = this.Cfg.LPDU.Relations;
+			Assert.Same(this.Port("EngineRawDataA"), relations.IsChildOfBusCfgOutPort.Children(this.Cfg.LPDU.GetEntity("EngineRawData_LPDU")).Single());
+			Assert.Same(this.Port("BrakeStatusB"), relations.IsChildOfBusCfgInPort.Children(this.Cfg.LPDU.GetEntity("BrakeStatus_LPDU")).Single());
+		}
+
+		[Fact]
 		public void RefusesAProjectThatRefersToWhatIsGone()
 		{
 			// its frame refers to a KMatrix frame that the file no longer holds
