@@ -69,6 +69,11 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.Tests
 			Assert.All(this.Cfg.LPDU.TopNodes, lpdu => Assert.True(this.Cfg.LPDU.Data.CommonTXBufferMode.GetValue(lpdu)));
 			this.Access.SetParameter(signalA, coded, 50);
 			Assert.Equal(new object[] { (byte)50, (byte)50 }, new[] { this.Access.GetParameter(signalA, coded), this.Access.GetParameter(signalB, coded) });
+
+			// a frame sent on one channel only has no second buffer to share
+			this.net.Supporter.AssignFrameToSimulation(this.net.NodeId, "EngineRawData", "Engine_Out_A");
+			this.Access.SetParameter(this.Cfg.Frame.GetEntity("EngineRawDataA"), this.Cfg.LPDU.Data.CommonTXBufferMode, true);
+			Assert.False(this.Cfg.LPDU.Data.CommonTXBufferMode.GetValue(this.Cfg.LPDU.GetEntity("EngineRawData_LPDUA")));
 		}
 
 		[Fact]
