@@ -55,6 +55,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.Tests
 			Assert.True(this.Handler.SetCCMembership(2, 1, 3, true, membership));
 			Assert.Equal(new int?[] { 2, 3 }, new[] { this.CC(outPort), this.CC(inPort) });
 
+			this.Handler.DefineSeparateHilPortMembership(outPort, membership, 7);
 			this.Handler.DefineSeparateHilPortMembership(outPort, membership, 4);
 			Assert.True(this.Handler.HasSeparateMembership(outPort));
 			Assert.Equal(4, this.CC(outPort));
