@@ -47,6 +47,10 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.Tests
 			Assert.False(network.Manager.GetKMatrixHandler().ImportKMatrixFile(ExampleNetwork.File + ".missing", null));
 			Assert.Empty(network.KMatrix.Element.TopNodes);
 			Assert.Empty(network.BusCfg.Element.TopNodes);
+
+			// nor does a project load with it
+			var project = new Dictionary<string, object> { { "Version", 3 }, { "FIBEXFilePath", file } };
+			Assert.Throws<ArgumentException>(() => ((IProjectComponent)network.Manager.GetKMatrixHandler()).DataObject = project);
 		}
 
 		[Fact]
@@ -76,6 +80,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.Tests
 			Assert.True(converted);
 			Assert.Equal("/data/net/a.xml", paths.TransformPath("/data/net/a.xml", "projects", true, out converted));
 			Assert.False(converted);
+			Assert.Equal("./a.xml", paths.TransformPath("/data/./net/a.xml", "/data/net", true, out converted));
 		}
 
 		[Fact]
@@ -96,6 +101,16 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.Tests
 			Assert.Equal(3, network.KMatrix.ECU.TopNodes.Count());
 			Assert.Equal(ExampleNetwork.File, network.Manager.GetKMatrixHandler().ImportedKMatrixFilePathName);
 			Assert.True(network.Manager.GetKMatrixHandler().SaveRelativeKMatrixFilePath);
+
+			// the host's file information of the KMatrix
+			network.Manager.GetKMatrixData().Clear();
+			handler.DataObject = new ECUNetworkFileInfo { ECUNetworkFileName = ExampleNetwork.File };
+			Assert.Equal(3, network.KMatrix.ECU.TopNodes.Count());
+		}
+
+		private class ECUNetworkFileInfo
+		{
+			public string ECUNetworkFileName { get; set; }
 		}
 	}
 }
