@@ -323,7 +323,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
 
         public void ConfigureFlexRayPDUType(IObjectBase ECUFrame, IObjectBase HILPDU)
         {
-            ConfigureFlexRayPDUType(ECUFrame, HILPDU, (IKMatrixEntities)null);
+            ConfigureFlexRayPDUType(ECUFrame, HILPDU, null);
         }
         #endregion
         #endregion

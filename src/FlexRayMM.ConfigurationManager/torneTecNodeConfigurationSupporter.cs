@@ -207,9 +207,9 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
 
       if (this.busCfgData.Entities.CommunicationTask.CanHandleEntity(awTask) && (commTaskData.TaskType.GetValue(awTask).Value == ECommunciationTaskType.Transmit || commTaskData.TaskType.GetValue(awTask).Value == ECommunciationTaskType.E2ETransmit) && currentEstimatedWCET >= 0)
       {
-        if ((Convert.ToInt32(taskOffset) > (Convert.ToInt32(((IBusCfgAbstractTaskData)commTaskData).WCET.GetValue(awTask).Value, formatProvider) - Convert.ToInt32(currentEstimatedWCET, formatProvider))))
+        if ((Convert.ToInt32(taskOffset) > (Convert.ToInt32(commTaskData.WCET.GetValue(awTask).Value, formatProvider) - Convert.ToInt32(currentEstimatedWCET, formatProvider))))
         {
-          ((IBusCfgAbstractTaskData)commTaskData).Offset.SetValue(awTask, taskOffset - ((IBusCfgAbstractTaskData)commTaskData).WCET.GetValue(awTask).Value + Convert.ToUInt32(currentEstimatedWCET));
+          commTaskData.Offset.SetValue(awTask, taskOffset - commTaskData.WCET.GetValue(awTask).Value + Convert.ToUInt32(currentEstimatedWCET));
         }
       }
 

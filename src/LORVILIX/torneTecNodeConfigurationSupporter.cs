@@ -32,7 +32,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
                 IsProjectWithNMOptimization = ProjSettingsData.ConfigurationId.GetValue(projSettingsObject).Value != 0;
             }
 
-            uint IFO_Offset = TimingAnalyzer.GSTTaskInitialOffsetCalculation(Convert.ToDouble(ClusterData.GdCycle.GetValue(cluster), formatProvider), Convert.ToDouble(ClusterData.GdMacrotick.GetValue(cluster), formatProvider), (torneTec.FlexRayMM.FlexRayDataModel.Interfaces.ESupportedBoardType)BoardType, IsProjectWithNMOptimization);
+            uint IFO_Offset = TimingAnalyzer.GSTTaskInitialOffsetCalculation(Convert.ToDouble(ClusterData.GdCycle.GetValue(cluster), formatProvider), Convert.ToDouble(ClusterData.GdMacrotick.GetValue(cluster), formatProvider), BoardType, IsProjectWithNMOptimization);
 
             var newGST = CreateTask(IdAccessor.GetValue(node), torneTec.FlexRayMM.FlexRayDataModel.Interfaces.ETaskType.GroundState, torneTec.FlexRayMM.FlexRayDataModel.Interfaces.ECommunciationTaskType.Normal, "Synchronization task", false, IFO_Offset, true, false);
             if (newGST != null)

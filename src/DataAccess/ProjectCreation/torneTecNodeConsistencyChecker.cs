@@ -64,7 +64,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
             }
             foreach (var offset in listOffset)
             {
-                if (offset < TimingAnalyzer.FreeSpaceAfterStaticPartStart((UInt32)countofTasks, boardType) && !IsPreparedForMultipleBussesOnCNAndIsSlave())
+                if (offset < TimingAnalyzer.FreeSpaceAfterStaticPartStart(countofTasks, boardType) && !IsPreparedForMultipleBussesOnCNAndIsSlave())
                 {
                     returnvalue = false;
                     if (!silentMode)
@@ -74,7 +74,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
                             MessagePriority.Warning, this,
                             new object[] {
                             TimingAnalyzer.FreeSpaceAfterStaticPartStart(
-                            (UInt32)countofTasks, boardType).ToString(formatProvider),
+                            countofTasks, boardType).ToString(formatProvider),
                             dataTask.ShortName.GetValue(task) });
                     }
                 }

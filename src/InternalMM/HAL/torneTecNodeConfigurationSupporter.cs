@@ -100,11 +100,11 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
                     }
                     else
                     {
-                        if (((ECommunciationTaskType?)taskData.TaskType.GetValue(task) == ECommunciationTaskType.StaticDeliverTask) || ((ECommunciationTaskType?)taskData.TaskType.GetValue(task) == ECommunciationTaskType.DynamicDeliverTask))
+                        if ((taskData.TaskType.GetValue(task) == ECommunciationTaskType.StaticDeliverTask) || (taskData.TaskType.GetValue(task) == ECommunciationTaskType.DynamicDeliverTask))
                         {
                             if (stored_task_offset > ((Convert.ToInt32(taskData.WCET.GetValue(task), formatProvider)) - (Convert.ToInt32(stored_task_wcet, formatProvider))))
                             {
-                                taskData.Offset.SetValue(task, ((uint)(stored_task_offset - ((uint)taskData.WCET.GetValue(task)))) + (uint)stored_task_wcet);
+                                taskData.Offset.SetValue(task, stored_task_offset - ((uint)taskData.WCET.GetValue(task)) + stored_task_wcet);
                             }
                         }
                     }
@@ -117,8 +117,8 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
                    {
                      toReturn = false;                                    
                      RemoveFrameFromTask(taskId, frameId, portId, automaticCall, true, silentMode);
-                     taskAttributes.WCET.SetValue(task, (uint)stored_task_wcet);
-                     taskAttributes.Offset.SetValue(task, (uint)stored_task_offset);
+                     taskAttributes.WCET.SetValue(task, stored_task_wcet);
+                     taskAttributes.Offset.SetValue(task, stored_task_offset);
                    }
                    #endregion
                  }
@@ -129,8 +129,8 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
                    {
                      toReturn = false;                                    
                      RemoveFrameFromTask(taskId, frameId, portId, automaticCall, true, silentMode);
-                     taskAttributes.WCET.SetValue(task, (uint)stored_task_wcet);
-                     taskAttributes.Offset.SetValue(task, (uint)stored_task_offset);
+                     taskAttributes.WCET.SetValue(task, stored_task_wcet);
+                     taskAttributes.Offset.SetValue(task, stored_task_offset);
                      if (!silentMode)
                      {
                        m_SendMessage((MessageIDList)949, MessagePriority.Information, this, dataAccessorElementShortName.GetValue(frame), dataAccessorElementShortName.GetValue(task));

@@ -128,7 +128,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
             if (IsFrameConnectedWithTheSecondChannel(HILFrame,kMatrixData))
                 property = property + "Ch2";
 
-            IList<IObjectBase> objectBaseList1 = (IList<IObjectBase>)new List<IObjectBase>();
+            IList<IObjectBase> objectBaseList1 = new List<IObjectBase>();
             foreach (IObjectBase busCfgSignalInstance in busCfgFrameRelations.IsParentOfBusCfgSignalInstance.Children(HILFrame))
             {
                 IObjectBase kmatrixSi = busCfgRelations.ECUSignalInstanceRef.Children(busCfgSignalInstance).First<IObjectBase>();
@@ -159,16 +159,16 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
                     {
                         case EFrameTriggeringType.cyclicDominating:
                         case EFrameTriggeringType.cyclic:
-                            arrayList2.Add((object)Convert.ToUInt32(kMatrixSubFrameData.SwitchCode.GetValue(data)));
+                            arrayList2.Add(Convert.ToUInt32(kMatrixSubFrameData.SwitchCode.GetValue(data)));
                             continue;
                         case EFrameTriggeringType.@event:
                         case EFrameTriggeringType.eventOnChange:
-                            arrayList1.Add((object)Convert.ToUInt32(kMatrixSubFrameData.SwitchCode.GetValue(data)));
+                            arrayList1.Add(Convert.ToUInt32(kMatrixSubFrameData.SwitchCode.GetValue(data)));
                             continue;
                         case EFrameTriggeringType.eventDominating:
                         case EFrameTriggeringType.eventDominatingAndCyclic:
-                            arrayList1.Add((object)Convert.ToUInt32(kMatrixSubFrameData.SwitchCode.GetValue(data)));
-                            arrayList2.Add((object)Convert.ToUInt32(kMatrixSubFrameData.SwitchCode.GetValue(data)));
+                            arrayList1.Add(Convert.ToUInt32(kMatrixSubFrameData.SwitchCode.GetValue(data)));
+                            arrayList2.Add(Convert.ToUInt32(kMatrixSubFrameData.SwitchCode.GetValue(data)));
                             continue;
                         default:
                             continue;

@@ -5,7 +5,6 @@ using System.Linq;
 using torneTec.FlexRayMM.FlexRayConfigurationManager.Interfaces;
 using torneTec.FlexRayMM.FlexRayDataModel.Interfaces;
 using torneTec.Bus.Common.BusDataAccessSupporter.Interfaces.FlexRayDataModel;
-using torneTec.Common.Foundation.BasicDataStructureInterfaces;
 using torneTec.FlexRayMM.FlexRayConfigurationManager.Internal.Handler;
 using TorneTec.Hbc.Data;
 using torneTec.FlexRayMM.FlexRayConfigurationManager.Properties;
@@ -99,11 +98,11 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.ParameterAccessLib
 
             IBusCfgSignalRelations busCfgSignalRel =
                    this.FlexRayConfigurationManager.GetBusCfgData().Entities.Signal.Relations;
-            var signalRef = ((IForest<IObjectBase>)busCfgSignalRel.ECUSignalRef).Children(element).First();
+            var signalRef = busCfgSignalRel.ECUSignalRef.Children(element).First();
 
             IKMatrixSignalRelations kMatrixSignalRel =
                    this.FlexRayConfigurationManager.GetKMatrixData().Entities.Signal.Relations;
-            var kMatrixInstance = ((IForest<IObjectBase>)kMatrixSignalRel.IsParentOfKMatrixCoding).Children(signalRef).First();
+            var kMatrixInstance = kMatrixSignalRel.IsParentOfKMatrixCoding.Children(signalRef).First();
 
             var defVal = this.FlexRayConfigurationManager.GetBusCfgData().Entities.Signal.Data.PhysicalDefaultValue;
             object physicalValue = this.Supporter.GetPhysicalValue(parameter.GetValue(element), this.IdAccessor.GetValue(kMatrixInstance));
@@ -126,11 +125,11 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.ParameterAccessLib
 
             IBusCfgSignalRelations busCfgSignalRel =
                    this.FlexRayConfigurationManager.GetBusCfgData().Entities.Signal.Relations;
-            var signalRef = ((IForest<IObjectBase>)busCfgSignalRel.ECUSignalRef).Children(element).First();
+            var signalRef = busCfgSignalRel.ECUSignalRef.Children(element).First();
 
             IKMatrixSignalRelations kMatrixSignalRel =
                    this.FlexRayConfigurationManager.GetKMatrixData().Entities.Signal.Relations;
-            var kMatrixInstance = ((IForest<IObjectBase>)kMatrixSignalRel.IsParentOfKMatrixCoding).Children(signalRef).First();
+            var kMatrixInstance = kMatrixSignalRel.IsParentOfKMatrixCoding.Children(signalRef).First();
 
             var defVal = this.FlexRayConfigurationManager.GetBusCfgData().Entities.Signal.Data.PhysicalInitialValue;
             object physicalValue = this.Supporter.GetPhysicalValue(parameter.GetValue(element), this.IdAccessor.GetValue(kMatrixInstance));
@@ -152,11 +151,11 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.ParameterAccessLib
 
             IBusCfgSignalRelations busCfgSignalRel =
                    this.FlexRayConfigurationManager.GetBusCfgData().Entities.Signal.Relations;
-            var signalRef = ((IForest<IObjectBase>)busCfgSignalRel.ECUSignalRef).Children(element).First();
+            var signalRef = busCfgSignalRel.ECUSignalRef.Children(element).First();
 
             IKMatrixSignalRelations kMatrixSignalRel =
                    this.FlexRayConfigurationManager.GetKMatrixData().Entities.Signal.Relations;
-            var kMatrixInstance = ((IForest<IObjectBase>)kMatrixSignalRel.IsParentOfKMatrixCoding).Children(signalRef).First();
+            var kMatrixInstance = kMatrixSignalRel.IsParentOfKMatrixCoding.Children(signalRef).First();
 
             var defVal = this.FlexRayConfigurationManager.GetBusCfgData().Entities.Signal.Data.CodedDefaultValue;
             defVal.GetValue(element);
@@ -179,11 +178,11 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.ParameterAccessLib
 
             IBusCfgSignalRelations busCfgSignalRel =
                    this.FlexRayConfigurationManager.GetBusCfgData().Entities.Signal.Relations;
-            var signalRef = ((IForest<IObjectBase>)busCfgSignalRel.ECUSignalRef).Children(element).First();
+            var signalRef = busCfgSignalRel.ECUSignalRef.Children(element).First();
 
             IKMatrixSignalRelations kMatrixSignalRel =
                    this.FlexRayConfigurationManager.GetKMatrixData().Entities.Signal.Relations;
-            var kMatrixInstance = ((IForest<IObjectBase>)kMatrixSignalRel.IsParentOfKMatrixCoding).Children(signalRef).First();
+            var kMatrixInstance = kMatrixSignalRel.IsParentOfKMatrixCoding.Children(signalRef).First();
 
             var defVal = this.FlexRayConfigurationManager.GetBusCfgData().Entities.Signal.Data.CodedInitialValue;
             defVal.GetValue(element);
@@ -278,8 +277,8 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.ParameterAccessLib
                                           : this.FlexRayConfigurationManager.GetBusCfgData().Entities.AbstractPort.Data.GenerateTRCPDUCRCVariables;
 
             IBusCfgFrameRelations busCfgFrameRel = this.FlexRayConfigurationManager.GetBusCfgData().Entities.Frame.Relations;
-            var endpoints = tx ? ((IForest<IObjectBase>)busCfgFrameRel.IsChildOfBusCfgOutPort).Children(element)
-                               : ((IForest<IObjectBase>)busCfgFrameRel.IsChildOfBusCfgInPort).Children(element);
+            var endpoints = tx ? busCfgFrameRel.IsChildOfBusCfgOutPort.Children(element)
+                               : busCfgFrameRel.IsChildOfBusCfgInPort.Children(element);
 
             foreach (var outport in endpoints)
             {
@@ -296,7 +295,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.ParameterAccessLib
 
             //set signal instance to settable
 
-            foreach (var instance in ((IForest<IObjectBase>)busCfgFrameRel.IsParentOfBusCfgSignalInstance).Children(element))
+            foreach (var instance in busCfgFrameRel.IsParentOfBusCfgSignalInstance.Children(element))
             {
                 IDataAccessor<bool?> instanceData = tx ? this.FlexRayConfigurationManager.GetBusCfgData().Entities.SignalInstance.Data.IsUsedForTXCRCCalculation
                                                        : this.FlexRayConfigurationManager.GetBusCfgData().Entities.SignalInstance.Data.IsUsedForRXCRCCalculation;
@@ -334,22 +333,22 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.ParameterAccessLib
                     IBusCfgOutPortRelations outportrel = this.FlexRayConfigurationManager.GetBusCfgData().Entities.OutPort.Relations;
                     IBusCfgECUMembershipRelations ecuRelations = this.FlexRayConfigurationManager.GetBusCfgData().Entities.ECUMembership.Relations;
                     IDataAccessor<EECUDisableMode?> ecuDisData = this.FlexRayConfigurationManager.GetBusCfgData().Entities.ECUMembership.Data.ECUDisableMode;
-                    IDataAccessor<bool?> simula = ((IBusCfgAbstractPortData)this.FlexRayConfigurationManager.GetBusCfgData().Entities.OutPort.Data).IsSimulated;
+                    IDataAccessor<bool?> simula = this.FlexRayConfigurationManager.GetBusCfgData().Entities.OutPort.Data.IsSimulated;
                     IDataAccessor<int?> ccValue = this.FlexRayConfigurationManager.GetBusCfgData().Entities.ECUMembership.Data.TxCCMembership;
 
                     // check for all own ECU's
-                    foreach (var port in ((IForest<IObjectBase>)frameRelations.IsChildOfBusCfgOutPort).Children(element))
+                    foreach (var port in frameRelations.IsChildOfBusCfgOutPort.Children(element))
                     {
-                        foreach (var ecuMembership in ((IForest<IObjectBase>)outportrel.IsChildOfBusCfgECUMembership).Children(port))
+                        foreach (var ecuMembership in outportrel.IsChildOfBusCfgECUMembership.Children(port))
                         {
                             bool allowChangingOwnType = true;
 
                             if (this.Owner.GetParameter<EECUDisableMode?>(ecuMembership, ecuDisData).Value == EECUDisableMode.LeaveComplete)
                             {
                                 // only allowed to set FlexRayKeyFrameType of Owner to dynamic if static HILFrames of own ECU's are disabled
-                                foreach (var porti in ((IForest<IObjectBase>)ecuRelations.IsParentOfBusCfgPortMembership).Children(ecuMembership))
+                                foreach (var porti in ecuRelations.IsParentOfBusCfgPortMembership.Children(ecuMembership))
                                 {
-                                    if (((IForest<IObjectBase>)portMemRelations.IsParentOfBusCfgAbstractPort).Children(porti).Contains(port))
+                                    if (portMemRelations.IsParentOfBusCfgAbstractPort.Children(porti).Contains(port))
                                     {
                                         allowChangingOwnType = false;
                                     }
@@ -361,7 +360,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.ParameterAccessLib
                                     {
                                         if (this.Owner.GetParameter<int?>(ecuMembership, ccValue) != 0)
                                         {
-                                            foreach (var frame in ((IForest<IObjectBase>)outportrel.IsParentOfBusCfgFrame).Children(port))
+                                            foreach (var frame in outportrel.IsParentOfBusCfgFrame.Children(port))
                                             {
                                                 // -> Throw exception
                                                 this.Owner.SetParameter<EFlexRayKeySlotType?>(element, type, EFlexRayKeySlotType.e_Null);
@@ -383,18 +382,18 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.ParameterAccessLib
                 IObjectBase ecuFrameRefChild;
                 if (this.FlexRayConfigurationManager.GetBusCfgData().Entities.Frame.CanHandleEntity(element))
                 {
-                    if (((IForest<IObjectBase>)frameRelations.IsChildOfBusCfgOutPort).Children(element).Any())
+                    if (frameRelations.IsChildOfBusCfgOutPort.Children(element).Any())
                     {
-                        ecuFrameRefChild = ((IForest<IObjectBase>)frameRelations.IsChildOfBusCfgOutPort).Children(element).First();
+                        ecuFrameRefChild = frameRelations.IsChildOfBusCfgOutPort.Children(element).First();
                     }
-                    else if (((IForest<IObjectBase>)frameRelations.IsChildOfBusCfgInPort).Children(element).Any())
+                    else if (frameRelations.IsChildOfBusCfgInPort.Children(element).Any())
                     {
-                        ecuFrameRefChild = ((IForest<IObjectBase>)frameRelations.IsChildOfBusCfgInPort).Children(element).First();
+                        ecuFrameRefChild = frameRelations.IsChildOfBusCfgInPort.Children(element).First();
                     }
                     else
                         return returnvalue;
 
-                    IObjectBase ecuFrameRef = ((IForest<IObjectBase>)frameRelations.ECUFrameRef).Children(element).First();
+                    IObjectBase ecuFrameRef = frameRelations.ECUFrameRef.Children(element).First();
                     IDataAccessor<int?> dat = this.FlexRayConfigurationManager.GetKMatrixData().Entities.Frame.Data.SlotId;
                     int slotId = this.Owner.GetParameter<int?>(ecuFrameRef, dat).Value;
                     EFlexRayKeySlotType keyType = this.Owner.GetParameter<EFlexRayKeySlotType?>(element, type).Value;
@@ -427,7 +426,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.ParameterAccessLib
             bool generateTRC = (bool)parameter.GetValue(element);
   
             IBusCfgFrameRelations busCfgFrameRel = this.FlexRayConfigurationManager.GetBusCfgData().Entities.Frame.Relations;
-            IEnumerable<IObjectBase> inPorts = trc ? ((IForest<IObjectBase>)busCfgFrameRel.IsChildOfBusCfgOutPort).Children(element) : ((IForest<IObjectBase>)busCfgFrameRel.IsChildOfBusCfgInPort).Children(element);
+            IEnumerable<IObjectBase> inPorts = trc ? busCfgFrameRel.IsChildOfBusCfgOutPort.Children(element) : busCfgFrameRel.IsChildOfBusCfgInPort.Children(element);
             
             IDataAccessor<bool?> dat = this.FlexRayConfigurationManager.GetBusCfgData().Entities.AbstractPort.Data.GenerateTRCPDURawDataVariables;
             foreach (var inPort in inPorts)
@@ -444,7 +443,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.ParameterAccessLib
 
             if (generateTRC)
             {
-                IObjectBase ecuRef = ((IForest<IObjectBase>)busCfgFrameRel.ECUFrameRef).Children(element).First();
+                IObjectBase ecuRef = busCfgFrameRel.ECUFrameRef.Children(element).First();
                 IDataAccessor<int?> payload = this.FlexRayConfigurationManager.GetKMatrixData().Entities.Frame.Data.PayloadLength;
                 int payloadValue = this.Owner.GetParameter<int?>(ecuRef, payload).Value;
                 this.Owner.SetConfigurable(element, maxValue, true);
@@ -468,10 +467,10 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.ParameterAccessLib
             var returnvalue = true;
             IBusCfgAbstractPortRelations outPortRelations = this.FlexRayConfigurationManager.GetBusCfgData().Entities.AbstractPort.Relations;
             IBusCfgFrameRelations busCfgFrameRel = this.FlexRayConfigurationManager.GetBusCfgData().Entities.Frame.Relations;
-            IObjectBase frame = ((IForest<IObjectBase>)outPortRelations.IsParentOfBusCfgFrame).Children(element).First();
+            IObjectBase frame = outPortRelations.IsParentOfBusCfgFrame.Children(element).First();
             var endPoints = this.FlexRayConfigurationManager.GetBusCfgData().Entities.InPort.CanHandleEntity(element)
-                ? ((IForest<IObjectBase>)busCfgFrameRel.IsChildOfBusCfgInPort).Children(frame)
-                : ((IForest<IObjectBase>)busCfgFrameRel.IsChildOfBusCfgOutPort).Children(frame);
+                ? busCfgFrameRel.IsChildOfBusCfgInPort.Children(frame)
+                : busCfgFrameRel.IsChildOfBusCfgOutPort.Children(frame);
 
             foreach (var endpoint in endPoints)
             {
@@ -493,7 +492,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.ParameterAccessLib
             {
                 IBusCfgFrameRelations frameRelations = this.FlexRayConfigurationManager.GetBusCfgData().Entities.Frame.Relations;
                 IDataAccessor<int?> payLoad = this.FlexRayConfigurationManager.GetKMatrixData().Entities.Frame.Data.PayloadLength;
-                IObjectBase ecuRef = ((IForest<IObjectBase>)frameRelations.ECUFrameRef).Children(element).First();
+                IObjectBase ecuRef = frameRelations.ECUFrameRef.Children(element).First();
                 int payLoadValue = this.Owner.GetParameter<int?>(ecuRef, payLoad).Value;
 
                 int parameterValue = Convert.ToInt32(parameter.GetValue(element));
@@ -516,8 +515,8 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.ParameterAccessLib
             string name = parameter.AdditionalInformation("Name").ToString();
             bool tx = name.StartsWith("T");
             IBusCfgFrameRelations busCfgFrameRel = this.FlexRayConfigurationManager.GetBusCfgData().Entities.Frame.Relations;
-            var inPorts = tx ? ((IForest<IObjectBase>)busCfgFrameRel.IsChildOfBusCfgOutPort).Children(element)
-                             : ((IForest<IObjectBase>)busCfgFrameRel.IsChildOfBusCfgInPort).Children(element);
+            var inPorts = tx ? busCfgFrameRel.IsChildOfBusCfgOutPort.Children(element)
+                             : busCfgFrameRel.IsChildOfBusCfgInPort.Children(element);
 
             IBusCfgAbstractPortRelations portRelations = this.FlexRayConfigurationManager.GetBusCfgData().Entities.AbstractPort.Relations;
             IDataAccessor<bool?> isRX = this.FlexRayConfigurationManager.GetBusCfgData().Entities.Frame.Data.IsRXPayloadLengthManipulable;
@@ -529,7 +528,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.ParameterAccessLib
 
             #region WCET Recal
 
-            var ownEcu = ((IForest<IObjectBase>)portRelations.IsChildOfBusCfgECU).Children(inPorts.First()).First();
+            var ownEcu = portRelations.IsChildOfBusCfgECU.Children(inPorts.First()).First();
 
             this.Owner.RecalculateAllWCETs(ownEcu, parameter);
             if (!this.FlexRayConfigurationManager.GetdSPACENodeConsistencyChecker().CheckConfigurationConsistency(false))
@@ -604,15 +603,15 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.ParameterAccessLib
             IDataAccessor<bool?> simula = this.FlexRayConfigurationManager.GetBusCfgData().Entities.AbstractPort.Data.IsSimulated;
             IDataAccessor<EECUDisableMode?> ecuDisData = this.FlexRayConfigurationManager.GetBusCfgData().Entities.ECUMembership.Data.ECUDisableMode;
 
-            if (((IForest<IObjectBase>)ecuRelations.IsParentOfBusCfgOutPort).Children(element).Any())
+            if (ecuRelations.IsParentOfBusCfgOutPort.Children(element).Any())
             {
-                var outPort = ((IForest<IObjectBase>)ecuRelations.IsParentOfBusCfgOutPort).Children(element).First();
-                ownEcu = ((IForest<IObjectBase>)outportrel.IsChildOfBusCfgECU).Children(outPort).First();
+                var outPort = ecuRelations.IsParentOfBusCfgOutPort.Children(element).First();
+                ownEcu = outportrel.IsChildOfBusCfgECU.Children(outPort).First();
             }
-            else if (((IForest<IObjectBase>)ecuRelations.IsParentOfBusCfgInPort).Children(element).Any())
+            else if (ecuRelations.IsParentOfBusCfgInPort.Children(element).Any())
             {
-                var inPort = ((IForest<IObjectBase>)ecuRelations.IsParentOfBusCfgInPort).Children(element).First();
-                ownEcu = ((IForest<IObjectBase>)inportrel.IsChildOfBusCfgECU).Children(inPort).First();
+                var inPort = ecuRelations.IsParentOfBusCfgInPort.Children(element).First();
+                ownEcu = inportrel.IsChildOfBusCfgECU.Children(inPort).First();
             }
             if (ownEcu != null)
             {
@@ -625,13 +624,13 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.ParameterAccessLib
             if ((EECUDisableMode)parameter.GetValue(element) == EECUDisableMode.LeaveComplete)
             {
                 #region
-                foreach (var port in ((IForest<IObjectBase>)ecuRelations.IsParentOfBusCfgOutPort).Children(element))
+                foreach (var port in ecuRelations.IsParentOfBusCfgOutPort.Children(element))
                 {
                     bool allowChangingOwnType = true;
 
-                    foreach (var porti in ((IForest<IObjectBase>)ecuRelations.IsParentOfBusCfgPortMembership).Children(element))
+                    foreach (var porti in ecuRelations.IsParentOfBusCfgPortMembership.Children(element))
                     {
-                        if (((IForest<IObjectBase>)portMemRelations.IsParentOfBusCfgAbstractPort).Children(porti).Contains(port))
+                        if (portMemRelations.IsParentOfBusCfgAbstractPort.Children(porti).Contains(port))
                         {
                             allowChangingOwnType = false;
                         }
@@ -641,7 +640,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.ParameterAccessLib
                     {
                         if (simula.GetValue(port).Value)
                         {
-                            foreach (var frame in ((IForest<IObjectBase>)outportrel.IsParentOfBusCfgFrame).Children(port))
+                            foreach (var frame in outportrel.IsParentOfBusCfgFrame.Children(port))
                             {
                                 if (frameType.GetValue(frame).Value != EFlexRayKeySlotType.e_Null)
                                 {
@@ -739,7 +738,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.ParameterAccessLib
 
             IList<uint> cyclic, eventTriggered;
             var frame = element;
-            ((IForest<IObjectBase>)this.FlexRayConfigurationManager.GetBusCfgData().Entities.Frame.Relations.ECUFrameRef).Children(frame).First();
+            this.FlexRayConfigurationManager.GetBusCfgData().Entities.Frame.Relations.ECUFrameRef.Children(frame).First();
 
             var data = this.FlexRayConfigurationManager.GetBusCfgData().Entities.Frame.Data.DefaultCyclicSwitchCode_IsUserModified;
             ((torneTecNodeConfigurationSupporter)this.FlexRayConfigurationManager.GetdSPACENodeConfigurationSupporter()).GetMuxPDUSwitchCodes(frame, out eventTriggered, out cyclic, this.FlexRayConfigurationManager.GetKMatrixData());
@@ -769,7 +768,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.ParameterAccessLib
 
             IList<uint> cyclic, eventTriggered;
             var frame = element;
-            ((IForest<IObjectBase>)this.FlexRayConfigurationManager.GetBusCfgData().Entities.Frame.Relations.ECUFrameRef).Children(frame).First();
+            this.FlexRayConfigurationManager.GetBusCfgData().Entities.Frame.Relations.ECUFrameRef.Children(frame).First();
 
             var data = this.FlexRayConfigurationManager.GetBusCfgData().Entities.Frame.Data.DefaultEventSwitchCode_IsUserModified;
             ((torneTecNodeConfigurationSupporter)this.FlexRayConfigurationManager.GetdSPACENodeConfigurationSupporter()).GetMuxPDUSwitchCodes(frame, out eventTriggered, out cyclic, this.FlexRayConfigurationManager.GetKMatrixData());

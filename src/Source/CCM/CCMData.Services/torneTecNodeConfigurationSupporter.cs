@@ -166,7 +166,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
                 if (correctTask == null)
                 {
                     String ECUId = IdAccessor.GetValue(BusCfgApplicationTaskRelations.IsChildOfBusCfgECU.Children(task).First());
-                    uint offset = Convert.ToUInt32((object)BusCfgApplicationTaskData.Offset.GetValue(task));
+                    uint offset = Convert.ToUInt32(BusCfgApplicationTaskData.Offset.GetValue(task));
                     correctTask = CreateTask(ECUId, ETaskType.E2ECommunication, ECommunciationTaskType.FT, taskName, false, offset, false, true);
                     if (correctTask != null)
                         BusCfgApplicationTaskRelations.IsParentOfBusCfgCommunicationTask.Add(correctTask, task);
@@ -377,13 +377,13 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
             string cycleRepetition;
             string offset;
 
-            int? baseCycleValue = (int?)BusCfgCommunicationTaskData.BaseCycle.GetValue(FTComTask);
+            int? baseCycleValue = BusCfgCommunicationTaskData.BaseCycle.GetValue(FTComTask);
             baseCycle = baseCycleValue.ToString();
 
-            int? cycleRepetitionValue = (int?)BusCfgCommunicationTaskData.CycleRepetition.GetValue(FTComTask);
+            int? cycleRepetitionValue = BusCfgCommunicationTaskData.CycleRepetition.GetValue(FTComTask);
             cycleRepetition = cycleRepetitionValue.ToString();
 
-            uint? offsetValue = (uint?)BusCfgCommunicationTaskData.Offset.GetValue(FTComTask);
+            uint? offsetValue = BusCfgCommunicationTaskData.Offset.GetValue(FTComTask);
             offset = offsetValue.ToString();
 
             code = string.Format("dsftcom_task_at_{0}_{1}_{2}", offset, baseCycle, cycleRepetition);

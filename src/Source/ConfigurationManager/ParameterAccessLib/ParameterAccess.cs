@@ -1134,7 +1134,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.ParameterAccessLib
                         if (commonTransmissionMode.HasValue)
                         {
                             var dtm = busCfgData.Frame.Data.DefaultTransmissionMode;
-                            this.SetParameter(element, dtm, (uint?)commonTransmissionMode.Value);
+                            this.SetParameter(element, dtm, commonTransmissionMode.Value);
                         }
                     }
 

@@ -25,7 +25,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
     /// <summary>
     /// Cycle Start Service Time
     /// </summary>
-    public static uint CycleStartInterruptsServiceTime = (uint)12;
+    public static uint CycleStartInterruptsServiceTime = 12;
 
     /// <summary>
     /// Hardware Task factor

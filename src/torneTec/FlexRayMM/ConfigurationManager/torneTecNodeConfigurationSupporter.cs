@@ -83,12 +83,12 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
                 if (taskType == ECommunciationTaskType.TransmitTx)
                 {
                     BackgroundTask = cfgTask;
-                    BackgroundTaskOffset = Convert.ToUInt32(((IBusCfgAbstractTaskData)communicationTaskData).Offset.GetValue(BackgroundTask), formatProvider);
+                    BackgroundTaskOffset = Convert.ToUInt32(communicationTaskData.Offset.GetValue(BackgroundTask), formatProvider);
                 }
                 if (communicationTaskData.TaskType.GetValue(cfgTask).Value == ECommunciationTaskType.TransmitRx)
                 {
                     CommunicationTask = cfgTask;
-                    CommunicationTaskOffset = Convert.ToUInt32(((IBusCfgAbstractTaskData)communicationTaskData).Offset.GetValue(CommunicationTask), formatProvider);
+                    CommunicationTaskOffset = Convert.ToUInt32(communicationTaskData.Offset.GetValue(CommunicationTask), formatProvider);
                 }
             }
 
@@ -127,9 +127,9 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
             //1) Apply new values
             if (retVal == EBoardTypeCompatibilityLevel.Equal)
             {
-                ((IBusCfgECUData)eCUData).BoardType.SetValue(entity, boardType); //NOT OBSOLETE SYNTAX
-                ((IBusCfgECUData)eCUData).IOBoardType.SetValue(entity, IOBoardType);
-                ((IBusCfgECUData)eCUData).CCType.SetValue(entity, CCType);
+                eCUData.BoardType.SetValue(entity, boardType); //NOT OBSOLETE SYNTAX
+                eCUData.IOBoardType.SetValue(entity, IOBoardType);
+                eCUData.CCType.SetValue(entity, CCType);
 
                 //Recalculate WCET
                 RefreshAllTasksWCETs(entity);
@@ -149,17 +149,17 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
                 }
             }
             //2) Restore previous values
-            ((IBusCfgECUData)eCUData).BoardType.SetValue(entity, currentBoardType); //NOT OBSOLETE SYNTAX
-            ((IBusCfgECUData)eCUData).IOBoardType.SetValue(entity, currentIOBoardType);
-            ((IBusCfgECUData)eCUData).CCType.SetValue(entity, CurrentCCType);
+            eCUData.BoardType.SetValue(entity, currentBoardType); //NOT OBSOLETE SYNTAX
+            eCUData.IOBoardType.SetValue(entity, currentIOBoardType);
+            eCUData.CCType.SetValue(entity, CurrentCCType);
 
             //Recalculate WCET
             RefreshAllTasksWCETs(entity);
             //3) Restore task offsets
             if (CommunicationTask != null)
-                ((IBusCfgAbstractTaskData)communicationTaskData).Offset.SetValue(CommunicationTask, CommunicationTaskOffset);
+                communicationTaskData.Offset.SetValue(CommunicationTask, CommunicationTaskOffset);
             if (BackgroundTask != null)
-                ((IBusCfgAbstractTaskData)communicationTaskData).Offset.SetValue(BackgroundTask, BackgroundTaskOffset);
+                communicationTaskData.Offset.SetValue(BackgroundTask, BackgroundTaskOffset);
 
             return retVal;
         }

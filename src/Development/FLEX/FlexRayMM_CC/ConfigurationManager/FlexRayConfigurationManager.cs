@@ -462,7 +462,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
 									int comparison = repetition0.Value.CompareTo(repetition1.Value);
 									if (comparison == 0)
 									{
-										newTransmissionModeValue = (uint)0;
+										newTransmissionModeValue = 0;
 									}
 								}
 								else
@@ -558,9 +558,9 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
 		/// </summary>
 		public void RefreshAfterECUNetworkRead()
 		{
-			(this.m_torneTecNodeConfigurationSupporter as torneTecNodeConfigurationSupporter).RefreshAfterECUNetworkRead();
-			(this.m_torneTecNodeConfigurationWizard as torneTecNodeConfigurationWizard).RefreshAfterECUNetworkRead();
-			(this.m_torneTecNodeConsistencyChecker as torneTecNodeConsistencyChecker).RefreshAfterECUNetworkRead();
+			this.m_torneTecNodeConfigurationSupporter.RefreshAfterECUNetworkRead();
+			this.m_torneTecNodeConfigurationWizard.RefreshAfterECUNetworkRead();
+			this.m_torneTecNodeConsistencyChecker.RefreshAfterECUNetworkRead();
 		}
 
 		public void SetDataStructuresReferences(IKMatrixData kMatrixData, IBusCfgData busCfgData)
@@ -568,9 +568,9 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
 			this.kMatrixData = kMatrixData;
 			this.busCfgData = busCfgData;
 
-			(this.m_torneTecNodeConsistencyChecker as torneTecNodeConsistencyChecker).SetDataStructuresReferences(kMatrixData, busCfgData);
-			(this.m_torneTecNodeConfigurationSupporter as torneTecNodeConfigurationSupporter).SetDataStructuresReferences(kMatrixData, busCfgData);
-			(this.m_torneTecNodeConfigurationWizard as torneTecNodeConfigurationWizard).SetDataStructuresReferences(kMatrixData, busCfgData);
+			this.m_torneTecNodeConsistencyChecker.SetDataStructuresReferences(kMatrixData, busCfgData);
+			this.m_torneTecNodeConfigurationSupporter.SetDataStructuresReferences(kMatrixData, busCfgData);
+			this.m_torneTecNodeConfigurationWizard.SetDataStructuresReferences(kMatrixData, busCfgData);
 		}
 
 		public IParameterAccess GetParameterAccess()
@@ -579,7 +579,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
 			{
 				this.pAccess = new ParameterAccess(this);
 			}
-			return (IParameterAccess)this.pAccess;
+			return this.pAccess;
 		}
 
         public IHardwareConfigurationHelper GetHardwareConfigurationHelper()
@@ -593,7 +593,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
 
 		public ICRCHelper GetCRCHelper()
 		{
-			return (ICRCHelper)this.m_CRCHelper;
+			return this.m_CRCHelper;
 		}
 
 		public IPathHelper GetPathHelper()

@@ -73,7 +73,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.ParameterAccessLib
         public static bool IsSending(IFlexRayConfigurationManager configManager, IObjectBase element)
         {
             bool returnValue = true;
-            if (((IAbstractBusEntity)configManager.GetBusCfgData().Entities.SignalInstance).CanHandleEntity(element))
+            if (configManager.GetBusCfgData().Entities.SignalInstance.CanHandleEntity(element))
             {
                 IBusCfgSignalInstanceRelations instanceRelations = configManager.GetBusCfgData().Entities.SignalInstance.Relations;
                 if (instanceRelations.IsChildOfBusCfgInPort.Children(element).Any())
@@ -81,7 +81,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.ParameterAccessLib
                     returnValue = false;
                 }
             }
-            else if (((IAbstractBusEntity)configManager.GetBusCfgData().Entities.Frame).CanHandleEntity(element))
+            else if (configManager.GetBusCfgData().Entities.Frame.CanHandleEntity(element))
             {
                 IBusCfgFrameRelations frameRelations = configManager.GetBusCfgData().Entities.Frame.Relations;
                 if (frameRelations.IsChildOfBusCfgInPort.Children(element).Any())
@@ -89,7 +89,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.ParameterAccessLib
                     returnValue = false;
                 }
             }
-            else if (((IAbstractBusEntity)configManager.GetBusCfgData().Entities.LPDU).CanHandleEntity(element))
+            else if (configManager.GetBusCfgData().Entities.LPDU.CanHandleEntity(element))
             {
                 IBusCfgLPDURelations lpduRelations = configManager.GetBusCfgData().Entities.LPDU.Relations;
                 if (lpduRelations.IsChildOfBusCfgInPort.Children(element).Any())
@@ -112,7 +112,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.ParameterAccessLib
                 throw new ArgumentOutOfRangeException(null, Resources.AliveCounterStartStopError);
             }
 
-            if (step < (decimal)0)
+            if (step < 0)
             {
                 throw new ArgumentOutOfRangeException(null, Resources.NegativeAliveCounterStepError);
             }
@@ -236,11 +236,11 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.ParameterAccessLib
 
                 instances = instances.Where(x => object.ReferenceEquals(this.GetSendingEcu(x), this.GetSendingEcu(hilSignalInstance)));
 
-                var parameters = instances.Select(x => new { x, list = ((IAbstractBusEntity)this.Owner.ConfigurationManager.GetBusCfgData().Entities.InPort).CanHandleEntity(port) ? instanceRelations.IsChildOfBusCfgInPort.Children(x) : instanceRelations.IsChildOfBusCfgOutPort.Children(x) })
+                var parameters = instances.Select(x => new { x, list = this.Owner.ConfigurationManager.GetBusCfgData().Entities.InPort.CanHandleEntity(port) ? instanceRelations.IsChildOfBusCfgInPort.Children(x) : instanceRelations.IsChildOfBusCfgOutPort.Children(x) })
                     .Where(e => e.list.Any()).Where(e =>
                         relations.ECURef.Children(port).First() == relations.ECURef.Children(e.list.First()).First());
 
-                IEnumerable<IObjectBase> returnList = parameters.Select(e => ((IAbstractBusEntity)this.Owner.ConfigurationManager.GetBusCfgData().Entities.InPort)
+                IEnumerable<IObjectBase> returnList = parameters.Select(e => this.Owner.ConfigurationManager.GetBusCfgData().Entities.InPort
                     .CanHandleEntity(port) ? instanceRelations.IsChildOfBusCfgInPort.Children(e.x).First() : instanceRelations.IsChildOfBusCfgOutPort.Children(e.x).First());
 
                 returnList = returnList.Where(x => x != port);

@@ -21,16 +21,16 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
         internal void CreateLPDUsAfterOldProjecLoad(bool silentMode)
         {
             IList<IObjectBase> newEntityList = new List<IObjectBase>();
-            IBusCfgFrameRelations busCfgFrameRelations = (IBusCfgFrameRelations)busCfgData.Entities.Frame.Relations;
-            IKMatrixFrameRelations kMatrixFrameRelations = (IKMatrixFrameRelations)kMatrixData.Entities.Frame.Relations;
-            IBusCfgECURelations busCfgECURelations = (IBusCfgECURelations)busCfgData.Entities.ECU.Relations;
-            IBusCfgAbstractPortRelations busCfgAbstractPortRelations = (IBusCfgAbstractPortRelations)busCfgData.Entities.AbstractPort.Relations;
-            IBusCfgOutPortRelations busCfgOutPortRelations = (IBusCfgOutPortRelations)busCfgData.Entities.OutPort.Relations;
-            IBusCfgFrameData busCfgFrameData = (IBusCfgFrameData)busCfgData.Entities.Frame.Data;
-            IKMatrixFrameData kMatrixFrameData = (IKMatrixFrameData)kMatrixData.Entities.Frame.Data;
-            IBusCfgLPDUData busCfgLPDUData = (IBusCfgLPDUData)busCfgData.Entities.LPDU.Data;
-            IBusCfgLPDURelations busCfgLPDURelations = (IBusCfgLPDURelations)busCfgData.Entities.LPDU.Relations;
-            IBusCfgCommunicationTaskRelations busCfgCommunicationTaskRelations = (IBusCfgCommunicationTaskRelations)busCfgData.Entities.CommunicationTask.Relations;
+            IBusCfgFrameRelations busCfgFrameRelations = busCfgData.Entities.Frame.Relations;
+            IKMatrixFrameRelations kMatrixFrameRelations = kMatrixData.Entities.Frame.Relations;
+            IBusCfgECURelations busCfgECURelations = busCfgData.Entities.ECU.Relations;
+            IBusCfgAbstractPortRelations busCfgAbstractPortRelations = busCfgData.Entities.AbstractPort.Relations;
+            IBusCfgOutPortRelations busCfgOutPortRelations = busCfgData.Entities.OutPort.Relations;
+            IBusCfgFrameData busCfgFrameData = busCfgData.Entities.Frame.Data;
+            IKMatrixFrameData kMatrixFrameData = kMatrixData.Entities.Frame.Data;
+            IBusCfgLPDUData busCfgLPDUData = busCfgData.Entities.LPDU.Data;
+            IBusCfgLPDURelations busCfgLPDURelations = busCfgData.Entities.LPDU.Relations;
+            IBusCfgCommunicationTaskRelations busCfgCommunicationTaskRelations = busCfgData.Entities.CommunicationTask.Relations;
 
             foreach (IObjectBase abstractPort in busCfgData.Entities.Frame.TopNodes)
             {
@@ -44,7 +44,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
                     IObjectBase ECUObject = busCfgData.Entities.ECU.TopNodes.First();
                     foreach (IObjectBase pdu in busCfgECURelations.IsParentOfBusCfgOutPort.Children(ECUObject))
                     {
-                        foreach (IObjectBase portFrame in ((IBusCfgAbstractPortRelations)busCfgOutPortRelations).IsParentOfBusCfgFrame.Children(pdu))
+                        foreach (IObjectBase portFrame in busCfgOutPortRelations.IsParentOfBusCfgFrame.Children(pdu))
                         {
                             IObjectBase refDataForPortFrame = busCfgFrameRelations.ECUFrameRef.Children(portFrame).First();
                             int? kmSlotId = (kMatrixFrameData.SlotId.GetValue(ecuFrameRef));
@@ -142,7 +142,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
         {
             IObjectBase inPort1 = null;
             IObjectBase outPort1 = null;
-            IBusCfgFrameRelations busCfgFrameRelations = (IBusCfgFrameRelations)busCfgData.Entities.Frame.Relations;
+            IBusCfgFrameRelations busCfgFrameRelations = busCfgData.Entities.Frame.Relations;
 
             foreach (IObjectBase frame in busCfgData.Entities.Frame.TopNodes)
             {
@@ -172,8 +172,8 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
 
         internal void SetDefaultSwitchCodes()
         {
-            IBusCfgFrameRelations busCfgFrameRelations = (IBusCfgFrameRelations)busCfgData.Entities.Frame.Relations;
-            IKMatrixFrameRelations kMatrixFrameRelations = (IKMatrixFrameRelations)kMatrixData.Entities.Frame.Relations;
+            IBusCfgFrameRelations busCfgFrameRelations = busCfgData.Entities.Frame.Relations;
+            IKMatrixFrameRelations kMatrixFrameRelations = kMatrixData.Entities.Frame.Relations;
             foreach (IObjectBase busFrame in busCfgData.Entities.Frame.TopNodes)
             {
                 IObjectBase ecuFrame = busCfgFrameRelations.ECUFrameRef.Children(busFrame).First();
@@ -187,13 +187,13 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
         internal void UpdateXCPFramePayloadLengthManipulationProperty()
         {
 
-            IBusCfgFrameRelations busCfgFrameRelations = (IBusCfgFrameRelations)busCfgData.Entities.Frame.Relations;
-            IBusCfgFrameData busCfgFrameData = (IBusCfgFrameData)busCfgData.Entities.Frame.Data;
-            IBusCfgLPDUData busCfgLPDUData = (IBusCfgLPDUData)busCfgData.Entities.LPDU.Data;
-            IKMatrixFrameRelations kMatrixFrameRelations = (IKMatrixFrameRelations)kMatrixData.Entities.Frame.Relations;
-            IKMatrixECURelations kMatrixECURelations = (IKMatrixECURelations)kMatrixData.Entities.ECU.Relations;
-            IKMatrixLPDUData kMatrixLPDUData = (IKMatrixLPDUData)kMatrixData.Entities.LPDU.Data;
-            IKMatrixLPDURelations kMatrixLPDURelations = (IKMatrixLPDURelations)kMatrixData.Entities.LPDU.Relations;
+            IBusCfgFrameRelations busCfgFrameRelations = busCfgData.Entities.Frame.Relations;
+            IBusCfgFrameData busCfgFrameData = busCfgData.Entities.Frame.Data;
+            IBusCfgLPDUData busCfgLPDUData = busCfgData.Entities.LPDU.Data;
+            IKMatrixFrameRelations kMatrixFrameRelations = kMatrixData.Entities.Frame.Relations;
+            IKMatrixECURelations kMatrixECURelations = kMatrixData.Entities.ECU.Relations;
+            IKMatrixLPDUData kMatrixLPDUData = kMatrixData.Entities.LPDU.Data;
+            IKMatrixLPDURelations kMatrixLPDURelations = kMatrixData.Entities.LPDU.Relations;
 
             foreach (IObjectBase busFrame in busCfgData.Entities.Frame.TopNodes)
             {

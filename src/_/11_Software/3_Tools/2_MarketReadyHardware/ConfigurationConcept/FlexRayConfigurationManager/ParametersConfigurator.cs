@@ -1059,7 +1059,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
       IList<IObjectBase> list = busCfgRelations_Signal.IsParentOfBusCfgSignalInstance.Children(hilPort).ToList();
       if (list != null && list.Count > 0)
       {
-        return busCfgRelations_SignalInstance.IsChildOfBusCfgSignal.Children(list[0] as IObjectBase).First();
+        return busCfgRelations_SignalInstance.IsChildOfBusCfgSignal.Children(list[0]).First();
       }
 
       return null;
