@@ -174,7 +174,6 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
 
                     uint slotId = Convert.ToUInt32(kMatrixLPDUSlotId.GetValue(ecuLPDU), formatProvider);
                     int payloadLength = Convert.ToInt32(busCfgPayloadLength.GetValue(buffer), formatProvider);
-                    var bufferDirection = BufferDirection.GetValue(buffer).Value;
 
                     if (slotId > lastStaticSlotId)
                     {

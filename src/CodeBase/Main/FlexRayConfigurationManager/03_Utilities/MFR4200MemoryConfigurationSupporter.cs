@@ -124,7 +124,6 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
                 var busCfgLPDU = bufferRelations.IsParentOfBusCfgLPDU.Children(buffer).First();
                 var eculpdu = lpduRelations.ECULPDURef.Children(busCfgLPDU).First();
                 uint currentSlotID = Convert.ToUInt32(slotIdAccessor.GetValue(eculpdu), formatProvider);
-                var bDirection = bDirectionAccessor.GetValue(buffer).Value;
 
 
                 if (currentSlotID > lastStaticSlotId)
