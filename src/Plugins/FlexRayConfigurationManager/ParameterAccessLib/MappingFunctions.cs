@@ -280,16 +280,16 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.ParameterAccessLib
             var endpoints = tx ? busCfgFrameRel.IsChildOfBusCfgOutPort.Children(element)
                                : busCfgFrameRel.IsChildOfBusCfgInPort.Children(element);
 
-            foreach (var outport in endpoints)
+            foreach (var port in endpoints)
             {
                 if (parameter.GetValue(element) != null)
                 {
-                    dat.SetSettable(outport, true);
+                    dat.SetSettable(port, true);
                 }
                 else
                 {
-                    dat.SetSettable(outport, false);
-                    dat.SetValue(outport, false);
+                    dat.SetSettable(port, false);
+                    dat.SetValue(port, false);
                 }
             }
 
@@ -426,15 +426,15 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.ParameterAccessLib
             bool generateTRC = (bool)parameter.GetValue(element);
   
             IBusCfgFrameRelations busCfgFrameRel = this.FlexRayConfigurationManager.GetBusCfgData().Entities.Frame.Relations;
-            IEnumerable<IObjectBase> inPorts = trc ? busCfgFrameRel.IsChildOfBusCfgOutPort.Children(element) : busCfgFrameRel.IsChildOfBusCfgInPort.Children(element);
+            IEnumerable<IObjectBase> ports = trc ? busCfgFrameRel.IsChildOfBusCfgOutPort.Children(element) : busCfgFrameRel.IsChildOfBusCfgInPort.Children(element);
             
             IDataAccessor<bool?> dat = this.FlexRayConfigurationManager.GetBusCfgData().Entities.AbstractPort.Data.GenerateTRCPDURawDataVariables;
-            foreach (var inPort in inPorts)
+            foreach (var port in ports)
             {
-                this.Supporter.SetPayloadLengthManipulationProperty(this.IdAccessor.GetValue(element), this.IdAccessor.GetValue(inPort));
-                this.Owner.SetConfigurable(inPort, dat, true);
-                this.Owner.SetParameterInternal(inPort, dat, false, false);
-                this.Owner.SetConfigurable(inPort, dat, generateTRC);
+                this.Supporter.SetPayloadLengthManipulationProperty(this.IdAccessor.GetValue(element), this.IdAccessor.GetValue(port));
+                this.Owner.SetConfigurable(port, dat, true);
+                this.Owner.SetParameterInternal(port, dat, false, false);
+                this.Owner.SetConfigurable(port, dat, generateTRC);
             }
 
 
@@ -515,12 +515,11 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.ParameterAccessLib
             string name = parameter.AdditionalInformation("Name").ToString();
             bool tx = name.StartsWith("T");
             IBusCfgFrameRelations busCfgFrameRel = this.FlexRayConfigurationManager.GetBusCfgData().Entities.Frame.Relations;
-            var inPorts = tx ? busCfgFrameRel.IsChildOfBusCfgOutPort.Children(element)
-                             : busCfgFrameRel.IsChildOfBusCfgInPort.Children(element);
+            var ports = tx ? busCfgFrameRel.IsChildOfBusCfgOutPort.Children(element)
+                           : busCfgFrameRel.IsChildOfBusCfgInPort.Children(element);
 
             IBusCfgAbstractPortRelations portRelations = this.FlexRayConfigurationManager.GetBusCfgData().Entities.AbstractPort.Relations;
-            IDataAccessor<bool?> isRX = this.FlexRayConfigurationManager.GetBusCfgData().Entities.Frame.Data.IsRXPayloadLengthManipulable;
-            foreach (var port in inPorts)
+            foreach (var port in ports)
             {
                 this.Supporter.SetPayloadLengthManipulationProperty(this.IdAccessor.GetValue(element), this.IdAccessor.GetValue(port));
             }
@@ -528,7 +527,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.ParameterAccessLib
 
             #region WCET Recal
 
-            var ownEcu = portRelations.IsChildOfBusCfgECU.Children(inPorts.First()).First();
+            var ownEcu = portRelations.IsChildOfBusCfgECU.Children(ports.First()).First();
 
             this.Owner.RecalculateAllWCETs(ownEcu, parameter);
             if (!this.FlexRayConfigurationManager.GetdSPACENodeConsistencyChecker().CheckConfigurationConsistency(false))
