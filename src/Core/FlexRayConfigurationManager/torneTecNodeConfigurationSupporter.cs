@@ -64,9 +64,9 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
                 IObjectBase generateobj;
 
                 // add hil lpdus
-                foreach (IObjectBase busCfgLpduNode in this.busCfgData.Entities.Frame.TopNodes)
+                foreach (IObjectBase busCfgFrameNode in this.busCfgData.Entities.Frame.TopNodes)
                 {
-                    ecuFrameRef = busCfgFrameRelations.ECUFrameRef.Children(busCfgLpduNode).First();
+                    ecuFrameRef = busCfgFrameRelations.ECUFrameRef.Children(busCfgFrameNode).First();
 
                     ids2 = new List<IObjectBase>();
 
@@ -96,13 +96,13 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
                     // adjust frame / hil lpdu relation
                     foreach (IObjectBase busCfgLpduNode2 in ids2)
                     {
-                        busCfgLPDURelations.IsParentOfBusCfgFrame.Add(busCfgLpduNode, busCfgLpduNode2);
+                        busCfgLPDURelations.IsParentOfBusCfgFrame.Add(busCfgFrameNode, busCfgLpduNode2);
 
                         // additionaly configure HIL lpdus...
-                        busCfgLPDUData.FlexRayKeyFrameType.SetValue(busCfgLpduNode2, busCfgFrameData.FlexRayKeyFrameType.GetValue(busCfgLpduNode));
-                        busCfgLPDUData.FlexRayKeyFrameType.SetSettable(busCfgLpduNode2, busCfgFrameData.FlexRayKeyFrameType.IsSettable(busCfgLpduNode));
+                        busCfgLPDUData.FlexRayKeyFrameType.SetValue(busCfgLpduNode2, busCfgFrameData.FlexRayKeyFrameType.GetValue(busCfgFrameNode));
+                        busCfgLPDUData.FlexRayKeyFrameType.SetSettable(busCfgLpduNode2, busCfgFrameData.FlexRayKeyFrameType.IsSettable(busCfgFrameNode));
 
-                        foreach (IObjectBase outPortNodeFrame in busCfgFrameRelations.IsChildOfBusCfgOutPort.Children(busCfgLpduNode))
+                        foreach (IObjectBase outPortNodeFrame in busCfgFrameRelations.IsChildOfBusCfgOutPort.Children(busCfgFrameNode))
                         {
                             if (!busCfgLPDURelations.IsChildOfBusCfgInPort.Children(busCfgLpduNode2).Contains(outPortNodeFrame))
                             {
@@ -110,15 +110,15 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
                             }
                         }
 
-                        foreach (IObjectBase outPortNodeHIL in busCfgFrameRelations.IsChildOfBusCfgInPort.Children(busCfgLpduNode))
+                        foreach (IObjectBase inPortNodeHIL in busCfgFrameRelations.IsChildOfBusCfgInPort.Children(busCfgFrameNode))
                         {
-                            if (!busCfgLPDURelations.IsChildOfBusCfgInPort.Children(busCfgLpduNode2).Contains(outPortNodeHIL))
+                            if (!busCfgLPDURelations.IsChildOfBusCfgInPort.Children(busCfgLpduNode2).Contains(inPortNodeHIL))
                             {
-                                busCfgAbstractPortRelations.IsParentOfBusCfgLPDU.Add(busCfgLpduNode2, outPortNodeHIL);
+                                busCfgAbstractPortRelations.IsParentOfBusCfgLPDU.Add(busCfgLpduNode2, inPortNodeHIL);
                             }
                         }
 
-                        foreach (IObjectBase taskNodeFrame in busCfgFrameRelations.IsChildOfBusCfgCommunicationTask.Children(busCfgLpduNode))
+                        foreach (IObjectBase taskNodeFrame in busCfgFrameRelations.IsChildOfBusCfgCommunicationTask.Children(busCfgFrameNode))
                         {
                             if (!busCfgLPDURelations.IsChildOfBusCfgCommunicationTask.Children(busCfgLpduNode2).Contains(taskNodeFrame))
                             {

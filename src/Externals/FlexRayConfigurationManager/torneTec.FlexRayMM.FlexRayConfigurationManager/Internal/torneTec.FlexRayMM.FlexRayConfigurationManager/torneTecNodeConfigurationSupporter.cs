@@ -32,9 +32,9 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
             IBusCfgLPDURelations busCfgLPDURelations = busCfgData.Entities.LPDU.Relations;
             IBusCfgCommunicationTaskRelations busCfgCommunicationTaskRelations = busCfgData.Entities.CommunicationTask.Relations;
 
-            foreach (IObjectBase abstractPort in busCfgData.Entities.Frame.TopNodes)
+            foreach (IObjectBase hilFrame in busCfgData.Entities.Frame.TopNodes)
             {
-                IObjectBase ecuFrameRef = busCfgFrameRelations.ECUFrameRef.Children(abstractPort).First();
+                IObjectBase ecuFrameRef = busCfgFrameRelations.ECUFrameRef.Children(hilFrame).First();
 
                 foreach (IObjectBase KMatrixLPDU in kMatrixFrameRelations.IsChildOfKMatrixLPDU.Children(ecuFrameRef))
                 {
@@ -42,9 +42,9 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
                     bool idFound = false;
 
                     IObjectBase ECUObject = busCfgData.Entities.ECU.TopNodes.First();
-                    foreach (IObjectBase pdu in busCfgECURelations.IsParentOfBusCfgOutPort.Children(ECUObject))
+                    foreach (IObjectBase outPort in busCfgECURelations.IsParentOfBusCfgOutPort.Children(ECUObject))
                     {
-                        foreach (IObjectBase portFrame in busCfgOutPortRelations.IsParentOfBusCfgFrame.Children(pdu))
+                        foreach (IObjectBase portFrame in busCfgOutPortRelations.IsParentOfBusCfgFrame.Children(outPort))
                         {
                             IObjectBase refDataForPortFrame = busCfgFrameRelations.ECUFrameRef.Children(portFrame).First();
                             int? kmSlotId = (kMatrixFrameData.SlotId.GetValue(ecuFrameRef));
@@ -83,10 +83,10 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
 
                 foreach (IObjectBase LPDU in newEntityList)
                 {
-                    busCfgLPDURelations.IsParentOfBusCfgFrame.Add(abstractPort, LPDU);
+                    busCfgLPDURelations.IsParentOfBusCfgFrame.Add(hilFrame, LPDU);
                 }
 
-                foreach (IObjectBase busIn in busCfgFrameRelations.IsChildOfBusCfgInPort.Children(abstractPort))
+                foreach (IObjectBase busIn in busCfgFrameRelations.IsChildOfBusCfgInPort.Children(hilFrame))
                 {
                     foreach (IObjectBase KMatrixLPDU in kMatrixFrameRelations.IsChildOfKMatrixLPDU.Children(ecuFrameRef))
                     {
@@ -95,7 +95,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
                     }
                 }
 
-                foreach (IObjectBase busOut in busCfgFrameRelations.IsChildOfBusCfgOutPort.Children(abstractPort))
+                foreach (IObjectBase busOut in busCfgFrameRelations.IsChildOfBusCfgOutPort.Children(hilFrame))
                 {
                     foreach (IObjectBase KMatrixLPDU in kMatrixFrameRelations.IsChildOfKMatrixLPDU.Children(ecuFrameRef))
                     {
@@ -104,7 +104,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager
                     }
                 }
 
-                foreach (IObjectBase comTask in busCfgFrameRelations.IsChildOfBusCfgCommunicationTask.Children(abstractPort))
+                foreach (IObjectBase comTask in busCfgFrameRelations.IsChildOfBusCfgCommunicationTask.Children(hilFrame))
                 {
                     foreach (IObjectBase KMatrixLPDU in kMatrixFrameRelations.IsChildOfKMatrixLPDU.Children(ecuFrameRef))
                     {

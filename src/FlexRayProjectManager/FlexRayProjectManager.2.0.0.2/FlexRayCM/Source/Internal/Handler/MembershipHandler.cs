@@ -353,8 +353,8 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.Internal.Handler
                 }
                 else
                 {
-                    var ecuFrameRefAccessor = BusCfgAbstractPortReleations.IsParentOfBusCfgFrame.Children(hilPort).First();
-                    var ecuFrame = busCfgECUFrameRelations.ECUFrameRef.Children(ecuFrameRefAccessor).First();
+                    var hilFrame = BusCfgAbstractPortReleations.IsParentOfBusCfgFrame.Children(hilPort).First();
+                    var ecuFrame = busCfgECUFrameRelations.ECUFrameRef.Children(hilFrame).First();
 
                     var slotId = (int)FlexRayConfigManager.GetParameterAccess().GetParameter(ecuFrame, slotIDMembershipClusterBased);
                     if (oldSlotIdMembershipDictionary.TryGetValue(slotId, out hilPortMembership) && FlexRayConfigManager.GetBusCfgData().Entities.OutPort.CanHandleEntity(hilPort))
@@ -689,14 +689,14 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.Internal.Handler
                 throw new ArgumentNullException("hilPort");
             }
 
-            var busCfgECUMembershipData = FlexRayConfigManager.GetBusCfgData().Entities.ECUMembership.Relations;
-            var busCfgECUMembershipRelation = FlexRayConfigManager.GetBusCfgData().Entities.ECUMembership.Data;
+            var busCfgECUMembershipRelations = FlexRayConfigManager.GetBusCfgData().Entities.ECUMembership.Relations;
+            var busCfgECUMembershipData = FlexRayConfigManager.GetBusCfgData().Entities.ECUMembership.Data;
             var busCfgECUMembership = FlexRayConfigManager.GetBusCfgData().Entities.ECUMembership;
             var busCfgPortMembershipRelations = FlexRayConfigManager.GetBusCfgData().Entities.PortMembership.Relations;
             var busCfgPortMembershipData = FlexRayConfigManager.GetBusCfgData().Entities.PortMembership.Data;
             var busCfgPortMembership = FlexRayConfigManager.GetBusCfgData().Entities.PortMembership;
 
-            IList<IObjectBase> localHilPortMemberships = busCfgECUMembershipData.IsParentOfBusCfgPortMembership.Children(hilEcuMembership).ToList();
+            IList<IObjectBase> localHilPortMemberships = busCfgECUMembershipRelations.IsParentOfBusCfgPortMembership.Children(hilEcuMembership).ToList();
 
             var HilPortIDPropertyAccessor = FlexRayConfigManager.GetBusCfgData().Entities.PortMembership.Data.HilPortID;
             IObjectBase hilPortMembership = localHilPortMemberships.SingleOrDefault(x => HilPortIDPropertyAccessor.GetValue(x) == IdAccessor.GetValue(hilPort));
@@ -709,9 +709,9 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.Internal.Handler
                 }
                 else
                 {
-                    if (busCfgECUMembershipData.IsParentOfBusCfgPortMembership.Children(hilEcuMembership).Contains(hilPortMembership))
+                    if (busCfgECUMembershipRelations.IsParentOfBusCfgPortMembership.Children(hilEcuMembership).Contains(hilPortMembership))
                     {
-                        busCfgECUMembershipData.IsParentOfBusCfgPortMembership.Remove(hilPortMembership, hilEcuMembership);
+                        busCfgECUMembershipRelations.IsParentOfBusCfgPortMembership.Remove(hilPortMembership, hilEcuMembership);
                     }
 
                     if (busCfgPortMembershipRelations.IsChildOfBusCfgECUMembership.Children(hilPortMembership).Contains(hilEcuMembership))
