@@ -527,13 +527,7 @@ namespace torneTec.FlexRayMM.FlexRayConfigurationManager.Internal.Handler
                 if (wasConfigurationConsistentBeforeChange)
                 {
                     insertMemberships = false;
-                    if (SetHilPortsMembership(ParameterAccess.GetParameter(hilEcuMembership, ecuIDPropertyAccessor.TxCCMembership).Value,
-                                              ParameterAccess.GetParameter(hilEcuMembership, ecuIDPropertyAccessor.RxCCMembership).Value,
-                                              ParameterAccess.GetParameter(hilEcuMembership, ecuIDPropertyAccessor.MonitoringCCMembership).Value,
-                                              ecuID))
-                    {
-                        RecalculateWCETForAllTasks();
-                    }
+                    SynchronizeMemberships(hilEcuMembership);
                 }                
             }
 
